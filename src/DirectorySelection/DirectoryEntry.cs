@@ -1,0 +1,8 @@
+namespace DirectorySelection
+{
+    public class DirectoryEntry
+    {
+        public string fileName;
+        public string mimeType;
+    }
+}

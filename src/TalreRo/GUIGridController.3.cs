@@ -1,0 +1,167 @@
+using Android.Graphics;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using System;
+using System.Collections.Generic;
+
+namespace TalreRo
+{
+    public partial class GUIGridController
+    {
+        private Spinner Getsizemenu()
+        {
+
+            var spinner = new Spinner(mainView.act);
+            spinner.SetBackgroundResource(Resource.Drawable.myBorder);
+            List<GridSize> sizes = new List<GridSize>();
+
+            var maxx = gridRects.GetLength(0);
+            var maxy = gridRects.GetLength(1);
+            GridPos p = new GridPos(0, 0);
+            if(!IsVertical)
+            {
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 2, maxy), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 3, maxy), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 4, maxy), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 5, maxy), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 6, maxy), p, ItemLogger);
+            }
+            else
+            {
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-2), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-3), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-4), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-5), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-6), p, ItemLogger);
+            }
+
+
+            spinner.Adapter = new ArrayAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleSpinnerItem, sizes);
+            spinner.Prompt = GlobalVars.Texts.SizeText;
+
+            int selectionid = sizes.FindIndex(g => g.Y == ItemLogger.GetCurrentGUISize.Y && g.X == ItemLogger.GetCurrentGUISize.X);
+
+            spinner.SetSelection(selectionid);
+
+            spinner.ItemSelected += (sender, e) =>
+            {
+                var spinner = sender as Spinner;
+
+
+                GridSize selected = sizes[spinner.SelectedItemPosition];
+                if(selected.X != ItemLogger.GetCurrentGUISize.X || selected.Y != ItemLogger.GetCurrentGUISize.Y)
+                {
+
+                    ItemLogger.SetGUISize(selected);
+                    ItemLogger.ReCalculateSurface(maxx,maxy, this);
+
+                    popUp.Dismiss();
+                    PopupMenuOpen = false;
+                    IsStaticDirty = true;
+                    mainView.Invalidate();
+                }
+                
+
+            };
+            return spinner;
+        }
+
+
+        private Spinner GetDatapointSize()
+        {
+            var spinner = new Spinner(mainView.act);
+
+            List<int> sizes = ItemLogger.GetDatapointSizes();
+
+            spinner.Adapter = new ArrayAdapter<int>(mainView.act, Android.Resource.Layout.SimpleSpinnerItem, sizes);
+            spinner.Prompt = GlobalVars.Texts.DatapointsSize;
+            spinner.SetBackgroundResource(Resource.Drawable.myBorder);
+            int selectionid = sizes.IndexOf(ItemLogger.GetCurrentDatapointSize);
+            spinner.SetSelection(selectionid);
+
+            spinner.ItemSelected += (sender, e) =>
+            {
+                var spinner = sender as Spinner;
+                int selected = sizes[spinner.SelectedItemPosition];
+
+                if (selected != ItemLogger.GetCurrentDatapointSize)
+                {
+                    ItemLogger.SetDatapointSize(selected);
+
+                    popUp.Dismiss();
+                    PopupMenuOpen = false;
+
+                    mainView.Invalidate();
+
+                }
+                
+            };
+            return spinner;
+        }
+
+
+
+
+        private TextView AddTitleTextToLayout(ref LinearLayout layout, string text)
+        {
+            TextView t = new TextView(mainView.act);
+            t.Text = text;
+            //Magic number with only this text looks reasonably cool
+            t.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+
+            layout.AddView(t);
+            return t;
+        }
+
+
+        private void AddHorizontalLine(ref LinearLayout layout)
+        {
+            View view = new View(mainView.act);
+            view.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 2) { TopMargin = 10, BottomMargin = 10 };
+            view.SetBackgroundColor(Color.Gray);
+            layout.AddView(view);
+        }
+        private void AddVerticallLine(LinearLayout layout, MainView mainView)
+        {
+            View view = new View(mainView.act);
+            view.LayoutParameters = new LinearLayout.LayoutParams(3, ViewGroup.LayoutParams.MatchParent) { TopMargin = 10, BottomMargin = 10 };
+            view.SetBackgroundColor(Color.Gray);
+            layout.AddView(view);
+        }
+
+
+        private TextView AddItemTextToLayout(ref LinearLayout layout, string text)
+        {
+            TextView t = new TextView(mainView.act);
+            t.Text = text;
+
+            layout.AddView(t);
+            return t;
+        }
+
+
+
+        protected TextView GetTitleText(string text, bool center = false)
+        {
+            TextView t = new TextView(Activity1.act);
+            t.Text = text;
+            //Magic number with only this text looks reasonably cool
+            t.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+            if(center)
+            {
+                t.Gravity=Android.Views.GravityFlags.Center;
+            }
+            return t;
+        }
+
+        protected TextView GetText(string text)
+        {
+            TextView t = new TextView(Activity1.act);
+            t.Text = text;
+            return t;
+        }
+
+
+    }
+}
