@@ -10,7 +10,6 @@ using Android.Content.PM;
 using Android.OS;
 using AndroidX.Core.App;
 using TalreRo;
-using FenleLin.Droid;
 
 [Service(Name = "com.fenlelin.FenleLinForegroundService", ForegroundServiceType = ForegroundService.TypeNone, Enabled = true)]
 

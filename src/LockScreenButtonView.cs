@@ -5,7 +5,6 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
-using FenleLin.Droid;
 
 public class LockScreenButtonView : View
 {

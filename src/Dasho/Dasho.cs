@@ -18,7 +18,6 @@ using System.Runtime;
 using System.Threading.Tasks;
 using System.Xml;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Platform.Android;
 using Xamarians.GPS;
 using Application = Xamarin.Forms.Application;
 

@@ -256,7 +256,7 @@ namespace Dasho
                                     dashoItem.DashoType.AfterSettingsSave();
                                     // Each item that loads without error advances the shared
                                     // loading progress.
-                                    DashoScreens.IncreaseLoadingProgeressAndClose();
+                                    DashoScreens.IncreaseLoadingProgeressAndClose(1);
                                 }
                                 catch (Exception ex)
                                 {
@@ -272,7 +272,7 @@ namespace Dasho
                                         dashoItem.DashoType.AddProps();
                                         dashoItem.LoadXmlElement(item);
                                         dashoItem.DashoType.AfterSettingsSave();
-                                        DashoScreens.IncreaseLoadingProgeressAndClose();
+                                        DashoScreens.IncreaseLoadingProgeressAndClose(1);
                                     }
                                     catch (Exception ex)
                                     {
@@ -502,7 +502,7 @@ namespace Dasho
             SelectedCustomTypeGUID = CustomType.GUID;
             if (DashoType != null)
             {
-                DashoType.Clean();
+                DashoType.Clean(false);
                 DashoType.OnPermissionsChanged -= DashoType_OnPermissionsChanged;
             }
             // Looked up before the new type is built, so a default stored through saveAsDefault

@@ -74,6 +74,8 @@ namespace TalreRo
             }
         }
         public static int SpeedUpdateRate { get; set; }
+        public static int GpsSatellites;
+        public static int SpeedErrorCode;
         //globale Variablen
         public static Activity1 act;
 
@@ -164,6 +166,7 @@ namespace TalreRo
             // Make static reference
             act = this;
 
+            switchHandler = new SwitchHandler();
             btComHandler = new BTComHandlerTask(this);
             BTComHandlerTask.SwitchHandler = switchHandler;
             BTComHandlerTask.handler = handler;
@@ -268,7 +271,6 @@ namespace TalreRo
             Plugin.CurrentActivity.CrossCurrentActivity.Current.Init(this, bundle);
             sWDataExchange = new SWDataExchange(this, rtDataHandler);
 
-            switchHandler = new SwitchHandler();
 
             Xamarin.Essentials.Platform.Init(this, bundle);
 

@@ -12,7 +12,6 @@ using FFImageLoading.Cache;
 using Java.Lang;
 using TalreRo.Components;
 using Newtonsoft.Json;
-using SkiaSharp.Views.Android;
 using Xamarin.Forms.Internals;
 
 namespace TalreRo
@@ -81,7 +80,7 @@ namespace TalreRo
         }
 
 
-        public static GridLayout CreateAndAddGrid(LinearLayout? layout, MainView mainView, int Rows, int Columns)
+        public static GridLayout CreateAndAddGrid(LinearLayout? layout, MainView mainView, int Rows = 8, int Columns = 2)
         {
             GridLayout grid = new GridLayout(mainView.act)
             {
@@ -248,7 +247,7 @@ namespace TalreRo
                     RightMargin = 10,
                 }
             };
-            layout.Orientation = IsHorizontal ? Orientation.Horizontal : Orientation.Vertical;
+            layout.Orientation = IsHorizontal ? Android.Widget.Orientation.Horizontal : Android.Widget.Orientation.Vertical;
             layout.SetGravity(GravityFlags.Start);
 
             return layout;

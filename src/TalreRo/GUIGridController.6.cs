@@ -4,9 +4,6 @@ using System.IO;
 using System.Linq;
 using Android.Content;
 using Newtonsoft.Json;
-using static TalreRo.BTComHandler.GUIItem;
-using static TalreRo.Logger_File;
-using static TalreRo.BTComHandler;
 
 namespace TalreRo
 {

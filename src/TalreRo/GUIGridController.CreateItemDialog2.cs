@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Dasho.GeoLocation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,6 @@ using Dasho.Common;
 using static Android.Graphics.Paint;
 using Android.Graphics;
 using TalreRo.Components;
-using Dasho.Models;
 
 namespace TalreRo
 {
@@ -402,7 +400,7 @@ namespace TalreRo
             }
 
             if (selectedItem != null &&
-                Activity1.act.rtDataHandler[selectedItem.ItemIndex].Units != null)
+                Activity1.act.rtDataHandler[selectedItem.ItemIndex]?.Units != null)
             {
                 if(itemType == ItemType.GAUGE)
                 {

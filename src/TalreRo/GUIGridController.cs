@@ -7,15 +7,11 @@ using Android.App;
 using Android.Content.Res;
 using Android.Views;
 using Android.Widget;
-using FenleLin.Datalog;
 using FenleLin.Helpers;
 using TalreRo.Components;
-using TalreRo.GUIItems;
 
 namespace TalreRo
 {
-    using TalreRo.Diagnostics;
-    using Location;
     using Newtonsoft.Json;
     using Plugin.Battery;
     using Plugin.Battery.Abstractions;
@@ -26,7 +22,6 @@ namespace TalreRo
     using Color = Android.Graphics.Color;
     using Point = Android.Graphics.Point;
 
-    using TalreRo.Bluetooth;
     using FFImageLoading.Drawables;
     using TalreRo.VoiceCommands;
     using TalreRo.Helpers;

@@ -53,7 +53,7 @@ namespace TalreRo
         /// the only link back to the source entry. LoadIcons replaces this field with a new list,
         /// so code that kept a reference to the old list keeps seeing the old bitmaps.
         /// </summary>
-        public static List<(string name, Bitmap icon)> Icons = new List<(string name, Bitmap icon)>();
+        public static List<(string name, Bitmap bitmap)> Icons = new List<(string name, Bitmap bitmap)>();
         /// <summary>
         /// Rebuilds the catalogue from scratch with eighteen entries in a fixed order. Because it
         /// starts from a new list, calling it twice yields the same eighteen entries rather than
@@ -183,7 +183,7 @@ namespace TalreRo
             Activity1.act.AddLog("Loading icons");
             // A fresh list for each run, so a reload replaces earlier results instead of appending
             // to them. Between this line and the first Add, readers of Icons see an empty list.
-            Icons = new List<(string name, Bitmap icon)>();
+            Icons = new List<(string name, Bitmap bitmap)>();
             // The loop enumerates the list directly, so SvgStrings must not be changed in place by
             // Add or Remove while the loop is suspended at an await. Otherwise the enumerator
             // throws on its next step, outside the try block, and the exception escapes this

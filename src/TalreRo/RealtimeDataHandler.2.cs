@@ -4,18 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using static TalreRo.RealtimeDataHandler;
 using static TalreRo.RealtimeDataItem;
-using static TalreRo.Tracer;
 using Newtonsoft.Json;
 using System.Text;
-using static Ralbenex.Common.GroupList;
+using Dasho.Common.GroupList;
 using static TalreRo.BTComHandlerTask;
 
 namespace TalreRo
 {
     public partial class RealtimeDataHandler
     {
-        private bool collectBuffer = false;
-
         List<RealtimeDataItem> rtItems = new List<RealtimeDataItem>();
         Dictionary<int, int> _ECUIndexToIndex_Lookup = new Dictionary<int, int>();
 
@@ -23,7 +20,7 @@ namespace TalreRo
 
         List<RTGroupItem> groupList = new List<RTGroupItem>();
 
-        public Dictionary<int, List<(DateTime, double)>> bufferList = new Dictionary<int, List<(DateTime, double)>>();
+        public Dictionary<int, List<(DateTime TimeStamp, double Value)>> bufferList = new Dictionary<int, List<(DateTime TimeStamp, double Value)>>();
 
         List<int> currentActiveRtDataItems = new List<int>();
         List<int> previus = new List<int>();
@@ -84,7 +81,6 @@ namespace TalreRo
             return false;
         }
 
-        bool isDiff = false;
         public void LoadValuesFromDataPackage(byte[] inputData, Guid id)
         {
             if (currentActiveRtDataItems.Count * 2 != inputData.Length)
@@ -245,7 +241,7 @@ namespace TalreRo
             return rtNameIndexPairList;
         }
 
-        public List<ItemsGroup> GetRTGroupWithChildsList(RTGroupItem.GroupClassEnum type)
+        public List<ItemsGroup> GetRTGroupWithChildsList(RTGroupItem.GroupClassEnum type = RTGroupItem.GroupClassEnum.Any)
         {
             var lstParent = groupList.Where(q => type == RTGroupItem.GroupClassEnum.Any || q.GroupClass == type).Select(q => new ItemsGroup { HeaderText = q.GroupName, ID = q.GroupID, Advanced = q.GroupClass == RTGroupItem.GroupClassEnum.Advanced }).ToList();
             foreach (var item in lstParent)

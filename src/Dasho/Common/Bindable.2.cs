@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dasho.Common
 {
-    abstract class Bindable<T>
+    abstract partial class Bindable<T>
     {
         protected T val;
 

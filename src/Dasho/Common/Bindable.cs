@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dasho.Common
 {
-    abstract class Bindable
+    abstract partial class Bindable
     {
         protected object val;
 

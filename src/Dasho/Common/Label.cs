@@ -20,7 +20,6 @@ using Environment = System.Environment;
 using Dasho;
 using Dasho.DashoItemTypes;
 using Dasho.DashoPropEditors;
-using fenlelin.mdash;
 
 namespace Dasho.Common
 {

@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.Content.Res;
 using Android.Util;
 
-using fenlelin.mdash;
 
 namespace Dasho.Common
 {

@@ -12,7 +12,6 @@ using Android.Widget;
 using Android.Icu.Text;
 using Java.Net;
 using System.Runtime;
-using Dasho.DashoItemTypes.Editors;
 
 namespace Dasho.DashoItemTypes
 {

@@ -13,7 +13,7 @@ namespace Dasho.DashoItemTypes
     protected override void addCustomProps()
     {
       base.addCustomProps();
-      AddProp("Permissions", new DashoProp(typeof(BoolEditor), Context, this, nameof(this.DashoItem.AllowAdd),
+      AddProp("Permissions", new DashoProp(typeof(BoolEditor), Context, this, nameof(AllowAdd),
         Context.Resources.GetString(Resource.String.AllowAdd)) { Advanced = true });
     }
 

@@ -1,8 +1,6 @@
 using Android.Content;
 using Dasho.DashoPropEditors;
 using TalreRo;
-using TalreRo.BTcomHandlerDataTypes;
-using TalreRo.ECUParamitersBTCommands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,7 +80,7 @@ namespace Dasho.DashoItemTypes
       if (SelectedVehicleParamater > -1)
       {
         RealtimeDataItem rtDataItem = Activity1.act.rtDataHandler[SelectedVehicleParamater];
-        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().ToList();
+        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().Cast<object>().ToList();
       }
     }
 
@@ -91,7 +89,7 @@ namespace Dasho.DashoItemTypes
       RealtimeDataItem rtDataItem = Activity1.act.rtDataHandler[(int)index];
       if (vehicleParametersUnit != null)
       {
-        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().ToList();
+        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().Cast<object>().ToList();
       }
     }
 
@@ -108,7 +106,7 @@ namespace Dasho.DashoItemTypes
     {
       if (vParams == null)
       {
-        vParams = Activity1.act.rtDataHandler.GetRTGroupWithChildsList().Cast<object>().ToList();
+        vParams = Activity1.act.rtDataHandler.GetRTGroupWithChildsList(RealtimeDataHandler.RTGroupItem.GroupClassEnum.Any).Cast<object>().ToList();
       }
     }
 
@@ -125,7 +123,7 @@ namespace Dasho.DashoItemTypes
       if (SelectedVehicleParamater > -1)
       {
         RealtimeDataItem rtDataItem = Activity1.act.rtDataHandler[SelectedVehicleParamater];
-        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().ToList();
+        vehicleParametersUnit.Choices = rtDataItem.GetAllUnits().Cast<object>().ToList();
       }
     }
   }

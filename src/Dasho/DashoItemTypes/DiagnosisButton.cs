@@ -1,6 +1,5 @@
 using Android.Content;
 using Dasho.Common;
-using Dasho.Common.OptionsBar;
 using Dasho.DashoItemTypes;
 using Dasho.DashoPropEditors;
 using TalreRo;

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using System.Runtime;
 using Android.Icu.Text;
-using Dasho.DashoItemTypes.Editors;
 
 namespace Dasho.DashoItemTypes
 {

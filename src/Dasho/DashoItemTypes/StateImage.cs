@@ -8,16 +8,12 @@ using Android.Graphics.Drawables;
 
 using Android.Graphics;
 using Android.Views;
-using DashoScreens;
 using static Dasho.Common.DashoItemSettingsPopUp;
 using Dasho.DashoPropEditors;
 using Java.Interop;
-using Dasho.Common.Databases;
 
-using Dasho.Common.Commands;
 using Dasho;
 
-using Dasho.Common.GaugeProps;
 using Dasho.Common;
 using Android.Widget;
 using Android;

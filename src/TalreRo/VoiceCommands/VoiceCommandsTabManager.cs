@@ -29,7 +29,7 @@ using TalreRo.Helpers;
 using Action = TalreRo.VoiceCommands.Models.Action;
 using Android.App;
 using Android.Bluetooth.LE;
-using static TalreRo.VoiceCommands.RealtimeDataHandler;
+using static TalreRo.RealtimeDataHandler;
 
 namespace TalreRo.VoiceCommands
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Dasho.Common;
 using Android.Views;
 using Dasho.DashoPropEditors;
-using Dasho.DashoTypeProps;
 
 namespace Dasho.DashoItemTypes.Gauge
 {

@@ -1,13 +1,11 @@
 using Android.Content;
 using Android.Widget;
 using Dasho.Common;
-using Dasho.Device;
 using Dasho.DashoPropEditors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using static Dasho.Device.PidValueProvider;
 
 namespace Dasho.DashoItemTypes.Gauge
 {

@@ -1,0 +1,210 @@
+// Stand-in of Java.Util, Java.Util.Concurrent, Java.IO, Java.Text, Java.Security, Java.Net and
+// Java.Interop (Mono.Android): the members the app calls, and one type for each namespace that is
+// only imported.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Java.Util
+{
+    public partial interface IComparator
+    {
+        int Compare(Java.Lang.Object lhs, Java.Lang.Object rhs);
+    }
+
+    public static partial class Collections
+    {
+        /// <summary>Stable sort of the list in place by the comparator, as Java's merge sort.</summary>
+        public static void Sort(IList list, IComparator comparator)
+        {
+            var sorted = list.Cast<object>()
+                .Select((item, index) => (item, index))
+                .OrderBy(x => x, Comparer<(object item, int index)>.Create((a, b) =>
+                {
+                    int c = comparator.Compare(a.item as Java.Lang.Object, b.item as Java.Lang.Object);
+                    return c != 0 ? c : a.index.CompareTo(b.index);
+                }))
+                .Select(x => x.item)
+                .ToList();
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                list[i] = sorted[i];
+            }
+        }
+    }
+
+    public sealed partial class UUID : Java.Lang.Object
+    {
+        readonly Guid value;
+
+        UUID(Guid value) { this.value = value; }
+
+        public static UUID FromString(string name) =>
+            Guid.TryParseExact(name, "D", out var g) ? new UUID(g) : throw new Java.Lang.IllegalArgumentException("Invalid UUID string: " + name);
+
+        public static UUID RandomUUID() => new UUID(Guid.NewGuid());
+
+        public override string ToString() => value.ToString("D");
+
+        public override bool Equals(object obj) => obj is UUID u && u.value == value;
+
+        public override int GetHashCode() => value.GetHashCode();
+    }
+
+    public sealed partial class Locale : Java.Lang.Object
+    {
+        public Locale(string language) : this(language, "") { }
+
+        public Locale(string language, string country)
+        {
+            Language = (language ?? "").ToLowerInvariant();
+            Country = (country ?? "").ToUpperInvariant();
+        }
+
+        public string Language { get; }
+
+        public string Country { get; }
+
+        public static Locale English { get; } = new Locale("en");
+        public static Locale Us { get; } = new Locale("en", "US");
+        public static Locale German { get; } = new Locale("de");
+
+        public static Locale Default { get; set; } = FromCulture(CultureInfo.CurrentCulture);
+
+        static Locale FromCulture(CultureInfo c)
+        {
+            var parts = c.Name.Split('-');
+            return new Locale(parts[0].Length > 0 ? parts[0] : "en", parts.Length > 1 ? parts[1] : "");
+        }
+
+        public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
+
+        public override bool Equals(object obj) => obj is Locale l && l.ToString() == ToString();
+
+        public override int GetHashCode() => ToString().GetHashCode();
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public sealed partial class TimeUnit : Java.Lang.Object
+    {
+        readonly long nanos;
+
+        TimeUnit(long nanos) { this.nanos = nanos; }
+
+        public static TimeUnit Nanoseconds { get; } = new TimeUnit(1);
+        public static TimeUnit Microseconds { get; } = new TimeUnit(1_000);
+        public static TimeUnit Milliseconds { get; } = new TimeUnit(1_000_000);
+        public static TimeUnit Seconds { get; } = new TimeUnit(1_000_000_000);
+        public static TimeUnit Minutes { get; } = new TimeUnit(60_000_000_000);
+        public static TimeUnit Hours { get; } = new TimeUnit(3_600_000_000_000);
+        public static TimeUnit Days { get; } = new TimeUnit(86_400_000_000_000);
+
+        long To(long duration, long unitNanos) => nanos >= unitNanos ? duration * (nanos / unitNanos) : duration / (unitNanos / nanos);
+
+        public long ToNanos(long duration) => To(duration, 1);
+        public long ToMillis(long duration) => To(duration, 1_000_000);
+        public long ToSeconds(long duration) => To(duration, 1_000_000_000);
+    }
+}
+
+namespace Java.IO
+{
+    public partial class IOException : Java.Lang.Exception
+    {
+        public IOException() { }
+
+        public IOException(string message) : base(message) { }
+    }
+
+    public partial class File : Java.Lang.Object
+    {
+        public File(string pathname) { Path = pathname ?? ""; }
+
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
+
+        public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
+
+        public string Path { get; }
+
+        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+
+        public string Name => System.IO.Path.GetFileName(Path);
+
+        public bool IsDirectory => System.IO.Directory.Exists(Path);
+
+        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
+
+        public bool Mkdirs()
+        {
+            if (Exists())
+            {
+                return false;
+            }
+            System.IO.Directory.CreateDirectory(Path);
+            return true;
+        }
+
+        public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
+
+        public bool Delete()
+        {
+            if (System.IO.File.Exists(Path))
+            {
+                System.IO.File.Delete(Path);
+                return true;
+            }
+            return false;
+        }
+
+        public File[] ListFiles() => IsDirectory ? System.IO.Directory.GetFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
+
+        public override string ToString() => Path;
+    }
+}
+
+namespace Java.Text
+{
+    /// <summary>Imported only; no member is called.</summary>
+    public partial class SimpleDateFormat : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Security
+{
+    /// <summary>Imported only; no member is called.</summary>
+    public abstract partial class MessageDigest : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Net
+{
+    /// <summary>Imported only; no member is called.</summary>
+    public sealed partial class URL : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Interop
+{
+    public static partial class JavaObjectExtensions
+    {
+        public static T JavaCast<T>(this Android.Runtime.IJavaObject instance) where T : class =>
+            instance as T ?? (instance == null ? null : throw new InvalidCastException($"{instance.GetType().FullName} cannot be cast to {typeof(T).FullName}"));
+    }
+
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
+    public sealed partial class ExportAttribute : Attribute
+    {
+        public ExportAttribute() { }
+
+        public ExportAttribute(string name) { Name = name; }
+
+        public string Name { get; }
+    }
+}
