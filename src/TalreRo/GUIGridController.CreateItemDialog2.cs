@@ -400,7 +400,7 @@ namespace TalreRo
             }
 
             if (selectedItem != null &&
-                Activity1.act.rtDataHandler[selectedItem.ItemIndex]?.Units != null)
+                Activity1.act.rtDataHandler[selectedItem.ItemIndex].Units != null)
             {
                 if(itemType == ItemType.GAUGE)
                 {

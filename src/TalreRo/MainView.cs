@@ -214,31 +214,20 @@ namespace TalreRo
         protected override void OnDraw(Canvas canvas)
         {
             base.OnDraw(canvas);
-            try
+            bool drawn = TryDraw(() => DrawFrame(canvas));
+            if (thread.IsStaticDirty)
             {
-                DrawFrame(canvas);
-                if (thread.IsStaticDirty)
+                // The items gave new static steps: render them and draw the frame again over them.
+                thread.IsStaticDirty = false;
+                bool hadStaticLayer = staticBitmap != null;
+                if (TryDraw(() => RenderStaticLayer(canvas.Width, canvas.Height)) && drawn && (hadStaticLayer || staticBitmap != null))
                 {
-                    // Draw the frame again when the static layer under it changed.
-                    thread.IsStaticDirty = false;
-                    bool hadStaticLayer = staticBitmap != null;
-                    RenderStaticLayer(canvas.Width, canvas.Height);
-                    if (hadStaticLayer || staticBitmap != null)
-                    {
-                        DrawFrame(canvas);
-                    }
+                    drawn = TryDraw(() => DrawFrame(canvas));
                 }
-                lastError = null;
             }
-            catch (Exception e)
+            if (drawn)
             {
-                gridCtrlr.guiItemsAccess = false;
-                staticLayer.Clear();
-                if (e.Message != lastError)
-                {
-                    lastError = e.Message;
-                    act.AddLog("Draw failed: " + e.Message);
-                }
+                lastError = null;
             }
 
             frameCount++;
@@ -249,6 +238,29 @@ namespace TalreRo
                 frameSecond = DateTime.Now;
             }
             thread.RequestFrame(this);
+        }
+
+        /// <summary>
+        /// Runs one drawing step; a failure (an item that cannot draw) is logged once and the
+        /// dashboard goes on drawing.
+        /// </summary>
+        private bool TryDraw(System.Action draw)
+        {
+            try
+            {
+                draw();
+                return true;
+            }
+            catch (Exception e)
+            {
+                gridCtrlr.guiItemsAccess = false; // DrawGUI leaves it set when an item fails
+                if (e.Message != lastError)
+                {
+                    lastError = e.Message;
+                    act.AddLog("Draw failed: " + e.Message);
+                }
+                return false;
+            }
         }
 
         private void DrawFrame(Canvas canvas)
@@ -269,17 +281,18 @@ namespace TalreRo
         /// </summary>
         private void RenderStaticLayer(int width, int height)
         {
+            List<DrawableObject> steps = staticLayer.OrderBy(x => x.order).ToList();
+            staticLayer.Clear();
             staticBitmap = null;
-            if (staticLayer.Count > 0 && width > 0 && height > 0)
+            if (steps.Count > 0 && width > 0 && height > 0)
             {
                 staticBitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
                 Canvas staticCanvas = new Canvas(staticBitmap);
-                foreach (DrawableObject drawable in staticLayer.OrderBy(x => x.order).ToList())
+                foreach (DrawableObject step in steps)
                 {
-                    drawable.Draw(staticCanvas);
+                    step.Draw(staticCanvas);
                 }
             }
-            staticLayer.Clear();
         }
 
         private void DrawHeader(Canvas canvas)
@@ -287,6 +300,13 @@ namespace TalreRo
             var colors = GlobalVars.DashColorSettings;
             string[] names = { "Dash 1", "Dash 2", "Log", "Diagnostics", GlobalVars.Texts.SettingTitle };
             float header = gridCtrlr.HeaderRect.Height();
+
+            // One text size for all tabs: the largest at which every name fits its tab.
+            float textSize = header * 0.35f;
+            for (int i = 0; i < gridCtrlr.tabRects.Count && i < names.Length; i++)
+            {
+                textSize = Math.Min(textSize, MDashStatic.DetermineMaxTextSize(names[i], textPaint, header * 0.35f, gridCtrlr.tabRects[i].Width() * 0.85f));
+            }
 
             for (int i = 0; i < gridCtrlr.tabRects.Count && i < names.Length; i++)
             {
@@ -303,7 +323,7 @@ namespace TalreRo
                 canvas.DrawRoundRect(tab, 10, 10, tabPaint);
 
                 textPaint.Color = selected ? colors.DashLabelColor : Color.Gray;
-                MDashStatic.DetermineMaxTextSize(names[i], textPaint, header * 0.35f, tab.Width() * 0.9f);
+                textPaint.TextSize = textSize;
                 canvas.DrawText(names[i], tab.CenterX() - textPaint.MeasureText(names[i]) / 2, tab.CenterY() + textPaint.TextSize / 3, textPaint);
             }
 

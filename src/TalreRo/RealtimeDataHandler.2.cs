@@ -13,6 +13,7 @@ namespace TalreRo
 {
     public partial class RealtimeDataHandler
     {
+
         List<RealtimeDataItem> rtItems = new List<RealtimeDataItem>();
         Dictionary<int, int> _ECUIndexToIndex_Lookup = new Dictionary<int, int>();
 

@@ -110,7 +110,10 @@ namespace TalreRo
                 groupList.Add(new RTGroupItem() { GroupID = g.id, GroupName = g.name, GroupClass = g.groupClass });
             }
 
-            // Phone values: the ECU is never asked for these, the item reads them when drawn.
+            // Index 0 stands for "no value" (a gauge's unset second value): blank, in no group.
+            AddItem(new RealtimeDataItem(0, 0, "None", "", 1, 0, 0, -1, "", "0=", null, true));
+
+            // Phone values: the item reads them itself when drawn and ignores ECU data for them.
             AddPhoneItem(10000, "GPS speed", "km/h", 0.1, 300, "speed", () => Activity1.Speed * 3.6, null);
             AddPhoneItem(10001, "Date and time", "", 1, 86400, "", SecondOfDay, () => Now(dateTimeFormatUS, dateTimeFormatMetric));
             AddPhoneItem(10002, "Date", "", 1, 86400, "", SecondOfDay, () => Now(dateFormatUS, dateFormatMetric));

@@ -31,7 +31,7 @@ namespace MDash.Device
             DeviceHost.ScreenWidth = width;
             DeviceHost.ScreenHeight = height;
             App = Assembly.Load("FenleLin.MDash");
-            DeviceHost.ResourceClass ??= Types(App).FirstOrDefault(t => t.FullName.EndsWith(".Resource"));
+            DeviceHost.ResourceClass ??= Types(App).FirstOrDefault(t => t.FullName == "Resource");
             DeviceHost.Output = Print;
         }
 
@@ -277,7 +277,7 @@ namespace MDash.Device
             Print(w.Root.Dump().TrimEnd('\n'));
         }
 
-        /// <summary>Draws the window stack (dialogs over a dimmed screen) and saves it as PNG.</summary>
+        /// <summary>Draws the window stack from the top activity up (dialogs over a dimmed screen) and saves it as PNG.</summary>
         public void Shot(string file)
         {
             using var bitmap = new SKBitmap(DeviceHost.ScreenWidth, DeviceHost.ScreenHeight);
@@ -285,7 +285,10 @@ namespace MDash.Device
             {
                 sk.Clear(SKColors.Black);
                 var canvas = new Android.Graphics.Canvas(sk);
-                foreach (var w in DeviceHost.Windows.ToArray())
+                // An activity's window is opaque (the theme's black): nothing below the top one shows.
+                var windows = DeviceHost.Windows.ToArray();
+                int bottom = Math.Max(0, Array.FindLastIndex(windows, w => w.Window == null && w.Touchable));
+                foreach (var w in windows.Skip(bottom))
                 {
                     if (w.Owner is Dialog)
                     {

@@ -4,8 +4,8 @@
  * SendViewToBack re-adds at index 2). The overlay draws the border while ShowBorder is on and
  * holds the handle buttons, which start hidden: the subclasses show them through their Scalable,
  * Rotatable, ... setters. While the item is being edited (AllowLongPress off), touches on the main
- * layout are passed on to the item's own touch handling, so it can be dragged; a touch that moved
- * is eaten, so the drag does not end as a tap on the main layout.
+ * layout are passed on to the item's own touch handling, with the main layout as sender, so it can
+ * be dragged; a touch that moved is eaten, so the drag does not end as a tap on the main layout.
  */
 using System;
 using System.Collections.Generic;
@@ -188,7 +188,7 @@ namespace Dasho.DashoItemParents
             if (e.Event.Action == MotionEventActions.Down)
                 moved = false;
 
-            DashoItem_Touch(this, e);
+            DashoItem_Touch(sender, e);
 
             if (e.Event.Action == MotionEventActions.Move && (Dx != 0 || Dy != 0))
                 moved = true;

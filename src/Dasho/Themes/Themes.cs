@@ -24,7 +24,7 @@ namespace Dasho.Themes
             if (index == 0)
             {
                 add(screen, CircularGauge.TYPE_INDEX, landscape ? "4%w 4%h 60%h 60%h" : "3%w 3%h 45%w 45%w", "rpm");
-                add(screen, CircularGauge.TYPE_INDEX, landscape ? "58%w 4%h 60%h 60%h" : "52%w 3%h 45%w 45%w", "speed");
+                add(screen, CircularGauge.TYPE_INDEX, landscape ? "58%w 4%h 60%h 60%h" : "52%w 3%h 45%w 45%w", "vehicle speed", "speed");
                 add(screen, DashoLabel.TYPE_INDEX, landscape ? "42%w 12%h 16%w 22%h" : "3%w 35%h 45%w 14%h", "coolant", "water");
                 add(screen, DashoLabel.TYPE_INDEX, landscape ? "42%w 38%h 16%w 22%h" : "52%w 35%h 45%w 14%h", "oil press");
                 add(screen, DashoLabel.TYPE_INDEX, landscape ? "2%w 70%h 23%w 26%h" : "3%w 52%h 45%w 14%h", "batt");
@@ -43,7 +43,7 @@ namespace Dasho.Themes
                     var item = add(screen, DashoSwitch.TYPE_INDEX, x + " " + y + (landscape ? " 20%w 40%h" : " 45%w 19%h"));
                     set(item.DashoType, "Function", i);
                 }
-                add(screen, AnalogClock.TYPE_INDEX, landscape ? "70%w 15%h 70%h 70%h" : "25%w 3%h 50%w 50%w");
+                add(screen, AnalogClock.TYPE_INDEX, landscape ? "69%w 26%h 48%h 48%h" : "25%w 3%h 50%w 50%w");
             }
         }
     }
@@ -62,7 +62,7 @@ namespace Dasho.Themes
         protected override void addItems(DashoScreen screen, int index, bool landscape)
         {
             add(screen, LinearGauge.TYPE_INDEX, landscape ? "2%w 3%h 96%w 25%h" : "3%w 3%h 94%w 15%h", "rpm");
-            add(screen, DashoLabel.TYPE_INDEX, landscape ? "30%w 30%h 40%w 38%h" : "10%w 20%h 80%w 28%h", "speed");
+            add(screen, DashoLabel.TYPE_INDEX, landscape ? "30%w 30%h 40%w 38%h" : "10%w 20%h 80%w 28%h", "vehicle speed", "speed");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "2%w 72%h 23%w 24%h" : "3%w 52%h 45%w 14%h", "coolant", "water");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "26%w 72%h 23%w 24%h" : "52%w 52%h 45%w 14%h", "oil press");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "51%w 72%h 23%w 24%h" : "3%w 69%h 45%w 14%h", "afr", "lambda");
@@ -78,7 +78,7 @@ namespace Dasho.Themes
     {
         static readonly string[][] values =
         {
-            new[] { "rpm" }, new[] { "speed" }, new[] { "coolant", "water" },
+            new[] { "rpm" }, new[] { "vehicle speed", "speed" }, new[] { "coolant", "water" },
             new[] { "oil press" }, new[] { "batt" }, new[] { "afr", "lambda" },
         };
 
@@ -108,7 +108,7 @@ namespace Dasho.Themes
     {
         static readonly string[][] values =
         {
-            new[] { "rpm" }, new[] { "speed" }, new[] { "coolant", "water" }, new[] { "oil press" },
+            new[] { "rpm" }, new[] { "vehicle speed", "speed" }, new[] { "coolant", "water" }, new[] { "oil press" },
         };
 
         public Theme3() : base("Gauges", "MDashTheme3") { }
@@ -145,7 +145,7 @@ namespace Dasho.Themes
         protected override void addItems(DashoScreen screen, int index, bool landscape)
         {
             add(screen, AnalogClock.TYPE_INDEX, landscape ? "5%w 10%h 80%h 80%h" : "10%w 3%h 80%w 80%w");
-            add(screen, DashoLabel.TYPE_INDEX, landscape ? "60%w 8%h 37%w 20%h" : "3%w 58%h 45%w 17%h", "speed");
+            add(screen, DashoLabel.TYPE_INDEX, landscape ? "60%w 8%h 37%w 20%h" : "3%w 58%h 45%w 17%h", "vehicle speed", "speed");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "60%w 30%h 37%w 20%h" : "52%w 58%h 45%w 17%h", "rpm");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "60%w 52%h 37%w 20%h" : "3%w 77%h 45%w 17%h", "coolant", "water");
             add(screen, DashoLabel.TYPE_INDEX, landscape ? "60%w 74%h 37%w 20%h" : "52%w 77%h 45%w 17%h", "batt");

@@ -51,13 +51,6 @@ namespace Android.App
 
         public Intent Intent { get; set; }
 
-        public bool IsFinishing { get; internal set; }
-
-        public bool IsDestroyed { get; internal set; }
-
-        /// <summary>The root set by SetContentView.</summary>
-        internal View ContentView => content;
-
         #region Lifecycle (run by the device)
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -85,7 +78,7 @@ namespace Android.App
         internal void PerformResume() => OnResume();
         internal void PerformPause() => OnPause();
         internal void PerformStop() => OnStop();
-        internal void PerformDestroy() { IsDestroyed = true; OnDestroy(); }
+        internal void PerformDestroy() => OnDestroy();
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
         #endregion
@@ -119,11 +112,7 @@ namespace Android.App
 
         public void StartActivityForResult(Intent intent, int requestCode) => DeviceHost.StartActivity(intent, requestCode, this);
 
-        public void Finish()
-        {
-            IsFinishing = true;
-            DeviceHost.Post(() => DeviceHost.FinishActivity(this));
-        }
+        public void Finish() => DeviceHost.Post(() => DeviceHost.FinishActivity(this));
 
         /// <summary>Destroys this activity and launches a new one of the same class through its lifecycle.</summary>
         public void Recreate() => DeviceHost.Post(() => DeviceHost.RecreateActivity(this));

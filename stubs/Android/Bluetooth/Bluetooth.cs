@@ -30,13 +30,6 @@ namespace Android.Bluetooth
         Dual = 3,
     }
 
-    public sealed partial class BluetoothManager : Java.Lang.Object
-    {
-        internal static readonly BluetoothManager Instance = new BluetoothManager();
-
-        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
-    }
-
     public sealed partial class BluetoothAdapter : Java.Lang.Object
     {
         public const string ActionDiscoveryStarted = "android.bluetooth.adapter.action.DISCOVERY_STARTED";
@@ -70,15 +63,7 @@ namespace Android.Bluetooth
         /// <summary>The phone's adapter, with the devices of MDASH_BT.</summary>
         public static BluetoothAdapter DefaultAdapter => adapter ??= new BluetoothAdapter(Environment.GetEnvironmentVariable("MDASH_BT"));
 
-        public bool IsEnabled { get; private set; } = true;
-
-        public bool Enable() => IsEnabled = true;
-
-        public bool Disable()
-        {
-            IsEnabled = false;
-            return true;
-        }
+        public bool IsEnabled => true;
 
         public ICollection<BluetoothDevice> BondedDevices
         {
@@ -290,7 +275,7 @@ namespace Android.Bluetooth
         NetworkStream Stream => !closed && stream != null ? stream : throw new Java.IO.IOException(closed ? "socket closed" : "socket not connected");
 
         /// <summary>The socket's stream as Xamarin gives it: an IOException once closed or before Connect.</summary>
-        internal sealed class SocketStream : Stream
+        sealed class SocketStream : Stream
         {
             readonly BluetoothSocket socket;
 
@@ -301,9 +286,6 @@ namespace Android.Bluetooth
             public override bool CanWrite => true;
             public override long Length => throw new NotSupportedException();
             public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-
-            /// <summary>Whether bytes wait to be read (InputStream.available() &gt; 0).</summary>
-            public bool IsDataAvailable() => socket.Stream.DataAvailable;
 
             public override int Read(byte[] buffer, int offset, int count)
             {

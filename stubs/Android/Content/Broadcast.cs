@@ -1,6 +1,6 @@
 // Stand-in of Android.Content.BroadcastReceiver and IntentFilter (Mono.Android) and of the phone's
 // broadcast dispatch: a broadcast reaches, through the UI queue, every receiver registered with a
-// matching filter (higher priority first); a receiver may abort it for those after it.
+// filter for its action, in order; a receiver may abort it for those after it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,20 +14,15 @@ namespace Android.Content
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
         public string Name { get; set; }
-        public string Label { get; set; }
-        public string Permission { get; set; }
     }
 
     public partial class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();
-        readonly List<string> categories = new List<string>();
 
         public IntentFilter() { }
 
         public IntentFilter(string action) { AddAction(action); }
-
-        public int Priority { get; set; }
 
         public void AddAction(string action)
         {
@@ -37,24 +32,7 @@ namespace Android.Content
             }
         }
 
-        public void AddCategory(string category)
-        {
-            if (!categories.Contains(category))
-            {
-                categories.Add(category);
-            }
-        }
-
-        public int CountActions() => actions.Count;
-
-        public string GetAction(int index) => actions[index];
-
-        public bool HasAction(string action) => actions.Contains(action);
-
         public bool MatchAction(string action) => action != null && actions.Contains(action);
-
-        /// <summary>The action is one of the filter's and each category of the intent is one of the filter's.</summary>
-        public bool Matches(Intent intent) => MatchAction(intent.Action) && intent.Categories.All(categories.Contains);
     }
 
     public abstract partial class BroadcastReceiver : Java.Lang.Object
@@ -65,8 +43,6 @@ namespace Android.Content
         public bool AbortBroadcast { get; private set; }
 
         public void InvokeAbortBroadcast() => AbortBroadcast = true;
-
-        public void ClearAbortBroadcast() => AbortBroadcast = false;
 
         internal bool Deliver(Context context, Intent intent)
         {
@@ -118,7 +94,7 @@ namespace Android.StandIn
                 Registration[] targets;
                 lock (receivers)
                 {
-                    targets = receivers.Where(r => r.Filter.Matches(intent)).OrderByDescending(r => r.Filter.Priority).ToArray();
+                    targets = receivers.Where(r => r.Filter.MatchAction(intent.Action)).ToArray();
                 }
                 foreach (var r in targets)
                 {

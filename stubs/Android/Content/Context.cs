@@ -22,10 +22,8 @@ namespace Android.Content
     {
         static Android.Views.InputMethods.InputMethodManager inputMethods;
 
-        public const string BluetoothService = "bluetooth";
         public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
-        public const string LocationService = "location";
         public const string NotificationService = "notification";
 
         public virtual Resources Resources => Resources.App;
@@ -54,10 +52,6 @@ namespace Android.Content
                     return Android.App.NotificationManager.FromContext(this);
                 case InputMethodService:
                     return inputMethods ??= new Android.Views.InputMethods.InputMethodManager();
-                case LocationService:
-                    return Android.Locations.LocationManager.Instance;
-                case BluetoothService:
-                    return Android.Bluetooth.BluetoothManager.Instance;
                 default:
                     return null;
             }
@@ -82,11 +76,6 @@ namespace Android.Content
         public Java.IO.File CacheDir => AppDir("cache");
 
         public Java.IO.File GetExternalFilesDir(string type) => AppDir(type == null ? "external" : Path.Combine("external", type));
-
-        public Stream OpenFileInput(string name) => File.OpenRead(Path.Combine(FilesDir.Path, name));
-
-        public Stream OpenFileOutput(string name, FileCreationMode mode) =>
-            new FileStream(Path.Combine(FilesDir.Path, name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
 
         static Java.IO.File AppDir(string name)
         {

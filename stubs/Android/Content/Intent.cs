@@ -2,7 +2,6 @@
 // holds its action, data, type, categories, flags, target and extras.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Android.OS;
 
 namespace Android.Content
@@ -27,7 +26,6 @@ namespace Android.Content
     public partial class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
-        public const string ActionView = "android.intent.action.VIEW";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
@@ -36,15 +34,10 @@ namespace Android.Content
         public const string ActionScreenOn = "android.intent.action.SCREEN_ON";
         public const string ActionUserUnlocked = "android.intent.action.USER_UNLOCKED";
         public const string ActionPowerConnected = "android.intent.action.ACTION_POWER_CONNECTED";
-        public const string ActionPowerDisconnected = "android.intent.action.ACTION_POWER_DISCONNECTED";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
-        public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
-        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
-        public const string ExtraLocalOnly = "android.intent.extra.LOCAL_ONLY";
 
         readonly List<string> categories = new List<string>();
 
@@ -59,21 +52,6 @@ namespace Android.Content
             Component = new ComponentName(packageContext, type);
         }
 
-        public Intent(Intent o)
-        {
-            Action = o.Action;
-            Data = o.Data;
-            Type = o.Type;
-            Package = o.Package;
-            Component = o.Component;
-            Flags = o.Flags;
-            categories.AddRange(o.categories);
-            if (o.Extras != null)
-            {
-                Extras = new Bundle(o.Extras);
-            }
-        }
-
         public string Action { get; set; }
 
         public Android.Net.Uri Data { get; set; }
@@ -86,18 +64,12 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; set; }
 
-        public ICollection<string> Categories => categories;
-
         /// <summary>The extras, or null when none was put.</summary>
         public Bundle Extras { get; private set; }
 
         public Intent SetAction(string action) { Action = action; return this; }
 
-        public Intent SetData(Android.Net.Uri data) { Data = data; Type = null; return this; }
-
         public Intent SetType(string type) { Type = type; Data = null; return this; }
-
-        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
 
         public Intent SetPackage(string packageName) { Package = packageName; return this; }
 
@@ -116,8 +88,6 @@ namespace Android.Content
             return this;
         }
 
-        public bool HasCategory(string category) => categories.Contains(category);
-
         #region Extras
 
         Intent Put(string name, object value)
@@ -127,54 +97,18 @@ namespace Android.Content
         }
 
         public Intent PutExtra(string name, string value) => Put(name, value);
-        public Intent PutExtra(string name, bool value) => Put(name, value);
         public Intent PutExtra(string name, int value) => Put(name, value);
-        public Intent PutExtra(string name, long value) => Put(name, value);
-        public Intent PutExtra(string name, float value) => Put(name, value);
-        public Intent PutExtra(string name, double value) => Put(name, value);
-        public Intent PutExtra(string name, byte[] value) => Put(name, value);
-        public Intent PutExtra(string name, string[] value) => Put(name, value);
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
-        public Intent PutExtra(string name, Bundle value) => Put(name, value);
-
-        public Intent PutExtras(Bundle extras)
-        {
-            (Extras ??= new Bundle()).PutAll(extras);
-            return this;
-        }
-
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
 
         public string GetStringExtra(string name) => Extras?.GetString(name);
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras == null ? defaultValue : Extras.GetBoolean(name, defaultValue);
         public int GetIntExtra(string name, int defaultValue) => Extras == null ? defaultValue : Extras.GetInt(name, defaultValue);
-        public long GetLongExtra(string name, long defaultValue) => Extras == null ? defaultValue : Extras.GetLong(name, defaultValue);
-        public float GetFloatExtra(string name, float defaultValue) => Extras?.Get(name) is Java.Lang.Float f ? f.FloatValue() : defaultValue;
-        public double GetDoubleExtra(string name, double defaultValue) => Extras?.Get(name) is Java.Lang.Double d ? d.DoubleValue() : defaultValue;
-        public byte[] GetByteArrayExtra(string name) => Extras?.GetByteArray(name);
-        public string[] GetStringArrayExtra(string name) => Extras?.GetStringArray(name);
         public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name);
-        public Bundle GetBundleExtra(string name) => Extras?.GetBundle(name);
 
         #endregion
 
         /// <summary>The system's app chooser for the target intent.</summary>
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
-
-        public override string ToString()
-        {
-            var sb = new StringBuilder("Intent {");
-            if (Action != null) sb.Append(" act=").Append(Action);
-            if (categories.Count > 0) sb.Append(" cat=[").Append(string.Join(",", categories)).Append(']');
-            if (Data != null) sb.Append(" dat=").Append(Data);
-            if (Type != null) sb.Append(" typ=").Append(Type);
-            if (Flags != 0) sb.Append(" flg=0x").Append(((int)Flags).ToString("x"));
-            if (Package != null) sb.Append(" pkg=").Append(Package);
-            if (Component != null) sb.Append(" cmp=").Append(Component.FlattenToShortString());
-            if (Extras != null) sb.Append(" (has extras)");
-            return sb.Append(" }").ToString();
-        }
     }
 
     public sealed partial class ComponentName : Java.Lang.Object
@@ -185,19 +119,13 @@ namespace Android.Content
             ClassName = cls;
         }
 
-        public ComponentName(Context pkg, string cls) : this(pkg?.PackageName, cls) { }
-
         public ComponentName(Context pkg, Type cls) : this(pkg?.PackageName, cls.FullName) { }
 
         public string PackageName { get; }
 
         public string ClassName { get; }
 
-        public string ShortClassName => ClassName != null && PackageName != null && ClassName.StartsWith(PackageName + ".") ? ClassName.Substring(PackageName.Length) : ClassName;
-
         public string FlattenToString() => PackageName + "/" + ClassName;
-
-        public string FlattenToShortString() => PackageName + "/" + ShortClassName;
 
         public override string ToString() => "ComponentInfo{" + FlattenToString() + "}";
 

@@ -1,5 +1,5 @@
 // Stand-in of Google Play services (Xamarin.GooglePlayServices.*): GoogleApiClient, the Wearable
-// Message/Node/Data APIs and fused location. The watch is a device: the device's `watch PATH TEXT`
+// Message/Node/Data APIs and the fused location callback types. The watch is a device: the device's `watch PATH TEXT`
 // (DeviceHost.WatchMessage) reaches the message listeners, DeviceHost.WatchNodes watches are
 // connected, and each data item the app puts is printed "DATA path: key=value ...". Calls made
 // through a client wait until it is connected, as Play services queue them.
@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Gms.Common;
@@ -397,8 +396,6 @@ namespace Android.Gms.Location
     {
         LocationResult(IList<Android.Locations.Location> locations) { Locations = locations; }
 
-        public static LocationResult Create(IList<Android.Locations.Location> locations) => new LocationResult(locations);
-
         public IList<Android.Locations.Location> Locations { get; }
 
         public Android.Locations.Location LastLocation => Locations.LastOrDefault();
@@ -409,69 +406,6 @@ namespace Android.Gms.Location
         internal LocationAvailability(bool available) { IsLocationAvailable = available; }
 
         public bool IsLocationAvailable { get; }
-    }
-
-    public sealed partial class LocationRequest : Java.Lang.Object
-    {
-        public const int PriorityHighAccuracy = 100;
-        public const int PriorityBalancedPowerAccuracy = 102;
-
-        public static LocationRequest Create() => new LocationRequest();
-
-        public long Interval { get; private set; } = 3_600_000;
-
-        public long FastestInterval { get; private set; } = 600_000;
-
-        public int Priority { get; private set; } = PriorityBalancedPowerAccuracy;
-
-        public LocationRequest SetInterval(long millis) { Interval = millis; return this; }
-
-        public LocationRequest SetFastestInterval(long millis) { FastestInterval = millis; return this; }
-
-        public LocationRequest SetPriority(int priority) { Priority = priority; return this; }
-    }
-
-    public static partial class LocationServices
-    {
-        public static FusedLocationProviderClient GetFusedLocationProviderClient(Context context) => FusedLocationProviderClient.Instance;
-    }
-
-    /// <summary>Hands each GPS fix of the device to the registered callbacks.</summary>
-    public partial class FusedLocationProviderClient : Java.Lang.Object
-    {
-        internal static readonly FusedLocationProviderClient Instance = new FusedLocationProviderClient();
-        readonly List<LocationCallback> callbacks = new List<LocationCallback>();
-
-        FusedLocationProviderClient()
-        {
-            DeviceHost.GpsDelivered += location =>
-            {
-                foreach (var c in Snapshot())
-                {
-                    DeviceHost.RunGuarded(() => c.OnLocationResult(LocationResult.Create(new List<Android.Locations.Location> { location })));
-                }
-            };
-        }
-
-        LocationCallback[] Snapshot()
-        {
-            lock (callbacks) return callbacks.ToArray();
-        }
-
-        public Task RequestLocationUpdatesAsync(LocationRequest request, LocationCallback callback, Looper looper)
-        {
-            lock (callbacks) callbacks.Add(callback);
-            DeviceHost.Post(() => callback.OnLocationAvailability(new LocationAvailability(true)));
-            return Task.CompletedTask;
-        }
-
-        public Task RemoveLocationUpdatesAsync(LocationCallback callback)
-        {
-            lock (callbacks) callbacks.Remove(callback);
-            return Task.CompletedTask;
-        }
-
-        public Task<Android.Locations.Location> GetLastLocationAsync() => Task.FromResult(DeviceHost.LastLocation);
     }
 }
 

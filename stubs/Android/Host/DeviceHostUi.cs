@@ -21,14 +21,12 @@ namespace Android.StandIn
         sealed class Message
         {
             public long Due;
-            public long Seq;
             public Action Action;
         }
 
         static readonly object queueLock = new object();
         static readonly List<Message> queue = new List<Message>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
-        static long seq;
 
         /// <summary>The UI (main) thread; the device binds the thread that drives it.</summary>
         public static Thread UiThread { get; private set; }
@@ -58,7 +56,7 @@ namespace Android.StandIn
             }
             lock (queueLock)
             {
-                var m = new Message { Due = clock.ElapsedMilliseconds + Math.Max(0, ms), Seq = seq++, Action = action };
+                var m = new Message { Due = clock.ElapsedMilliseconds + Math.Max(0, ms), Action = action };
                 int i = queue.Count;
                 while (i > 0 && (queue[i - 1].Due > m.Due))
                 {

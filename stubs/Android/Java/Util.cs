@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Java.Util
@@ -44,46 +43,11 @@ namespace Java.Util
         public static UUID FromString(string name) =>
             Guid.TryParseExact(name, "D", out var g) ? new UUID(g) : throw new Java.Lang.IllegalArgumentException("Invalid UUID string: " + name);
 
-        public static UUID RandomUUID() => new UUID(Guid.NewGuid());
-
         public override string ToString() => value.ToString("D");
 
         public override bool Equals(object obj) => obj is UUID u && u.value == value;
 
         public override int GetHashCode() => value.GetHashCode();
-    }
-
-    public sealed partial class Locale : Java.Lang.Object
-    {
-        public Locale(string language) : this(language, "") { }
-
-        public Locale(string language, string country)
-        {
-            Language = (language ?? "").ToLowerInvariant();
-            Country = (country ?? "").ToUpperInvariant();
-        }
-
-        public string Language { get; }
-
-        public string Country { get; }
-
-        public static Locale English { get; } = new Locale("en");
-        public static Locale Us { get; } = new Locale("en", "US");
-        public static Locale German { get; } = new Locale("de");
-
-        public static Locale Default { get; set; } = FromCulture(CultureInfo.CurrentCulture);
-
-        static Locale FromCulture(CultureInfo c)
-        {
-            var parts = c.Name.Split('-');
-            return new Locale(parts[0].Length > 0 ? parts[0] : "en", parts.Length > 1 ? parts[1] : "");
-        }
-
-        public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
-
-        public override bool Equals(object obj) => obj is Locale l && l.ToString() == ToString();
-
-        public override int GetHashCode() => ToString().GetHashCode();
     }
 }
 
@@ -124,17 +88,9 @@ namespace Java.IO
     {
         public File(string pathname) { Path = pathname ?? ""; }
 
-        public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
-
-        public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
-
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-
-        public string Name => System.IO.Path.GetFileName(Path);
-
-        public bool IsDirectory => System.IO.Directory.Exists(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
@@ -147,20 +103,6 @@ namespace Java.IO
             System.IO.Directory.CreateDirectory(Path);
             return true;
         }
-
-        public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(Path))
-            {
-                System.IO.File.Delete(Path);
-                return true;
-            }
-            return false;
-        }
-
-        public File[] ListFiles() => IsDirectory ? System.IO.Directory.GetFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
 
         public override string ToString() => Path;
     }

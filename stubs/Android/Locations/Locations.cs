@@ -1,10 +1,7 @@
 // Stand-in of Android.Locations (Mono.Android) and of the phone's GPS: the device's `gps SPEED`
-// (km/h) becomes a fix (speed in m/s, as Android reports it) that reaches, on the UI thread, every
-// location listener, GNSS status callback, fused location callback and location plugin that listens.
+// (km/h) becomes a fix (speed in m/s, as Android reports it) that reaches, on the UI thread, the
+// location plugins that listen (Plugins/Geolocator.cs).
 using System;
-using System.Collections.Generic;
-using Android.OS;
-using Android.StandIn;
 
 namespace Android.Locations
 {
@@ -29,13 +26,6 @@ namespace Android.Locations
         public float Speed { get; set; }
 
         public bool HasSpeed { get; set; }
-    }
-
-    public partial interface ILocationListener
-    {
-        void OnLocationChanged(Location location);
-        void OnProviderDisabled(string provider);
-        void OnProviderEnabled(string provider);
     }
 
     public partial class GnssStatus : Java.Lang.Object
@@ -66,90 +56,34 @@ namespace Android.Locations
             public virtual void OnSatelliteStatusChanged(GnssStatus status) { }
         }
     }
-
-    public partial class LocationManager : Java.Lang.Object
-    {
-        public const string GpsProvider = "gps";
-        public const string NetworkProvider = "network";
-        public const string FusedProvider = "fused";
-
-        internal static readonly LocationManager Instance = new LocationManager();
-        internal readonly List<ILocationListener> Listeners = new List<ILocationListener>();
-        internal readonly List<GnssStatus.Callback> GnssCallbacks = new List<GnssStatus.Callback>();
-
-        public bool IsProviderEnabled(string provider) => true;
-
-        public Location GetLastKnownLocation(string provider) => DeviceHost.LastLocation;
-
-        public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
-        {
-            lock (Listeners) Listeners.Add(listener);
-        }
-
-        public void RemoveUpdates(ILocationListener listener)
-        {
-            lock (Listeners) Listeners.Remove(listener);
-        }
-
-        public bool RegisterGnssStatusCallback(GnssStatus.Callback callback)
-        {
-            lock (GnssCallbacks) GnssCallbacks.Add(callback);
-            return true;
-        }
-
-        public bool RegisterGnssStatusCallback(GnssStatus.Callback callback, Handler handler) => RegisterGnssStatusCallback(callback);
-
-        public void UnregisterGnssStatusCallback(GnssStatus.Callback callback)
-        {
-            lock (GnssCallbacks) GnssCallbacks.Remove(callback);
-        }
-    }
 }
 
 namespace Android.StandIn
 {
     public static partial class DeviceHost
     {
-        /// <summary>Satellites in view and used in the fix of each GPS fix the device gives.</summary>
-        public static int GpsSatellites = 12;
-
         public static Android.Locations.Location LastLocation { get; private set; }
+
+        /// <summary>Raised on the UI thread with each fix, for the location APIs built on the phone's GPS.</summary>
+        internal static event Action<Android.Locations.Location> GpsDelivered;
 
         /// <summary>A GPS fix with the speed in km/h (null: a fix without speed), as the device's `gps SPEED`.</summary>
         public static void Gps(double? speedKmh)
         {
-            var location = new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider)
+            var location = new Android.Locations.Location("gps")
             {
                 Accuracy = 5,
                 HasSpeed = speedKmh.HasValue,
                 Speed = (float)((speedKmh ?? 0) / 3.6),
             };
             LastLocation = location;
-            var manager = Android.Locations.LocationManager.Instance;
-            var status = new Android.Locations.GnssStatus(GpsSatellites, GpsSatellites);
             Post(() =>
             {
-                foreach (var c in Snapshot(manager.GnssCallbacks))
-                {
-                    RunGuarded(() => c.OnSatelliteStatusChanged(status));
-                }
-                foreach (var l in Snapshot(manager.Listeners))
-                {
-                    RunGuarded(() => l.OnLocationChanged(location));
-                }
                 foreach (var d in GpsDelivered?.GetInvocationList() ?? Array.Empty<Delegate>())
                 {
                     RunGuarded(() => ((Action<Android.Locations.Location>)d)(location));
                 }
             });
-        }
-
-        /// <summary>Raised on the UI thread with each fix, for the location APIs built on the phone's GPS.</summary>
-        internal static event Action<Android.Locations.Location> GpsDelivered;
-
-        static T[] Snapshot<T>(List<T> list)
-        {
-            lock (list) return list.ToArray();
         }
     }
 }

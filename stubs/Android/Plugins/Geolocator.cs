@@ -2,7 +2,6 @@
 // follow the phone's GPS (the device's `gps SPEED`); while listening, each fix is raised as
 // PositionChanged with the speed in m/s, as the plugins report Android's location speed.
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.StandIn;
 
@@ -58,7 +57,6 @@ namespace Plugin.Geolocator.Abstractions
         bool IsListening { get; }
         bool IsGeolocationAvailable { get; }
         bool IsGeolocationEnabled { get; }
-        Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false);
         Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false);
         Task<bool> StopListeningAsync();
     }
@@ -110,27 +108,6 @@ namespace Plugin.Geolocator
         public bool IsGeolocationAvailable => true;
 
         public bool IsGeolocationEnabled => true;
-
-        /// <summary>The last fix, else the next one within the timeout.</summary>
-        public async Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
-        {
-            if (DeviceHost.LastLocation != null)
-            {
-                return ToPosition(DeviceHost.LastLocation);
-            }
-            var next = new TaskCompletionSource<Position>();
-            Action<Android.Locations.Location> handler = l => next.TrySetResult(ToPosition(l));
-            DeviceHost.GpsDelivered += handler;
-            try
-            {
-                var done = await Task.WhenAny(next.Task, Task.Delay(timeout ?? Timeout.InfiniteTimeSpan, token ?? CancellationToken.None));
-                return done == next.Task ? next.Task.Result : throw new TaskCanceledException();
-            }
-            finally
-            {
-                DeviceHost.GpsDelivered -= handler;
-            }
-        }
 
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false)
         {

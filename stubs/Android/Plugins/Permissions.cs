@@ -80,16 +80,6 @@ namespace Plugin.Permissions
         public LocationWhenInUsePermission() : base(Permission.LocationWhenInUse) { }
     }
 
-    public partial class LocationAlwaysPermission : BasePermission
-    {
-        public LocationAlwaysPermission() : base(Permission.LocationAlways) { }
-    }
-
-    public partial class StoragePermission : BasePermission
-    {
-        public StoragePermission() : base(Permission.Storage) { }
-    }
-
     public partial class PermissionsImplementation : IPermissions
     {
         const int RequestCode = 25;
@@ -107,10 +97,6 @@ namespace Plugin.Permissions
                 case Permission.Location:
                 case Permission.LocationWhenInUse:
                     return new[] { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation };
-                case Permission.LocationAlways:
-                    return new[] { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessBackgroundLocation };
-                case Permission.Storage:
-                    return new[] { Android.Manifest.Permission.ReadExternalStorage, Android.Manifest.Permission.WriteExternalStorage };
                 default:
                     return new string[0];
             }

@@ -219,7 +219,7 @@ namespace Android.Views
         public static int IdOf(string kind, string name, bool framework = false)
         {
             var fields = Fields(kind, framework);
-            var f = fields.FirstOrDefault(x => x.Name == name) ?? fields.FirstOrDefault(x => string.Equals(x.Name, name.Replace("_", ""), StringComparison.OrdinalIgnoreCase));
+            var f = fields.FirstOrDefault(x => x.Name == name) ?? fields.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
             return f == null ? 0 : (int)f.GetValue(null);
         }
     }

@@ -9,29 +9,21 @@ namespace Android.Views
         float x, y;
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaState metaState)
-            => new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, RawX = x, RawY = y, MetaState = metaState };
+            => new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, RawX = x, RawY = y };
 
         public static MotionEvent Obtain(MotionEvent other) => (MotionEvent)other.MemberwiseClone();
 
         public MotionEventActions Action { get; set; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
-        public int ActionIndex => ((int)Action & (int)MotionEventActions.PointerIndexMask) >> 8;
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
-        public MetaState MetaState { get; private set; }
-        public int PointerCount => 1;
         public float RawX { get; internal set; }
         public float RawY { get; internal set; }
 
         public float GetX() => x;
         public float GetY() => y;
-        public float GetX(int pointerIndex) => x;
-        public float GetY(int pointerIndex) => y;
-        public int GetPointerId(int pointerIndex) => 0;
 
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
-        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
-        public void Recycle() { }
 
         public override string ToString() => $"MotionEvent {{ action={Action}, x={x}, y={y} }}";
     }
@@ -47,7 +39,6 @@ namespace Android.Views
         PointerDown = 5,
         PointerUp = 6,
         Mask = 255,
-        PointerIndexMask = 65280,
     }
 
     [Flags]

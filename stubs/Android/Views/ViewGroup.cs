@@ -82,7 +82,6 @@ namespace Android.Views
                 else children.Insert(index, child);
             }
             child.Parent = this;
-            RequestLayout();
         }
 
         public virtual void RemoveView(View view)
@@ -103,7 +102,6 @@ namespace Android.Views
         {
             view.Parent = null;
             if (touchTarget == view) touchTarget = null;
-            RequestLayout();
         }
 
         public virtual void BringChildToFront(View child)
@@ -113,7 +111,6 @@ namespace Android.Views
                 if (!children.Remove(child)) return;
                 children.Add(child);
             }
-            RequestLayout();
         }
 
         public override View FindViewById(int id)

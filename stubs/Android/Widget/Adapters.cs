@@ -80,12 +80,6 @@ namespace Android.Widget
             NotifyDataSetChanged();
         }
 
-        public void Clear()
-        {
-            items.Clear();
-            NotifyDataSetChanged();
-        }
-
         /// <summary>The item's text (ToString) in the TextView of the resource layout (the root or android:id/text1).</summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -200,17 +194,12 @@ namespace Android.Widget
         public int Count => adapter?.Count ?? 0;
         public int SelectedItemPosition => selected;
         public Java.Lang.Object SelectedItem => selected >= 0 && selected < Count ? adapter.GetItem(selected) : null;
-        public long SelectedItemId => selected >= 0 && selected < Count ? adapter.GetItemId(selected) : long.MinValue;
-        public View SelectedView => GetChildAt(0);
         public Java.Lang.Object GetItemAtPosition(int position) => position >= 0 && position < Count ? adapter.GetItem(position) : null;
 
         public void SetGravity(GravityFlags gravity)
         {
             this.gravity = gravity;
-            RequestLayout();
         }
-
-        public void SetSelection(int position, bool animate) => SetSelection(position);
 
         public void SetSelection(int position)
         {
@@ -231,7 +220,7 @@ namespace Android.Widget
         {
             if (selected < 0 || selected == notified) return;
             notified = selected;
-            RaiseItemSelected(SelectedView, selected, adapter.GetItemId(selected));
+            RaiseItemSelected(GetChildAt(0), selected, adapter.GetItemId(selected));
         }
 
         internal override GravityFlags ChildGravity(View child) => gravity;
@@ -307,8 +296,6 @@ namespace Android.Widget
 
         internal override bool ScrollsVertically => true;
 
-        public IExpandableListAdapter ExpandableListAdapter => adapter;
-
         public void SetAdapter(IExpandableListAdapter adapter)
         {
             if (this.adapter is BaseExpandableListAdapter old) old.DataSetChanged -= Rebuild;
@@ -317,8 +304,6 @@ namespace Android.Widget
             expanded.Clear();
             Rebuild();
         }
-
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 
         public bool ExpandGroup(int groupPosition)
         {

@@ -85,20 +85,11 @@ namespace Android.Widget
             public GravityFlags Gravity { get; set; }
         }
 
-        Orientation orientation = Orientation.Horizontal;
-        public Orientation Orientation
-        {
-            get => orientation;
-            set { orientation = value; RequestLayout(); }
-        }
+        public Orientation Orientation { get; set; } = Orientation.Horizontal;
 
-        public void SetGravity(GravityFlags gravity)
-        {
-            this.gravity = gravity;
-            RequestLayout();
-        }
+        public void SetGravity(GravityFlags gravity) => this.gravity = gravity;
 
-        bool Vertical => orientation == Orientation.Vertical;
+        bool Vertical => Orientation == Orientation.Vertical;
 
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>
             new LayoutParams(Vertical ? LayoutParams.MatchParent : LayoutParams.WrapContent, LayoutParams.WrapContent);
@@ -229,7 +220,6 @@ namespace Android.Widget
         }
 
         public static Spec InvokeSpec(int start) => new Spec(start, 1, 0);
-        public static Spec InvokeSpec(int start, int size) => new Spec(start, size, 0);
         public static Spec InvokeSpec(int start, int size, float weight) => new Spec(start, size, weight);
 
         public new partial class LayoutParams : MarginLayoutParams

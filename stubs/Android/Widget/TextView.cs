@@ -39,7 +39,6 @@ namespace Android.Widget
             {
                 int before = text.Length;
                 text = value ?? "";
-                RequestLayout();
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
                 AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new SpannableStringBuilder(text)));
             }
@@ -53,9 +52,6 @@ namespace Android.Widget
         public InputTypes InputType { get; set; }
         public ImeAction ImeOptions { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
-        public bool IncludeFontPadding { get; private set; } = true;
-        public bool TextIsSelectable { get; private set; }
-        public int CurrentTextColor => textColor.ToArgb();
 
         /// <summary>In pixels; set in scaled pixels (sp), as the platform's TextSize.</summary>
         public float TextSize
@@ -67,15 +63,15 @@ namespace Android.Widget
         public void SetTextSize(ComplexUnitType unit, float size)
         {
             textSizePx = unit == ComplexUnitType.Px ? size : size * DeviceHost.Density;
-            RequestLayout();
         }
 
         public void SetTextColor(Color color) => textColor = color;
         public void SetTypeface(Typeface tf) => Typeface = tf;
-        public void SetMaxLines(int maxLines) { this.maxLines = Math.Max(1, maxLines); RequestLayout(); }
-        public void SetIncludeFontPadding(bool includePad) => IncludeFontPadding = includePad;
-        public void SetTextIsSelectable(bool selectable) => TextIsSelectable = selectable;
+        public void SetMaxLines(int maxLines) => this.maxLines = Math.Max(1, maxLines);
 
+        // Font padding, selection and the text shadow change nothing that the device shows.
+        public void SetIncludeFontPadding(bool includePad) { }
+        public void SetTextIsSelectable(bool selectable) { }
         public void SetShadowLayer(float radius, float dx, float dy, Color color) { }
 
         #region Measure and draw
@@ -166,8 +162,8 @@ namespace Android.Widget
             TextSize = 18;
         }
 
-        public int SelectionStart { get; private set; }
-        public void SetSelection(int index) => SelectionStart = Math.Max(0, Math.Min(index, Text.Length));
+        /// <summary>Moves the cursor, which the device does not show.</summary>
+        public void SetSelection(int index) { }
 
         protected override void OnDraw(Canvas canvas)
         {
@@ -315,7 +311,6 @@ namespace Android.Widget
         void Clear()
         {
             bitmap = null; drawable = null; resource = 0;
-            RequestLayout();
         }
 
         Bitmap Image
