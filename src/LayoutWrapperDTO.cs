@@ -1,7 +1,7 @@
 /*
  * Gathers one layout's settings into a single record for export. Connection, shift and warning
- * lights, unit choices and sensor sweep come from one preferences store, and voice, ghost,
- * rotation, needle and logger settings come from a second, app-wide store. The layout's
+ * lights, unit choices, sensor sweep and rotation come from one preferences store, and voice,
+ * ghost, needle and logger settings come from a second, app-wide store. The layout's
  * GUIItemLayoutDTO entries and voice commands are copied in alongside. The empty constructor is
  * used by Json.NET when reading the record back, and ToRawContentsDictionary turns a chosen subset
  * into string pairs.
@@ -102,7 +102,7 @@ class LayoutWrapperDTO
         this.GhostLifeTime                  = appContextPreferences.GetInt("ghost_life_time", 3);
         // With no saved value, the colour is kept as Android's packed int form of Color.Red.
         this.GhostColor                     = appContextPreferences.GetInt("ghost_color", (int)Android.Graphics.Color.Red);
-        this.RotationConfig                 = appContextPreferences.GetInt("rotation_config", 0);
+        this.RotationConfig                 = sharedPreferences.GetInt("rotation_config", 0);
         // The needle default is the name of NeedleType.Default, so the stored value is an enum
         // name string.
         this.NeedleType                     = appContextPreferences.GetString("needleType", TalreRo.NeedleType.Default.ToString());

@@ -7,7 +7,7 @@ public class ScreenReceiver : BroadcastReceiver
 {
 	public override void OnReceive(Context context, Intent intent)
 	{
-		if (intent.Action == Intent.ActionScreenOn)
+		if (intent.Action == Intent.ActionScreenOn && TalreRo.Activity1.act?.BlockingFrameLayout != null)
 		{
 			TalreRo.Activity1.act.UnlockScreen();
 		}

@@ -82,7 +82,6 @@ namespace Dasho
         static string loadingErrors = "";
         public static void SetLoadingErrorMessage(System.Exception ex)
         {
-System.Console.WriteLine("DBG " + ex);
             DashoActivity.act.RunOnUiThread(() =>
             {
                 var frames = new StackTrace(ex, true).GetFrames()

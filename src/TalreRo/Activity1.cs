@@ -39,7 +39,7 @@ using AndroidX.Core.Content;
 namespace TalreRo
 {
     [Activity(Label = "FenleLin MDash", MainLauncher = true, ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize, Theme = "@android:style/Theme.Black.NoTitleBar.Fullscreen")]
-    public class Activity1 : AndroidX.Fragment.App.FragmentActivity, global::Android.Gms.Wearable.IMessageApiMessageListener, GoogleApiClient.IConnectionCallbacks, GoogleApiClient.IOnConnectionFailedListener
+    public class Activity1 : AndroidX.Fragment.App.FragmentActivity, global::Android.Gms.Wearable.IMessageApiMessageListener, INodeApiNodeListener, GoogleApiClient.IConnectionCallbacks, GoogleApiClient.IOnConnectionFailedListener
     {
         public bool ECUOldAlertDisplayed = true;
         public bool MultipleSameSwitchAlertDisplayed = false;
@@ -323,6 +323,8 @@ namespace TalreRo
                             .AddConnectionCallbacks(this)
                             .AddOnConnectionFailedListener(this)
                             .Build();
+            SpeakEngine = new TextToSpeechEngine(this);
+            SpeakEngine.AfterInit += SpeakEngine_AfterInit;
 
             //Initilized the service, android impl
             GPSServiceAndroid.Initialize(this);
@@ -373,7 +375,10 @@ namespace TalreRo
 
         private void RtDataHandler_OnECUDataRecieved(List<RealtimeDataItem> items)
         {
-
+            if (SWDataExchange.WatchConnected)
+            {
+                sWDataExchange.SyncRealTimeDataWithWearOS(items);
+            }
         }
 
         private void SpeakEngine_AfterInit()
@@ -407,6 +412,7 @@ namespace TalreRo
                 btComHandler.Cancel(true);
             }
             GPSService.Instance.StopListening();
+            GoogleApiClient.Disconnect();
 
             base.OnStop();
         }
@@ -414,6 +420,7 @@ namespace TalreRo
         protected async override void OnStart()
         {
             base.OnStart();
+            GoogleApiClient.Connect();
 
             await CheckAppPermissions();
 
@@ -435,6 +442,7 @@ namespace TalreRo
 
             // We add the listener here. If we add it in the Activity OnStart() method, Android will spawn additional instances!
             WearableClass.MessageApi.AddListener(this.GoogleApiClient, this);
+            WearableClass.NodeApi.AddListener(this.GoogleApiClient, this);
             IPendingResultExtensions.SetResultCallback<INodeApiGetConnectedNodesResult>(WearableClass.NodeApi.GetConnectedNodes(this.GoogleApiClient), OnNodes);
         }
 

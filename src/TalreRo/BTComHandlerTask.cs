@@ -2,7 +2,8 @@
  * Background link to the ECU, run like an AsyncTask: Execute starts the loop on its own thread and
  * Cancel(true) ends it. The loop connects to deviceToConnect over Bluetooth (RFCOMM, serial port
  * profile) or, with OfflineMode, runs the demo, which feeds values computed over time through the
- * same decoders. A new deviceToConnect or OfflineMode is picked up while running.
+ * same decoders. A new deviceToConnect or OfflineMode is picked up while running. A device that the
+ * phone has not paired is paired first (BTComHandlerTask.2.cs).
  *
  * Frame (both ways): [type:1][length:2 LE][payload][crc:2 LE]; crc = ECUComCRC32.Get_CRC_Lower16 over
  * type, length and payload. Frames with a bad crc are dropped.
@@ -32,7 +33,7 @@ using Android.OS;
 
 namespace TalreRo
 {
-    public class BTComHandlerTask
+    public partial class BTComHandlerTask
     {
         #region Statics
         public enum ConnectionStatus
@@ -86,6 +87,7 @@ namespace TalreRo
             if (thread != null)
                 return;
             running = this;
+            RegisterDiscoveredReceiver();
             thread = new Thread(Run) { IsBackground = true, Name = "BTComHandlerTask" };
             thread.Start();
         }
@@ -133,6 +135,7 @@ namespace TalreRo
         #region Link
         void RunLink(BluetoothDevice device)
         {
+            PairFirst(device);
             SetStatus(ConnectionStatus.CONNECTING);
             try
             {

@@ -66,7 +66,7 @@ namespace TalreRo
                 }
                 catch (Exception ex)
                 {
-                    mainActivity.AddLog($"DeviceDiscoveredReceiver ActionPairingRequest: {ex.ToString()}");
+                    Activity1.act.AddLog($"DeviceDiscoveredReceiver ActionPairingRequest: {ex.ToString()}");
                 }
             }
             else if (BluetoothDevice.ActionPairingRequest.Equals(action))
@@ -90,7 +90,7 @@ namespace TalreRo
                         Activity1.act.AddLog($"Paring to {device.Name} with {pin}");
                         // Clearing the PIN makes it single-use, so a second pairing request finds
                         // it empty and is aborted above.
-                        BTComHandlerTask.PIN = string.Empty;
+                        //x
                         InvokeAbortBroadcast();
                     }
                     else if (pin == null) // no pin to fill

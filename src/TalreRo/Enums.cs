@@ -11,16 +11,15 @@ namespace TalreRo
     }
 
     /// <summary>
-    /// Shift light looks. The add dialog stores the enum value at its spinner position
-    /// ("Green yellow red", "Blue indicator"), so Gradient, the green-yellow-red look that
-    /// GUIItemShiftlightrow draws, comes first.
+    /// Shift light looks, in the order of the dialog's spinner ("Green yellow red", "Blue indicator");
+    /// GUIItemShiftlightrow draws the green-yellow-red look for Gradient.
     /// </summary>
     public enum ShiftLightType
     {
-        Gradient,
+        GreenYellowRed,
         BlueIndicator,
         Stretch,
-        GreenYellowRed,
+        Gradient,
     }
 
     /// <summary>

@@ -99,10 +99,11 @@ namespace TalreRo
                     {
                         ItemLogger.AddRTItem(index);
                     }
-                    else
+                    else if (!added)
                     {
                         ItemLogger.RemoveRTItem(index);
                     }
+                    SaveLogger();
                 };
 
 
@@ -131,6 +132,7 @@ namespace TalreRo
                     popUp.Dismiss();
                     PopupMenuOpen = false;
                     ItemLogger.RemoveRTValues();
+                    SaveLogger();
                     mainView.Invalidate();
                 };
 
@@ -252,6 +254,7 @@ namespace TalreRo
                             ((GUIItemSwitch)LastSelectedItem).resetState();
                         }
                         guiLayoutList[CurrentLayoutNr].Remove(LastSelectedItem);
+                        SaveLayoutFromBuffer(CurrentLayoutNr);
                         mainView.thread.IsStaticDirty = true;
                         popUp.Dismiss();
                         HighlightRemove();

@@ -55,6 +55,7 @@ namespace TalreRo
 
                     ItemLogger.SetGUISize(selected);
                     ItemLogger.ReCalculateSurface(maxx,maxy, this);
+                    SaveLogger();
 
                     popUp.Dismiss();
                     PopupMenuOpen = false;
@@ -88,6 +89,7 @@ namespace TalreRo
                 if (selected != ItemLogger.GetCurrentDatapointSize)
                 {
                     ItemLogger.SetDatapointSize(selected);
+                    SaveLogger();
 
                     popUp.Dismiss();
                     PopupMenuOpen = false;

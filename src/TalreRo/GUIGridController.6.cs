@@ -389,7 +389,7 @@ namespace TalreRo
                         RedLineStart = guiL.RedLineStart,
                         MinValue = guiL.MinValue,
                         MaxValue = guiL.MaxValue,
-                        MarketScale = guiL.MarkerScale,
+                        MarkerScale = guiL.MarkerScale,
                         StepCount = guiL.StepCount,
                         SmallStepCount = guiL.SmallStepCount,
                         RedLineType = guiL.RedLineType,

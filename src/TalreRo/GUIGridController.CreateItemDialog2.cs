@@ -215,7 +215,7 @@ namespace TalreRo
                         //if the item is not found in the selection list, enable advanced values
                         IncludeAdvancedValues = true;
                         SecomdRtValueControl.Items = Activity1.act.rtDataHandler.GetRTGroupWithChildsList(RealtimeDataHandler.RTGroupItem.GroupClassEnum.Any);
-                        RTValueControl.SelectItem(selectedItem.ItemIndex);
+                        SecomdRtValueControl.SelectItem(gItem.SecondItemIndex);
                         if (itemType == ItemType.GAUGE)
                         {
                             SecomdRtValueControl.Items[0].LstSecondLevel.RemoveAt(1);
@@ -1394,7 +1394,7 @@ namespace TalreRo
                     var dirLis = Enum.GetValues(typeof(ShiftLightDirection)).Cast<ShiftLightDirection>().ToList();
                     var typeList = Enum.GetValues(typeof(ShiftLightType)).Cast<ShiftLightType>().ToList();
                     ((GUIItemShiftlightrow)selectedItem).ShiftLightDirection = dirLis[ShiftLightTDirection.SelectedItemPosition];
-                    ((GUIItemShiftlightrow)selectedItem).ShiftLightType = typeList[ShiftLightType.SelectedItemPosition];
+                    ((GUIItemShiftlightrow)selectedItem).ShiftLightType = ShiftLightType.SelectedItemPosition == 0 ? TalreRo.ShiftLightType.Gradient : typeList[ShiftLightType.SelectedItemPosition];
                 }
                 else
                 {
@@ -1534,6 +1534,7 @@ namespace TalreRo
                     Gauge.Save();
                 }
 
+                SaveLayoutFromBuffer(CurrentLayoutNr);
                 popUp.Dismiss();
 
                 HighlightRemove();

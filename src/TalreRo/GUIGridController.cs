@@ -504,6 +504,7 @@ namespace TalreRo
                         LastSelectedItem.gridPos = lastGridClickPos;
                         mainView.thread.IsStaticDirty = true;
                         LastSelectedItem.OnMove();
+                        SaveLayoutFromBuffer(CurrentLayoutNr);
                     }
                 }
                 MoveMode = false;

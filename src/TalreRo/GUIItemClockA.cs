@@ -5,7 +5,7 @@ namespace TalreRo
         public double RedLineStart { get; set; }
         public double MinValue { get; set; }
         public double MaxValue { get; set; }
-        public double MarketScale { get; set; }
+        public double MarkerScale { get; set; }
         public int StepCount { get; set; }
         public int SmallStepCount { get; set; }
         public GUIItemClock.RedlineEnum RedLineType { get; set; }

@@ -415,7 +415,7 @@ namespace TalreRo
         {
             if (infillColorStr.ToLower() == "multi color")
             {
-                int valueIndex = (int)(MinValue + rtDataHandler[ItemIndex].Value);
+                int valueIndex = (int)(rtDataHandler[ItemIndex].Value - MinValue);
 
                 if (Colors.Count > 0)
                 {

@@ -96,10 +96,9 @@ namespace TalreRo
             Editors = new List<EditorMap>();
             // A fresh item gets ten blank pairs so that every editor row has an entry. The loops
             // below read Values[0] through Values[9], so the list needs at least ten entries.
-            if (Values.Count < 1)
+            if (Values.Count < 10)
             {
-                Values = new List<ValueTextMap>();
-                for (int i = 0; i < 10; i++)
+                for (int i = Values.Count; i < 10; i++)
                 {
                     Values.Add(new ValueTextMap(null, ""));
                 }

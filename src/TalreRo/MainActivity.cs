@@ -66,7 +66,7 @@ namespace TalreRo
                 if (status != PermissionStatus.Granted)
                 {
                     await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Plugin.Permissions.Abstractions.Permission.Location);
-                    await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
+                    status = await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
                 }
                 if (status == PermissionStatus.Granted)
                 {

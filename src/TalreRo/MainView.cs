@@ -98,8 +98,15 @@ namespace TalreRo
             gridCtrlr.LoadItemLogger();
             gridCtrlr.LoadVersion();
 
-            // The settings tab lives in act.MainLayout, which the activity makes after this view.
-            new Handler(Looper.MainLooper).Post(() => gridCtrlr.SetCurrentTab(0));
+            // The settings tab lives in act.MainLayout, which the activity makes after this view
+            // (only for the old GUI).
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                if (act.MainLayout != null)
+                {
+                    gridCtrlr.SetCurrentTab(0);
+                }
+            });
 
             ApplyRotationConfig();
         }

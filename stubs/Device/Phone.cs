@@ -143,7 +143,10 @@ namespace MDash.Device
                     Start(rest);
                     break;
                 case "watch":
-                    DeviceHost.WatchMessage(args[1], rest.Substring(args[1].Length).Trim());
+                    DeviceHost.WatchMessage(args[1], rest.Substring(args[1].Length).Trim().Trim('"'));
+                    break;
+                case "watches":
+                    DeviceHost.SetWatchNodes(int.Parse(args[1]));
                     break;
                 case "gps":
                     DeviceHost.Gps(double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var kmh) ? kmh : (double?)null);
@@ -192,6 +195,13 @@ namespace MDash.Device
             {
                 return null;
             }
+            var c = System.Globalization.CultureInfo.InvariantCulture;
+            if (selector.StartsWith("@") && selector.Substring(1).Split(',') is { Length: 2 } xy)
+            {
+                // "@X,Y": the view under that point, for a field with neither id nor hint.
+                return float.TryParse(xy[0], System.Globalization.NumberStyles.Float, c, out float x) && float.TryParse(xy[1], System.Globalization.NumberStyles.Float, c, out float y)
+                    ? root.FindViewAt(x, y) : null;
+            }
             if (selector.StartsWith("#"))
             {
                 int id = IdOf(selector.Substring(1));
@@ -230,7 +240,8 @@ namespace MDash.Device
                 Print("click: no view " + selector);
                 return;
             }
-            if (!v.PerformClick())
+            // A check box or radio button has changed in PerformClick already, with or without a listener.
+            if (!v.PerformClick() && !(v is Android.Widget.CompoundButton))
             {
                 // No click listener: touch the middle of the view, as a finger would.
                 var loc = new int[2];

@@ -1,8 +1,9 @@
 // Stand-in of the Android device: launches MDash and plays the phone's part.
 // dotnet run --project stubs/Device -- [--size 1280x800] [--activity NAME] [SCRIPT]
 // Commands, one a line, from SCRIPT or stdin: tap X Y, long X Y, swipe X1 Y1 X2 Y2, click TEXT|#id,
-// type #id|HINT TEXT, select #id|PROMPT INDEX, dump, shot FILE.png, wait MS, rotate portrait|landscape,
-// back, pick PATH, broadcast ACTION, start CLASS, watch PATH TEXT, gps SPEED, quit.
+// type #id|HINT|@X,Y TEXT, select #id|PROMPT INDEX, dump, shot FILE.png, wait MS, rotate portrait|landscape,
+// back, pick PATH, broadcast ACTION, start CLASS, watch PATH TEXT, watches N (connected watches),
+// gps SPEED, quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;

@@ -18,7 +18,7 @@ namespace Dasho.Common
 
         public DashoLinearLayout ContentView { get; private set; }
 
-        public bool Expanded
+        bool Expanded
         {
             get { return expanded; }
             set

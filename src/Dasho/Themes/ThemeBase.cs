@@ -57,6 +57,8 @@ namespace Dasho.Themes
             addProps(screen);
             screen.DashoType.BackBG.BackgroundColor = Background;
             screen.DashoType.BorderWidth.Set("0p");
+            screen.DashoType.RoundHorizontal.Set("0p");
+            screen.DashoType.RoundVertical.Set("0p");
 
             addItems(screen, index, landscape);
 

@@ -1,8 +1,8 @@
 /*
  * Pushes a chosen subset of live engine values to a paired Wear OS watch through the Wearable Data
  * API. The constructor fixes the five data indexes the watch needs and makes sure each has a
- * request count on the RealtimeDataHandler. SyncRealTimeDataWithWearOS then copies only those
- * items into one data map per call. Connection state is static and shared by all instances.
+ * request count on the RealtimeDataHandler. SyncRealTimeDataWithWearOS keeps them requested and
+ * copies only those items into one data map per call. Connection state is static and shared by all instances.
  */
 using Android.Gms.Wearable;
 using System;
@@ -44,7 +44,11 @@ namespace TalreRo.SmartWatch
             dataIndexesRequiredForWatch.Add(18);
             dataIndexesRequiredForWatch.Add(9);
             dataIndexesRequiredForWatch.Add(73);
+            requestWatchData();
+        }
 
+        private void requestWatchData()
+        {
             foreach (int i in dataIndexesRequiredForWatch)
             {
                 // Missing items are skipped, and a counter already above zero is left as it is, so
@@ -61,6 +65,7 @@ namespace TalreRo.SmartWatch
 
             // Without a client, nothing is sent and the call returns quietly.
             if (mainActivity.GoogleApiClient == null) return;
+            requestWatchData();
 
             var putDataMapReq = PutDataMapRequest.Create("/MDashRealTimeData");
             var map = putDataMapReq.DataMap;

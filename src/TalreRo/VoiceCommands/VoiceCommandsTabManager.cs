@@ -934,6 +934,7 @@ namespace TalreRo.VoiceCommands
                         var importedSettingsDTO = JsonConvert.DeserializeObject<LayoutWrapperDTO>(settingsJson);
                         ImportSettingsFile(importedSettingsDTO, fileData, settingsJson);
                     }
+                    loadData();
 
                     var gridCtrlr = Activity1.act.mainView.gridCtrlr;
                     gridCtrlr.UpdateDashColorSettings();
@@ -942,6 +943,8 @@ namespace TalreRo.VoiceCommands
                     gridCtrlr.LoadLayoutToBuffer(1);
                     gridCtrlr.LoadLayoutToBuffer(2);
                     gridCtrlr.LoadLayoutToBuffer(3);
+                    gridCtrlr.LoadLayoutToBuffer(4);
+                    gridCtrlr.LoadLayoutToBuffer(5);
 
                     gridCtrlr.LoadItemLogger();
                     gridCtrlr.ItemLogger.ImportCachedIndexes();
@@ -1417,9 +1420,12 @@ namespace TalreRo.VoiceCommands
 
                 Action action = Actions.Instance.GetAction(result.Command.ActionName);
 
-                Actions.Instance.KillOldThreadsIfExists(action.BtSwithIndex);
+                if (action != null)
+                {
+                    Actions.Instance.KillOldThreadsIfExists(action.BtSwithIndex);
 
-                action.Method(this.switchHandler);
+                    action.Method(this.switchHandler);
+                }
 
             }
 
@@ -1491,7 +1497,7 @@ namespace TalreRo.VoiceCommands
                 edit.PutBoolean("enableShiftLight", importedSettingsDTO.EnableShiftLight);
                 edit.PutInt("shiftLightBeforeRPMlimit", importedSettingsDTO.ShiftLightBeforeRPMlimit);
                 edit.PutBoolean("warningLightEnable", importedSettingsDTO.WarningLightEnable);
-                edit.PutString("needleType", importedSettingsDTO.NeedleType);
+                edit.PutInt("rotation_config", importedSettingsDTO.RotationConfig);
 
                 if (fileContents.Contains("USUnits") || fileContents.Contains("UKUnits"))
                 {
@@ -1555,7 +1561,7 @@ namespace TalreRo.VoiceCommands
 
 
                 edit = prefs.Edit();
-                edit.PutInt("rotation_config", importedSettingsDTO.RotationConfig);
+                edit.PutString("needleType", importedSettingsDTO.NeedleType);
 
                 edit.PutInt("ghost_life_time", importedSettingsDTO.GhostLifeTime);
                 edit.PutInt("ghost_color", importedSettingsDTO.GhostColor);
@@ -1567,15 +1573,15 @@ namespace TalreRo.VoiceCommands
                 foreach (var guiItemLayoutDTO in importedSettingsDTO.GUIItems)
                 {
                     edit = Activity1.act.GetSharedPreferences(guiItemLayoutDTO.LayoutName, FileCreationMode.Private).Edit();
-                    edit.PutString("GUIItemSingleValue", guiItemLayoutDTO.ItemSingle);
-                    edit.PutString("GUIItemLinearGauge", guiItemLayoutDTO.ItemLinearGauge);
-                    edit.PutString("GUIItemSwitch", guiItemLayoutDTO.ItemSwitch);
-                    edit.PutString("GUIItemGauge", guiItemLayoutDTO.ItemGauge);
-                    edit.PutString("GUIItemClock", guiItemLayoutDTO.ItemClock);
-                    edit.PutString("GUIItemWarningLight", guiItemLayoutDTO.WarningLight);
-                    edit.PutString("GUIItemShiftlightrow", guiItemLayoutDTO.ShiftLightRow);
-                    edit.PutString("GUIItemIcon", guiItemLayoutDTO.ItemIcon);
-                    edit.PutString("GUIItemValueMapper", guiItemLayoutDTO.ItemValueMapper);
+                    PutLayoutItems(edit, "GUIItemSingleValue", guiItemLayoutDTO.ItemSingle);
+                    PutLayoutItems(edit, "GUIItemLinearGauge", guiItemLayoutDTO.ItemLinearGauge);
+                    PutLayoutItems(edit, "GUIItemSwitch", guiItemLayoutDTO.ItemSwitch);
+                    PutLayoutItems(edit, "GUIItemGauge", guiItemLayoutDTO.ItemGauge);
+                    PutLayoutItems(edit, "GUIItemClock", guiItemLayoutDTO.ItemClock);
+                    PutLayoutItems(edit, "GUIItemWarningLight", guiItemLayoutDTO.WarningLight);
+                    PutLayoutItems(edit, "GUIItemShiftlightrow", guiItemLayoutDTO.ShiftLightRow);
+                    PutLayoutItems(edit, "GUIItemIcon", guiItemLayoutDTO.ItemIcon);
+                    PutLayoutItems(edit, "GUIItemValueMapper", guiItemLayoutDTO.ItemValueMapper);
                     edit.Apply();
                 }
 
@@ -1597,6 +1603,15 @@ namespace TalreRo.VoiceCommands
             {
                 throw ex;
             }
+        }
+
+        // An item kind the exported layout never saved is written as "[]"; it is left unset again.
+        private static void PutLayoutItems(ISharedPreferencesEditor edit, string key, string items)
+        {
+            if (items == "[]")
+                edit.Remove(key);
+            else
+                edit.PutString(key, items);
         }
 
         private void PromptUserToSendFileInfo(FileData fileInfo, byte[] fileData, Exception ex)
@@ -1644,6 +1659,7 @@ namespace TalreRo.VoiceCommands
                 edit.PutBoolean("warningLightEnable", Boolean.Parse(items[4]));
                 edit.PutBoolean("USUnits", Boolean.Parse(items[5]));
                 edit.PutBoolean("UKUnits", Boolean.Parse(items[33]));
+                edit.PutInt("rotation_config", Int32.Parse(items[28]));
                 edit.Apply();
 
                 currentSettings = Activity1.act.GetSharedPreferences("GUILayout0", FileCreationMode.Private);
@@ -1685,7 +1701,6 @@ namespace TalreRo.VoiceCommands
                 edit.PutInt("ghost_life_time", Int32.Parse(items[25]));
                 edit.PutInt("ghost_color", Int32.Parse(items[26]));
                 edit.PutString("commands", items[27]);
-                edit.PutInt("rotation_config", Int32.Parse(items[28]));
                 edit.Apply();
 
                 currentSettings = Activity1.act.GetSharedPreferences("GUILayout0", FileCreationMode.Private);

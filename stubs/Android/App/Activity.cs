@@ -152,7 +152,16 @@ namespace Android.App
 
         public void StartForeground(int id, Notification notification) => NotificationManager.Show(notification);
 
-        public void StartForeground(int id, Notification notification, ForegroundService foregroundServiceType) => NotificationManager.Show(notification);
+        /// <summary>As on Android 14: the type must be one that the service declares in the manifest.</summary>
+        public void StartForeground(int id, Notification notification, ForegroundService foregroundServiceType)
+        {
+            var declared = ((ServiceAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ServiceAttribute)))?.ForegroundServiceType ?? ForegroundService.TypeNone;
+            if (foregroundServiceType != ForegroundService.TypeManifest && (foregroundServiceType & ~declared) != 0)
+            {
+                throw new Java.Lang.IllegalArgumentException($"foregroundServiceType {foregroundServiceType} is not a subset of the foregroundServiceType attribute {declared} in the service element of the manifest file");
+            }
+            NotificationManager.Show(notification);
+        }
 
         public void StopSelf() => DeviceHost.StopService(this);
     }

@@ -85,7 +85,7 @@ namespace Android.Bluetooth
                 var d = devices.Find(x => x.Address == address);
                 if (d == null)
                 {
-                    devices.Add(d = new BluetoothDevice(address, null) { InRange = false });
+                    devices.Add(d = new BluetoothDevice(address, null) { InRange = false, BondState = Bond.None });
                 }
                 return d;
             }

@@ -1,7 +1,8 @@
 // Stand-in of Google Play services (Xamarin.GooglePlayServices.*): GoogleApiClient, the Wearable
 // Message/Node/Data APIs and the fused location callback types. The watch is a device: the device's `watch PATH TEXT`
 // (DeviceHost.WatchMessage) reaches the message listeners, DeviceHost.WatchNodes watches are
-// connected, and each data item the app puts is printed "DATA path: key=value ...". Calls made
+// connected (MDASH_WATCHES at start, then the device's `watches N`, which tells the node listeners),
+// and while one is, each data item the app puts is printed "DATA path: key=value ...". Calls made
 // through a client wait until it is connected, as Play services queue them.
 using System;
 using System.Collections.Generic;
@@ -159,6 +160,7 @@ namespace Android.Gms.Common.Apis
             IsConnected = false;
             IsConnecting = false;
             MessageApiImpl.RemoveAll(this);
+            lock (NodeApiImpl.Listeners) NodeApiImpl.Listeners.RemoveAll(l => l.client == this);
         }
 
         internal void Enqueue(Action call)
@@ -232,8 +234,15 @@ namespace Android.Gms.Wearable
         IList<INode> Nodes { get; }
     }
 
+    public partial interface INodeApiNodeListener
+    {
+        void OnPeerConnected(INode peer);
+        void OnPeerDisconnected(INode peer);
+    }
+
     public partial interface INodeApi
     {
+        IPendingResult AddListener(GoogleApiClient client, INodeApiNodeListener listener);
         IPendingResult GetConnectedNodes(GoogleApiClient client);
     }
 
@@ -369,17 +378,44 @@ namespace Android.Gms.Wearable
 
     sealed class NodeApiImpl : Java.Lang.Object, INodeApi
     {
+        internal static readonly List<(GoogleApiClient client, INodeApiNodeListener listener)> Listeners = new List<(GoogleApiClient, INodeApiNodeListener)>();
+
+        public IPendingResult AddListener(GoogleApiClient client, INodeApiNodeListener listener) =>
+            new PendingResult(client, () =>
+            {
+                lock (Listeners) Listeners.Add((client, listener));
+                return new Statuses(0);
+            });
+
         public IPendingResult GetConnectedNodes(GoogleApiClient client) => new PendingResult(client, () => new NodesResult());
     }
 
+    /// <summary>Data items reach the watch in batches, as Play services sync them: the latest item of a
+    /// path goes to the connected watches (printed) a second after the first put since the last sync.</summary>
     sealed class DataApiImpl : Java.Lang.Object, IDataApi
     {
+        static readonly Dictionary<string, PutDataRequest> unsynced = new Dictionary<string, PutDataRequest>();
+
         public IPendingResult PutDataItem(GoogleApiClient client, PutDataRequest request) =>
             new PendingResult(client, () =>
             {
-                DeviceHost.Output($"DATA {request.Path}: {request.Map}");
+                if (!unsynced.ContainsKey(request.Path))
+                {
+                    DeviceHost.PostDelayed(() => Sync(request.Path), 1000);
+                }
+                unsynced[request.Path] = request;
                 return new Statuses(0);
             });
+
+        static void Sync(string path)
+        {
+            var request = unsynced[path];
+            unsynced.Remove(path);
+            if (DeviceHost.WatchNodes > 0)
+            {
+                DeviceHost.Output($"DATA {request.Path}: {request.Map}");
+            }
+        }
     }
 }
 
@@ -415,6 +451,35 @@ namespace Android.StandIn
     {
         /// <summary>How many watches are connected (MDASH_WATCHES, default none).</summary>
         public static int WatchNodes = int.TryParse(Environment.GetEnvironmentVariable("MDASH_WATCHES"), out var n) ? n : 0;
+
+        /// <summary>Watches connect or disconnect (the device's `watches N`): the node listeners of
+        /// connected clients hear of each on the UI thread.</summary>
+        public static void SetWatchNodes(int count)
+        {
+            int from = WatchNodes;
+            WatchNodes = Math.Max(0, count);
+            (GoogleApiClient client, INodeApiNodeListener listener)[] targets;
+            lock (NodeApiImpl.Listeners) targets = NodeApiImpl.Listeners.Where(l => l.client.IsConnected).ToArray();
+            for (int n = Math.Min(from, WatchNodes) + 1; n <= Math.Max(from, WatchNodes); n++)
+            {
+                var node = new Node(n);
+                bool connected = WatchNodes > from;
+                foreach (var t in targets)
+                {
+                    Post(() => RunGuarded(() =>
+                    {
+                        if (connected)
+                        {
+                            t.listener.OnPeerConnected(node);
+                        }
+                        else
+                        {
+                            t.listener.OnPeerDisconnected(node);
+                        }
+                    }));
+                }
+            }
+        }
 
         /// <summary>A message from the watch (the device's `watch PATH TEXT`): each message listener of
         /// a connected client gets it on the UI thread.</summary>

@@ -111,9 +111,10 @@ namespace Plugin.Geolocator
 
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false)
         {
+            // The plugin's method is async: the fault is in the task, not thrown to the caller.
             if (IsListening)
             {
-                throw new InvalidOperationException("This Geolocator is already listening");
+                throw new InvalidOperationException("x");
             }
             IsListening = true;
             return Task.FromResult(true);

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -130,6 +129,8 @@ namespace Android.Views
                 case "hint" when tv != null: tv.Hint = Text(value); break;
                 case "textSize" when tv != null: tv.SetTextSize(Android.Util.ComplexUnitType.Px, Dimension(value)); break;
                 case "textColor" when tv != null && value.StartsWith("#"): tv.SetTextColor(ParseColor(value)); break;
+                case "textStyle" when tv != null && value.Contains("bold"): tv.SetTypeface(Typeface.Create("sans-serif", TypefaceStyle.Bold)); break;
+                case "inputType" when tv != null: tv.InputType = value.Split('|').Aggregate((Android.Text.InputTypes)0, (t, part) => t | InputType(part)); break;
                 case "maxLines" when tv != null: tv.SetMaxLines(int.Parse(value)); break;
                 case "singleLine" when tv != null && value == "true": tv.SetMaxLines(1); break;
                 case "checked" when view is CompoundButton cb: cb.Checked = value == "true"; break;
@@ -150,6 +151,16 @@ namespace Android.Views
             int slash = value.IndexOf('/');
             return ResourceNames.IdOf("Id", slash < 0 ? value : value.Substring(slash + 1));
         }
+
+        static Android.Text.InputTypes InputType(string name) => name switch
+        {
+            "text" => Android.Text.InputTypes.ClassText,
+            "textMultiLine" => Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagMultiLine,
+            "number" => Android.Text.InputTypes.ClassNumber,
+            "numberDecimal" => Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagDecimal,
+            "numberSigned" => Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagSigned,
+            _ => 0,
+        };
 
         static string Attr(XElement e, string localName) => e.Attributes().FirstOrDefault(a => a.Name.LocalName == localName)?.Value;
 

@@ -197,7 +197,7 @@ namespace Android.Widget
 
     public abstract partial class CompoundButton : Button
     {
-        bool isChecked;
+        bool isChecked, broadcasting;
 
         protected CompoundButton(Context context) : base(context) { Init(); }
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { Init(); }
@@ -224,7 +224,11 @@ namespace Android.Widget
             {
                 if (isChecked == value) return;
                 isChecked = value;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, value));
+                // As Android: a change made by a listener is not broadcast again.
+                if (broadcasting) return;
+                broadcasting = true;
+                try { CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, value)); }
+                finally { broadcasting = false; }
             }
         }
 

@@ -25,13 +25,13 @@ namespace TalreRo.VoiceCommands.Models
         public Thread ThreadInstance { get; set; }
 
         /// <summary>
-        /// Both arrays get the same byte, so the requested state and the applied state agree.
+        /// Writes the requested state and clears its applied flag, so the switch item picks it up.
         /// BtSwithIndex must be within both arrays, or the write throws.
         /// </summary>
         private void setSwitchValue(SwitchHandler switchHandler, byte value)
         {
             switchHandler.switchStates[BtSwithIndex] = value;
-            switchHandler.switchStateApplied[BtSwithIndex] = value;
+            switchHandler.switchStateApplied[BtSwithIndex] = 0;
         }
 
         public void OnAction(SwitchHandler switchHandler) { setSwitchValue(switchHandler, 1); }

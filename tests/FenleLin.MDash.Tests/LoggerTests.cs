@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MDash.Device;
+using TalreRo;
+using Xunit;
+
+namespace FenleLin.MDash.Tests
+{
+    public class LoggerTests : IDisposable
+    {
+        static readonly string ShotFile = Path.Combine(Path.GetTempPath(), "mdash-logger.png");
+
+        // The stand-in draws the dashboard (and so the log tab records a point) on each shot.
+        static void Shot(Phone phone) => phone.Run("shot " + ShotFile);
+
+        static GUIItemLogger Logger => Activity1.act.mainView.gridCtrlr.ItemLogger;
+
+        public void Dispose()
+        {
+            TestDevice.Close();
+            BTComHandlerTask.OfflineMode = true;
+            BTComHandlerTask.deviceToConnect = null;
+        }
+
+        [Fact]
+        public void LogTab_RecordsChosenChannels_PausesAndExportsThemAsCsv_AndKeepsThemAfterARestart()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("long 100 100");
+            Shot(phone);
+            phone.Run("click OK");
+            phone.Run("tap 1095 40");
+            phone.Run("click FenleLin serial:0001");
+            phone.Run("click Save and connect");
+            Assert.True(TestDevice.WaitFor(() => Activity1.act.HaveECUVersion, 8000));
+            phone.Run("tap 680 40");
+            Shot(phone);
+
+            phone.Run("long 900 300");
+            phone.Run("click Remove all logging channels");
+            phone.Run("long 900 300");
+            phone.Run("click Select RealTime Data value");
+            phone.Run("click Engine");
+            phone.Run("tap 175 287"); // Engine load (1)
+            phone.Run("tap 211 323"); // Throttle position (89)
+            phone.Run("tap 190 359"); // Injection time (2)
+            phone.Run("click Close");
+            Assert.Equal(new[] { 1, 2, 89 }, Logger.realtimeDataList.Keys.OrderBy(k => k));
+            Assert.True(TestDevice.WaitFor(() => { Shot(phone); return Logger.realtimeDataList[89].coordinates.Count >= 4; }));
+
+            phone.Run("tap 150 515"); // Live -> Paused
+            Shot(phone);
+            float marker = Logger.ShowValuesAtX;
+            phone.Run("tap 227 593"); // >
+            Shot(phone);
+            Assert.True(Logger.ShowValuesAtX > marker);
+
+            string csv = Path.Combine(Path.GetTempPath(), "mdash-logger-" + Guid.NewGuid().ToString("N") + ".csv");
+            phone.Run("long 900 300");
+            Assert.Contains("PICK? android.intent.action.CREATE_DOCUMENT", phone.Run("click Export and reset log"));
+            phone.Run("pick " + csv);
+            Assert.True(TestDevice.WaitFor(() => File.Exists(csv) && new FileInfo(csv).Length > 0));
+            var rows = File.ReadAllLines(csv);
+            Assert.Equal("Time\tEngine load [1]\tInjection time [2]\tThrottle position [89]", rows[0]);
+            var recorded = Logger.realtimeDataList[89].coordinates;
+            Assert.Equal(recorded.Count + 1, rows.Length);
+            Assert.Equal(recorded[1].TimeStamp.ToString("HH:mm:ss:fff") + "\t", rows[2].Substring(0, 13));
+            Assert.EndsWith("\t" + recorded[1].Value, rows[2]);
+            File.Delete(csv);
+
+            (phone, _) = TestDevice.Launch(freshInstall: false);
+            phone.Run("tap 680 40");
+            Shot(phone);
+            Assert.Equal(new[] { 1, 2, 89 }, Logger.realtimeDataList.Keys.OrderBy(k => k));
+        }
+
+        [Fact]
+        public void Export_WritesATimeAndOneValuePerChannel_ChannelsInIndexOrder()
+        {
+            TestDevice.Launch();
+            var logger = Logger;
+            logger.RemoveRTValues();
+            logger.AddRTItem(61);
+            logger.AddRTItem(18);
+            var t = new DateTime(2025, 1, 1, 12, 0, 0);
+            logger.realtimeDataList[61].AddBufferValue(1000, t);
+            logger.realtimeDataList[18].AddBufferValue(90, t);
+            logger.realtimeDataList[61].AddBufferValue(2500, t.AddMilliseconds(250));
+            logger.realtimeDataList[18].AddBufferValue(91.5, t.AddMilliseconds(250));
+
+            var rows = Encoding.UTF8.GetString(logger.GetByteArray()).Split("\r\n");
+
+            Assert.Equal(new[] { "Time\tCoolant temp [18]\tRPM [61]", "12:00:00:000\t90\t1000", "12:00:00:250\t91.5\t2500", "" }, rows);
+        }
+
+        [Fact]
+        public void ChannelList_RefusesAnEleventhChannel_AndKeepsTheRecording()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("long 100 100");
+            phone.Run("tap 680 40");
+            Shot(phone);
+            phone.Run("click OK");
+            foreach (int index in new[] { 1, 2, 3, 4, 6, 9 })
+            {
+                Logger.AddRTItem(index);
+            }
+            Assert.Equal(GUIItemLogger.maxRTNames, GUIItemLogger.ActiveValues);
+            Logger.realtimeDataList[61].AddBufferValue(3000, DateTime.Now);
+
+            phone.Run("long 900 300");
+            phone.Run("click Select RealTime Data value");
+            phone.Run("click Engine");
+            phone.Run("tap 211 323"); // Throttle position (89)
+
+            Assert.Contains(GlobalVars.Texts.ReachedMaxAllowedRTValueInLogger, phone.Run("dump"));
+            Assert.DoesNotContain(89, Logger.realtimeDataList.Keys);
+            Assert.Equal(GUIItemLogger.maxRTNames, Logger.realtimeDataList.Count);
+            Assert.Single(Logger.realtimeDataList[61].coordinates);
+        }
+    }
+}
