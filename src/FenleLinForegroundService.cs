@@ -11,7 +11,7 @@ using Android.OS;
 using AndroidX.Core.App;
 using TalreRo;
 
-[Service(Name = "com.fenlelin.FenleLinForegroundService", ForegroundServiceType = ForegroundService.TypeNone, Enabled = true)]
+[Service(Name = "com.fenlelin.FenleLinForegroundService", ForegroundServiceType = ForegroundService.TypeDataSync, Enabled = true)]
 
 public class FenleLinForegroundService : Service
 {

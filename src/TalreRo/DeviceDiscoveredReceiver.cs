@@ -90,7 +90,7 @@ namespace TalreRo
                         Activity1.act.AddLog($"Paring to {device.Name} with {pin}");
                         // Clearing the PIN makes it single-use, so a second pairing request finds
                         // it empty and is aborted above.
-                        //x
+                        BTComHandlerTask.PIN = string.Empty;
                         InvokeAbortBroadcast();
                     }
                     else if (pin == null) // no pin to fill

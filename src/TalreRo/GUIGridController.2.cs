@@ -254,10 +254,10 @@ namespace TalreRo
                             ((GUIItemSwitch)LastSelectedItem).resetState();
                         }
                         guiLayoutList[CurrentLayoutNr].Remove(LastSelectedItem);
-                        SaveLayoutFromBuffer(CurrentLayoutNr);
                         mainView.thread.IsStaticDirty = true;
                         popUp.Dismiss();
                         HighlightRemove();
+                        SaveLayoutFromBuffer(CurrentLayoutNr);
                         PopupMenuOpen = false;
 
                     };

@@ -1534,10 +1534,10 @@ namespace TalreRo
                     Gauge.Save();
                 }
 
-                SaveLayoutFromBuffer(CurrentLayoutNr);
                 popUp.Dismiss();
 
                 HighlightRemove();
+                SaveLayoutFromBuffer(CurrentLayoutNr);
                 PopupMenuOpen = false;
                 IsStaticDirty = true;
             };

@@ -190,7 +190,7 @@ namespace TalreRo
             ActivePaint.SetColorFilter(new PorterDuffColorFilter(ActiveColor != default(Color) ? ActiveColor : Color.Green, PorterDuff.Mode.SrcIn));
             PassivePaint.SetColorFilter(new PorterDuffColorFilter(PassiveColor != default(Color) ? PassiveColor : Color.Gray, PorterDuff.Mode.SrcIn));
 
-            firstDraw = false;
+            firstDraw = !IconLoader.IconsLoaded;
             InitBitmaps();
         }
 

@@ -71,6 +71,7 @@ namespace FenleLin.MDash.Tests
             File.Delete(csv);
 
             (phone, _) = TestDevice.Launch(freshInstall: false);
+            phone.Run("long 100 100");
             phone.Run("tap 680 40");
             Shot(phone);
             Assert.Equal(new[] { 1, 2, 89 }, Logger.realtimeDataList.Keys.OrderBy(k => k));

@@ -96,14 +96,14 @@ namespace FenleLin.MDash.Tests
             Assert.DoesNotContain("SPEAK", Say(phone, "hey dash"));
             Assert.DoesNotContain("matches no voice command", phone.Run("dump"));
 
-            Assert.DoesNotContain("SPEAK", Say(phone, "hey dash the fans on"));
-            Assert.Contains("\"the fans on\" matches no voice command", phone.Run("dump"));
+            Assert.DoesNotContain("SPEAK", Say(phone, "hey dash fan one"));
+            Assert.Contains("\"fan one\" matches no voice command", phone.Run("dump"));
             phone.Run("click Cancel");
 
             // Without a hotword the whole sentence counts.
             ImportVoiceCommands(phone, "");
             Assert.Contains("SPEAK: Lights", Say(phone, "lights"));
-            Assert.DoesNotContain("SPEAK", Say(phone, "hey dash the fans on"));
+            Assert.DoesNotContain("SPEAK", Say(phone, "hey dash fan one"));
             Assert.DoesNotContain("matches no voice command", phone.Run("dump"));
         }
     }

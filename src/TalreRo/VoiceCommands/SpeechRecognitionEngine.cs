@@ -1,11 +1,10 @@
 namespace TalreRo.VoiceCommands
 {
     /// <summary>
-    /// On-phone speech recognition; raises the recognised sentence. Voice commands reach the app
-    /// from the watch instead (VoiceCommandsTabManager.OnMessageReceived), so nothing starts it.
+    /// On-phone speech recognition. It is off (VoiceCommandsTabManager.ENABLE_VOICE_ENGING) and only
+    /// declared: voice commands reach the app from the watch (VoiceCommandsTabManager.OnMessageReceived).
     /// </summary>
     internal class SpeechRecognitionEngine
     {
-        public event System.Action<string> OnSpeechResult;
     }
 }

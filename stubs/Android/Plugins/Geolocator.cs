@@ -114,7 +114,7 @@ namespace Plugin.Geolocator
             // The plugin's method is async: the fault is in the task, not thrown to the caller.
             if (IsListening)
             {
-                throw new InvalidOperationException("x");
+                return Task.FromException<bool>(new InvalidOperationException("This Geolocator is already listening"));
             }
             IsListening = true;
             return Task.FromResult(true);
