@@ -288,25 +288,13 @@ namespace MDash.Device
             Print(w.Root.Dump().TrimEnd('\n'));
         }
 
-        /// <summary>Draws the window stack from the top activity up (dialogs over a dimmed screen) and saves it as PNG.</summary>
+        /// <summary>Draws the window stack (DeviceHost.DrawScreen) and saves it as PNG.</summary>
         public void Shot(string file)
         {
             using var bitmap = new SKBitmap(DeviceHost.ScreenWidth, DeviceHost.ScreenHeight);
             using (var sk = new SKCanvas(bitmap))
             {
-                sk.Clear(SKColors.Black);
-                var canvas = new Android.Graphics.Canvas(sk);
-                // An activity's window is opaque (the theme's black): nothing below the top one shows.
-                var windows = DeviceHost.Windows.ToArray();
-                int bottom = Math.Max(0, Array.FindLastIndex(windows, w => w.Window == null && w.Touchable));
-                foreach (var w in windows.Skip(bottom))
-                {
-                    if (w.Owner is Dialog)
-                    {
-                        sk.DrawRect(0, 0, bitmap.Width, bitmap.Height, new SKPaint { Color = new SKColor(0, 0, 0, 0x99) });
-                    }
-                    DeviceHost.RunGuarded(() => w.Root?.DrawPlaced(canvas));
-                }
+                DeviceHost.DrawScreen(sk);
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(file));
             Directory.CreateDirectory(dir);
