@@ -176,7 +176,7 @@ namespace Dasho
             if (newEle.HasAttribute("CustomType"))
             {
                 XmlAttribute typeAttr = newEle.Attributes["CustomType"];
-                copyItem.CustomType = DashoTypes.Where(a => a.GUID == typeAttr.Value).FirstOrDefault();
+                copyItem.CustomType = DashoTypes.Where(a => a.GUID == typeAttr.Value).FirstOrDefault() ?? CustomType;
                 copyItem.SelectedCustomTypeGUID = copyItem.CustomType.GUID;
                 createCopy = true;
             }

@@ -210,7 +210,7 @@ namespace Dasho.Common
             foreach (var prop in itemThatHasProps.Props)
             {
                 // Validate may append text to errorMessage through the ref parameter.
-                prop.Editor.Validate(ref errorMessage);
+                validationSuccessful &= prop.Editor.Validate(ref errorMessage);
             }
 
             if (validationSuccessful)

@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Android.Views;
+using MDash.Device;
+using TalreRo;
+using Xunit;
+
+namespace FenleLin.MDash.Tests
+{
+    public class GridTests : IDisposable
+    {
+        static readonly string ShotFile = Path.Combine(Path.GetTempPath(), "mdash-grid.png");
+
+        static GUIGridController Grid => Activity1.act.mainView.gridCtrlr;
+
+        // The middle of a cell of the landscape grid: 17 x 8 cells of about 75 px below the header.
+        static string Cell(int x, int y) => $"{x * 75 + 37} {y * 75 + 137}";
+
+        /// <summary>Starts the app (a fresh install unless told) and shows Dash 2, layout 1, which starts empty.</summary>
+        static Phone OpenDash2(bool freshInstall = true)
+        {
+            var (phone, _) = TestDevice.Launch(freshInstall);
+            // The changelog of a new version comes up with the first dashboard frame.
+            phone.Run("shot " + ShotFile);
+            phone.Run("click OK");
+            phone.Run("long 100 100"); // hides the start log over the dashboard
+            phone.Run("tap 470 40");
+            return phone;
+        }
+
+        static void Run(Phone phone, params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                phone.Run(command);
+            }
+        }
+
+        static void AddRpmValue(Phone phone, int x, int y) => Run(phone, "long " + Cell(x, y), "click Value text",
+            "click Select RealTime Data value", "click Engine", "click RPM", "click Add item");
+
+        static (int, int) Pos(GUIItemBase item) => (item.gridPos.X, item.gridPos.Y);
+
+        public void Dispose()
+        {
+            TestDevice.Close();
+        }
+
+        [Fact]
+        public void AddMenu_AddsAnItemThatComesBackAfterARestart()
+        {
+            var phone = OpenDash2();
+            AddRpmValue(phone, 2, 1);
+
+            var item = Assert.IsType<GUIItemSingleValue>(Assert.Single(Grid.guiLayoutList[1]));
+            Assert.Equal((61, (2, 1)), (item.ItemIndex, Pos(item)));
+
+            OpenDash2(freshInstall: false);
+            item = Assert.IsType<GUIItemSingleValue>(Assert.Single(Grid.guiLayoutList[1]));
+            Assert.Equal((61, (2, 1)), (item.ItemIndex, Pos(item)));
+        }
+
+        [Fact]
+        public void EditMenu_Move_PlacesTheItemOnTheNextTapAndKeepsIt()
+        {
+            var phone = OpenDash2();
+            AddRpmValue(phone, 0, 0);
+
+            Run(phone, "long " + Cell(0, 0), "click Move", "tap " + Cell(5, 3));
+            Assert.Equal((5, 3), Pos(Assert.Single(Grid.guiLayoutList[1])));
+
+            OpenDash2(freshInstall: false);
+            Assert.Equal((5, 3), Pos(Assert.Single(Grid.guiLayoutList[1])));
+        }
+
+        [Fact]
+        public void EditMenu_Delete_RemovesTheItemForGood()
+        {
+            var phone = OpenDash2();
+            AddRpmValue(phone, 0, 0);
+
+            Run(phone, "long " + Cell(0, 0), "click Delete");
+            Assert.Empty(Grid.guiLayoutList[1]);
+
+            OpenDash2(freshInstall: false);
+            Assert.Empty(Grid.guiLayoutList[1]);
+        }
+
+        [Fact]
+        public void LockButton_LocksTheScreen_ItsTapOrScreenOnUnlocks()
+        {
+            var phone = OpenDash2();
+            ViewStates Overlay() => Activity1.act.BlockingFrameLayout.Visibility;
+
+            phone.Run("tap 1240 40");
+            Assert.Equal(ViewStates.Visible, Overlay());
+            phone.Run("tap 640 400");
+            Assert.Equal(ViewStates.Visible, Overlay());
+            phone.Run("tap 1240 40");
+            Assert.Equal(ViewStates.Gone, Overlay());
+
+            phone.Run("tap 1240 40");
+            phone.Run("broadcast " + Intent.ActionScreenOn);
+            Assert.Equal(ViewStates.Gone, Overlay());
+        }
+
+        [Fact]
+        public void Swipe_ShowsTheNextOrPreviousTab()
+        {
+            var phone = OpenDash2();
+
+            phone.Run("swipe 1000 400 200 400");
+            Assert.Equal((2, 4), (Grid.CurrentSelectedTab, Grid.CurrentLayoutNr));
+            phone.Run("swipe 200 400 1000 400");
+            Assert.Equal((1, 1), (Grid.CurrentSelectedTab, Grid.CurrentLayoutNr));
+        }
+
+        [Fact]
+        public void Rotation_SwitchesBetweenTheLandscapeAndPortraitLayouts()
+        {
+            var phone = OpenDash2();
+
+            phone.Run("rotate portrait");
+            Assert.Equal(3, Grid.CurrentLayoutNr);
+            phone.Run($"tap {Grid.tabRects[0].CenterX()} 40");
+            Assert.Equal(2, Grid.CurrentLayoutNr);
+            phone.Run($"tap {Grid.tabRects[2].CenterX()} 40");
+            Assert.Equal(5, Grid.CurrentLayoutNr);
+            phone.Run("rotate landscape");
+            Assert.Equal(4, Grid.CurrentLayoutNr);
+        }
+
+        [Fact]
+        public void Dialogs_StoreTheShiftLightLookTheBarDraws_AndSavedLayoutsKeepItAndTheClockScale()
+        {
+            var phone = OpenDash2();
+            Run(phone, "long " + Cell(0, 0), "click Shift Light", "click Add item");
+            Run(phone, "long " + Cell(0, 1), "click Shift Light", "select Select shift light type 1", "click Add item");
+            Run(phone, "long " + Cell(0, 2), "click Clock", "click Add item");
+            Grid.guiLayoutList[1].OfType<GUIItemClock>().Single().MarkerScale = 10;
+            Grid.SaveLayoutFromBuffer(1);
+
+            OpenDash2(freshInstall: false);
+            var bars = Grid.guiLayoutList[1].OfType<GUIItemShiftlightrow>().OrderBy(x => x.gridPos.Y).Select(x => x.ShiftLightType);
+            Assert.Equal(new[] { ShiftLightType.Gradient, ShiftLightType.BlueIndicator }, bars);
+            Assert.Equal(10, Grid.guiLayoutList[1].OfType<GUIItemClock>().Single().MarkerScale);
+        }
+
+        [Fact]
+        public void EditDialog_ReopensSavedItems_KeepingAnAdvancedSecondValueAndShortValueLists()
+        {
+            TestDevice.Launch();
+            Activity1.act.GetSharedPreferences("GUILayout1", FileCreationMode.Private).Edit()
+                .PutString("GUIItemGauge", "{\"MinValue\":0.0,\"MaxValue\":10000.0,\"MarkerScale\":1000.0,\"StepCount\":10,\"ItemIndex\":61,\"SecondItemIndex\":27,\"GridPos\":{\"X\":0,\"Y\":0},\"GridSize\":{\"X\":4,\"Y\":4}}\n")
+                .PutString("GUIItemValueMapper", "{\"ItemIndex\":6,\"GridPos\":{\"X\":6,\"Y\":0},\"GridSize\":{\"X\":4,\"Y\":1},\"Values\":[{\"Text\":\"OFF\",\"Value\":0},{\"Text\":\"CRANK\",\"Value\":1},{\"Text\":\"RUN\",\"Value\":2}]}\n")
+                .Apply();
+
+            var phone = OpenDash2(freshInstall: false);
+            Run(phone, "long " + Cell(1, 1), "click Edit...", "click Apply");
+            Run(phone, "long " + Cell(7, 0), "click Edit...", "click Apply");
+
+            Assert.Equal(27, Grid.guiLayoutList[1].OfType<GUIItemGauge>().Single().SecondItemIndex);
+            var values = Grid.guiLayoutList[1].OfType<GUIItemValueMapper>().Single().Values;
+            Assert.Equal(10, values.Count);
+            Assert.Equal(new[] { "OFF", "CRANK", "RUN" }, values.Take(3).Select(x => x.Text));
+        }
+
+        [Fact]
+        public void LinearGaugeMultiColour_TakesTheColourAtTheValueAboveTheRangeMinimum()
+        {
+            TestDevice.Launch();
+            // Coolant temp change (30): -20..20 °C in 0.1 °C steps, on no layout, so nothing else feeds it.
+            var gauge = new GUIItemLinearGuage
+            {
+                ItemIndex = 30, MinValue = -20, MaxValue = 20, MinOperatingArea = -5, MaxOperatingArea = 5, transitionValue = 2,
+                infillColorStr = "Multi color", MinColor = Android.Graphics.Color.Blue, AreaColor = Android.Graphics.Color.Green, MaxColor = Android.Graphics.Color.Red,
+            };
+            gauge.Setup(Activity1.act.rtDataHandler, Grid, BTComHandlerTask.SwitchHandler);
+            gauge.Save();
+            Activity1.act.rtDataHandler[30].SetValueFromData(0, Guid.Empty);
+
+            // 0 °C lies 20 steps above the minimum, inside the operating area.
+            Assert.Equal(gauge.AreaColor.ToArgb(), gauge.GetInfillColor().ToArgb());
+        }
+    }
+}
