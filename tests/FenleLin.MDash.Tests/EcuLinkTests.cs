@@ -14,9 +14,6 @@ namespace FenleLin.MDash.Tests
         {
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
-            // The changelog of a fresh install comes up with the first dashboard frame.
-            Shot(phone);
-            phone.Run("click OK");
             phone.Run("tap 1095 40");
             phone.Run("click FenleLin serial:0001");
             phone.Run("click Save and connect");

@@ -36,9 +36,6 @@ namespace FenleLin.MDash.Tests
         public void ForegroundService_ShowsItsNotification_AndScreenOnUnlocksTheDashboard()
         {
             var (phone, _) = TestDevice.Launch();
-            TestDevice.WaitFor(() => !GlobalVars.NewAppVersion);
-            phone.Run("wait 300");
-            phone.Run("click OK");
             phone.Run("long 100 100");
 
             Assert.Contains("NOTIFICATION: FenleLin foreground service", phone.Run("start FenleLinForegroundService"));

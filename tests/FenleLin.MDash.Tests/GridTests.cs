@@ -22,9 +22,6 @@ namespace FenleLin.MDash.Tests
         static Phone OpenDash2(bool freshInstall = true)
         {
             var (phone, _) = TestDevice.Launch(freshInstall);
-            // The changelog of a new version comes up with the first dashboard frame.
-            phone.Run("shot " + ShotFile);
-            phone.Run("click OK");
             phone.Run("long 100 100"); // hides the start log over the dashboard
             phone.Run("tap 470 40");
             return phone;

@@ -29,8 +29,6 @@ namespace FenleLin.MDash.Tests
         {
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
-            Shot(phone);
-            phone.Run("click OK");
             phone.Run("tap 1095 40");
             phone.Run("click FenleLin serial:0001");
             phone.Run("click Save and connect");
@@ -102,8 +100,6 @@ namespace FenleLin.MDash.Tests
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
             phone.Run("tap 680 40");
-            Shot(phone);
-            phone.Run("click OK");
             foreach (int index in new[] { 1, 2, 3, 4, 6, 9 })
             {
                 Logger.AddRTItem(index);
@@ -119,7 +115,7 @@ namespace FenleLin.MDash.Tests
             Assert.Contains(GlobalVars.Texts.ReachedMaxAllowedRTValueInLogger, phone.Run("dump"));
             Assert.DoesNotContain(89, Logger.realtimeDataList.Keys);
             Assert.Equal(GUIItemLogger.maxRTNames, Logger.realtimeDataList.Count);
-            Assert.Single(Logger.realtimeDataList[61].coordinates);
+            Assert.Contains(Logger.realtimeDataList[61].coordinates, c => c.Value == 3000);
         }
     }
 }

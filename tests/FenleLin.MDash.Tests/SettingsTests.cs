@@ -14,13 +14,6 @@ namespace FenleLin.MDash.Tests
         static Phone OpenSettings(bool freshInstall = true)
         {
             var (phone, _) = TestDevice.Launch(freshInstall);
-            if (freshInstall)
-            {
-                // The changelog of a fresh install comes up with the first dashboard frame.
-                TestDevice.WaitFor(() => !GlobalVars.NewAppVersion);
-                phone.Run("wait 300");
-                phone.Run("click OK");
-            }
             phone.Run("long 100 100");
             phone.Run("tap 1095 40");
             return phone;

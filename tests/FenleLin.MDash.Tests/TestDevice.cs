@@ -41,6 +41,12 @@ namespace FenleLin.MDash.Tests
             }
             var phone = new Phone();
             string printed = phone.Launch();
+            if (freshInstall)
+            {
+                // The changelog of a new version comes up with the first dashboard frame.
+                WaitFor(() => !TalreRo.GlobalVars.NewAppVersion);
+                phone.Run("click OK");
+            }
             return (phone, printed);
         }
 

@@ -24,9 +24,6 @@ namespace FenleLin.MDash.Tests
         {
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
-            // The changelog of a fresh install comes up with the first dashboard frame.
-            Shot(phone);
-            phone.Run("click OK");
             ImportVoiceCommands(phone, hotword);
             return phone;
         }
@@ -78,7 +75,6 @@ namespace FenleLin.MDash.Tests
 
             // The fan switch on the dashboard shows On: a tap on it turns the fan off.
             Shot(phone);
-            phone.Run("click OK");
             phone.Run("tap 150 365");
             Assert.True(TestDevice.WaitFor(() => TestDevice.Ecu.SwitchStates[4] == 0));
         }
