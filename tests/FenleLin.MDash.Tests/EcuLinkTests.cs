@@ -26,9 +26,6 @@ namespace FenleLin.MDash.Tests
         public void Dispose()
         {
             TestDevice.Close();
-            // As a new start of the app: demo mode until an ECU is chosen.
-            BTComHandlerTask.OfflineMode = true;
-            BTComHandlerTask.deviceToConnect = null;
         }
 
         [Fact]

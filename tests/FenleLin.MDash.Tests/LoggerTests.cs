@@ -20,8 +20,6 @@ namespace FenleLin.MDash.Tests
         public void Dispose()
         {
             TestDevice.Close();
-            BTComHandlerTask.OfflineMode = true;
-            BTComHandlerTask.deviceToConnect = null;
         }
 
         [Fact]

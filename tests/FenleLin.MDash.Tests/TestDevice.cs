@@ -58,6 +58,9 @@ namespace FenleLin.MDash.Tests
                 DeviceHost.FinishActivity(a);
             }
             DeviceHost.RunUi(50);
+            // As a new start of the app: demo mode until an ECU is chosen.
+            TalreRo.BTComHandlerTask.OfflineMode = true;
+            TalreRo.BTComHandlerTask.deviceToConnect = null;
         }
 
         /// <summary>Runs the UI queue until the condition holds or the time is up.</summary>

@@ -56,8 +56,6 @@ namespace FenleLin.MDash.Tests
         public void Dispose()
         {
             TestDevice.Close();
-            BTComHandlerTask.OfflineMode = true;
-            BTComHandlerTask.deviceToConnect = null;
             Directory.Delete(folder, true);
         }
 
