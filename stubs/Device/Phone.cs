@@ -215,7 +215,8 @@ namespace MDash.Device
         static (View view, string value) FindWithValue(string rest, Func<View, string> text)
         {
             var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            for (int n = words.Length - 1; n >= 1; n--)
+            // A selector alone (n == words.Length) types an empty text.
+            for (int n = words.Length - (words.Length > 1 ? 1 : 0); n >= 1; n--)
             {
                 var v = Find(string.Join(" ", words.Take(n)), text);
                 if (v != null)

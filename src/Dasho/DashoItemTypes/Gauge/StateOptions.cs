@@ -70,9 +70,9 @@ namespace Dasho.DashoItemTypes.Gauge
         {
             TurnOnOffTimer.Stop();
 
-            if (StateActive)
+            if (!targetState)
             {
-                toggleStateActive();
+                toggleStateActive(false);
             }
             else
             {
@@ -109,8 +109,9 @@ namespace Dasho.DashoItemTypes.Gauge
 
             }
 
-            if (newState != StateActive || settingsUpdated)
+            if (newState != targetState || settingsUpdated)
             {
+                targetState = newState;
                 if (settingsUpdated)
                     settingsUpdated = false;
 
@@ -202,6 +203,7 @@ namespace Dasho.DashoItemTypes.Gauge
         }
 
         private bool settingsUpdated;
+        private bool targetState;
     
         public void Clean()
         {

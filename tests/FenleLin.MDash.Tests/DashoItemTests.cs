@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+using System.Xml;
+using Android.StandIn;
+using Android.Widget;
+using Dasho;
+using Dasho.DashoItemTypes;
+using Dasho.DashoItemTypes.Gauge;
+using Xunit;
+
+namespace FenleLin.MDash.Tests
+{
+    public class DashoItemTests : IDisposable
+    {
+        public DashoItemTests()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("start Dasho.DashoActivity");
+            // The first start builds the built-in themes and loads the first one on the screens.
+            Assert.True(TestDevice.WaitFor(() => DashoScreens.Main?.LandscapeScreens.Count > 0 && DashoTypeFactory.AddProps
+                && DashoScreens.LoadingDialog?.IsShowing != true, 30000));
+        }
+
+        public void Dispose() => TestDevice.Close();
+
+        static DashoBase NewElement(int index)
+        {
+            var screen = DashoScreens.Main.LandscapeScreens[0];
+            if (index == DashoScreenType.TYPE_INDEX)
+            {
+                var s = new DashoScreen(DashoActivity.act);
+                s.SelectedDashoType = index;
+                s.DashoType.AddProps();
+                return s;
+            }
+            var item = new DashoItem(DashoActivity.act);
+            item.AddToParent(screen);
+            item.CustomType = DashoBase.DashoTypes.First(t => t.Index == index);
+            item.SelectedDashoType = index;
+            return item;
+        }
+
+        [Theory]
+        [InlineData(-1, "DashoScreenType", "PermissionsAllowAdd", "False")]
+        [InlineData(0, "DashoBoardType", "SelectedVehicleParamater", "61")]
+        [InlineData(1, "DashoEmptyType", "BorderBorderWidth", "7p")]
+        [InlineData(2, "DashoLabel", "SelectedVehicleParamater", "18")]
+        [InlineData(3, "DashoSwitch", "ReturnToOffAfterMillSecs", "2500")]
+        [InlineData(4, "DashoImage", "Url", "res:2131165186")]
+        [InlineData(5, "SettingsButton", "SizeW", "80p")]
+        [InlineData(6, "LauncherButton", "SelectedApp", "1")]
+        [InlineData(7, "CircularGauge", "EditorMaxValue", "8000")]
+        [InlineData(8, "LinearGauge", "EditorMinValue", "-40")]
+        [InlineData(9, "AnalogClock", "ClockringVisible", "False")]
+        [InlineData(10, "DiagnosisButton", "SizeH", "70p")]
+        [InlineData(11, "StateImage", "State1ABCRelation", "1", "State1VPConditionDetailsA", "61**2**3000")]
+        [InlineData(12, "StateImageButton", "ActionType", "3")]
+        public void EachCatalogType_ComesFromTheFactoryAndKeepsItsPropsThroughXml(int index, string typeName, params string[] attributesAndValues)
+        {
+            var item = NewElement(index);
+            Assert.Equal(typeName, item.DashoType.GetType().Name);
+            var ele = item.GetXmlElement(new XmlDocument());
+            for (int i = 0; i < attributesAndValues.Length; i += 2)
+            {
+                Assert.True(ele.HasAttribute(attributesAndValues[i]), attributesAndValues[i]);
+                ele.SetAttribute(attributesAndValues[i], attributesAndValues[i + 1]);
+            }
+
+            // Loaded as a duplicate is: the index first, then the attributes.
+            var copy = NewElement(index);
+            copy.LoadXmlElement(ele);
+            copy.DashoType.AfterSettingsSave();
+            var saved = copy.GetXmlElement(new XmlDocument());
+            for (int i = 0; i < attributesAndValues.Length; i += 2)
+            {
+                Assert.Equal(attributesAndValues[i + 1], saved.GetAttribute(attributesAndValues[i]));
+            }
+        }
+
+        static StateOptions NewState()
+        {
+            var state = new StateOptions(DashoActivity.act, new FrameLayout(DashoActivity.act));
+            state.Init(null);
+            foreach (var c in new[] { state.VPConditionDetailsA, state.VPConditionDetailsB, state.VPConditionDetailsC })
+            {
+                c.Relation = 2;
+                c.Value = 0;
+            }
+            return state;
+        }
+
+        /// <summary>A new value of the condition's parameter, as the polling thread hands it on.</summary>
+        static void Feed(VPConditionDetails condition, double value)
+        {
+            condition.Listener.Invoke(value);
+            DeviceHost.RunUi(10);
+        }
+
+        [Fact]
+        public void StateImageConditions_FollowTheirRelationAndCombination()
+        {
+            var state = NewState();
+            var a = state.VPConditionDetailsA;
+            a.Value = 3000;
+            // Relations 0..5 are ==, !=, >, <, >=, <= (the editor lists them in that order).
+            bool[][] expected =
+            {
+                new[] { false, true, false }, new[] { true, false, true }, new[] { false, false, true },
+                new[] { true, false, false }, new[] { false, true, true }, new[] { true, true, false },
+            };
+            for (int relation = 0; relation < 6; relation++)
+            {
+                a.Relation = relation;
+                var results = new[] { 2000, 3000, 4000 }.Select(v => { Feed(a, v); return a.ConditionResult; });
+                Assert.Equal(expected[relation], results.ToArray());
+            }
+
+            a.Relation = 2;
+            a.Value = 0;
+            Feed(a, 0);
+            var conditions = new[] { state.VPConditionDetailsA, state.VPConditionDetailsB, state.VPConditionDetailsC };
+            Func<bool, bool, bool, bool>[] combinations =
+            {
+                (x, y, z) => false, (x, y, z) => x, (x, y, z) => x || y, (x, y, z) => x && y,
+                (x, y, z) => x || y || z, (x, y, z) => x && y && z,
+            };
+            // Each step turns one condition over, so every step is an event, and the steps pass all eight cases.
+            int[] gray = { 1, 3, 2, 6, 7, 5, 4, 0 };
+            int current = 0;
+            for (int relation = 0; relation < 6; relation++)
+            {
+                state.ABCRelation = relation;
+                foreach (int next in gray)
+                {
+                    int changed = Enumerable.Range(0, 3).First(i => ((current ^ next) >> i & 1) == 1);
+                    Feed(conditions[changed], next >> changed & 1);
+                    current = next;
+                    Assert.True(combinations[relation]((next & 1) == 1, (next & 2) == 2, (next & 4) == 4) == state.StateActive,
+                        $"combination {relation}, conditions {next}");
+                }
+            }
+        }
+
+        [Fact]
+        public void StateImageDelaysAndFlash_FollowTheLastConditionResult()
+        {
+            var state = NewState();
+            var a = state.VPConditionDetailsA;
+            state.ABCRelation = 1;
+            state.TurnOnAfter = 300;
+            state.TurnOffAfter = 300;
+
+            Feed(a, 1);
+            Assert.False(state.StateActive);
+            Assert.True(TestDevice.WaitFor(() => state.StateActive, 2000));
+            Feed(a, 0);
+            Assert.True(state.StateActive);
+            Assert.True(TestDevice.WaitFor(() => !state.StateActive, 2000));
+
+            // A condition that drops within the delay leaves the state off.
+            Feed(a, 1);
+            Feed(a, 0);
+            Assert.False(TestDevice.WaitFor(() => state.StateActive, 800));
+
+            // Flashing goes on while the condition holds and ends with it, in whichever half it is.
+            state.TurnOnAfter = 0;
+            state.TurnOffAfter = 0;
+            state.FlashOption = 2;
+            Feed(a, 1);
+            Assert.True(TestDevice.WaitFor(() => state.StateActive, 2000));
+            Assert.True(TestDevice.WaitFor(() => !state.StateActive, 2000));
+            Feed(a, 0);
+            Assert.False(TestDevice.WaitFor(() => state.StateActive, 1000));
+        }
+    }
+}
