@@ -149,6 +149,14 @@ namespace Dasho.Common.GroupList
             return item;
         }
 
+        // A pooled control is handed to the next editor: it starts with nothing selected.
+        public override void Clear()
+        {
+            base.Clear();
+            itempos = -1;
+            grouppos = -1;
+        }
+
         public ItemsGroup SelectedGroup()
         {
             //Return selected group
