@@ -241,17 +241,20 @@ namespace Dasho
                         {
                             // Elements with nested children load on the calling thread, so their
                             // subtree is built in order. Leaf elements are loaded in a thread-pool
-                            // task.
+                            // task. Whether the factory gave the type its props is read now, before
+                            // a load that ends switches the factory's flag on.
+                            bool factoryGaveProps = DashoTypeFactory.AddProps;
                             if (item.HasChildNodes)
                             {
                                 try
                                 {
                                     // Recording the GUID makes a later assignment of the same
                                     // index and custom type return early in setType. AddProps runs
-                                    // first so the property list exists for LoadXmlElement to
-                                    // fill, and AfterSettingsSave then applies the loaded values.
+                                    // first (unless the factory already gave the type its props)
+                                    // so the property list exists for LoadXmlElement to fill, and
+                                    // AfterSettingsSave then applies the loaded values.
                                     dashoItem.SelectedCustomTypeGUID = dashoItem.CustomType.GUID;
-                                    dashoItem.DashoType.AddProps();
+                                    if (!factoryGaveProps) dashoItem.DashoType.AddProps();
                                     dashoItem.LoadXmlElement(item);
                                     dashoItem.DashoType.AfterSettingsSave();
                                     // Each item that loads without error advances the shared
@@ -269,7 +272,7 @@ namespace Dasho
                                     try
                                     {
                                         dashoItem.SelectedCustomTypeGUID = dashoItem.CustomType.GUID;
-                                        dashoItem.DashoType.AddProps();
+                                        if (!factoryGaveProps) dashoItem.DashoType.AddProps();
                                         dashoItem.LoadXmlElement(item);
                                         dashoItem.DashoType.AfterSettingsSave();
                                         DashoScreens.IncreaseLoadingProgeressAndClose(1);

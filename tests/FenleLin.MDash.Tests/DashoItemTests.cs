@@ -77,6 +77,23 @@ namespace FenleLin.MDash.Tests
             }
         }
 
+        [Fact]
+        public void ACopiedBoard_GivesItsChildEachPropOnce()
+        {
+            var board = NewElement(0);
+            var child = new DashoItem(DashoActivity.act);
+            child.AddToParent(board);
+            child.CustomType = DashoBase.DashoTypes.First(t => t.Index == 2);
+            child.SelectedDashoType = 2;
+            child.X.Set("40p");
+
+            // Loaded as a duplicate is; the child loads in the background.
+            var copy = NewElement(0);
+            copy.LoadXmlElement(board.GetXmlElement(new XmlDocument()));
+            Assert.True(TestDevice.WaitFor(() => copy.Items.Count == 1 && copy.Items[0].X.Get("p") == 40));
+            Assert.Equal(child.DashoType.Props.Count, copy.Items[0].DashoType.Props.Count);
+        }
+
         static StateOptions NewState()
         {
             var state = new StateOptions(DashoActivity.act, new FrameLayout(DashoActivity.act));
