@@ -2,8 +2,12 @@
  * Background link to the ECU, run like an AsyncTask: Execute starts the loop on its own thread and
  * Cancel(true) ends it. The loop connects to deviceToConnect over Bluetooth (RFCOMM, serial port
  * profile) or, with OfflineMode, runs the demo, which feeds values computed over time through the
- * same decoders. A new deviceToConnect or OfflineMode is picked up while running. A device that the
- * phone has not paired is paired first (BTComHandlerTask.2.cs).
+ * same decoders. A new deviceToConnect or OfflineMode is picked up while running.
+ *
+ * Pairing: the task registers DeviceDiscoveredReceiver for the app's life. When the chosen ECU is not
+ * paired, the task looks for it (discovery). Once the receiver reports it (OnNewDevice), the task sets
+ * PIN and bonds it, and the receiver answers the pairing request with that PIN once. The link is tried
+ * again after each attempt, as for a lost link.
  *
  * Frame (both ways): [type:1][length:2 LE][payload][crc:2 LE]; crc = ECUComCRC32.Get_CRC_Lower16 over
  * type, length and payload. Frames with a bad crc are dropped.
@@ -29,11 +33,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.Bluetooth;
+using Android.Content;
 using Android.OS;
 
 namespace TalreRo
 {
-    public partial class BTComHandlerTask
+    public class BTComHandlerTask
     {
         #region Statics
         public enum ConnectionStatus
@@ -58,6 +63,9 @@ namespace TalreRo
 
         static readonly Java.Util.UUID SerialPortUUID = Java.Util.UUID.FromString("00001101-0000-1000-8000-00805F9B34FB");
         static BTComHandlerTask running;
+        // PIN of the ECU's Bluetooth module.
+        const string PairingPin = "1234";
+        static DeviceDiscoveredReceiver discoveredReceiver;
         #endregion
 
         #region Fields
@@ -400,6 +408,43 @@ namespace TalreRo
             int left = CycleMs - (int)(DateTime.Now - start).TotalMilliseconds;
             if (left > 0)
                 Thread.Sleep(left);
+        }
+        #endregion
+
+        #region Pairing
+        void RegisterDiscoveredReceiver()
+        {
+            if (discoveredReceiver != null)
+                return;
+            discoveredReceiver = new DeviceDiscoveredReceiver(act);
+            var filter = new IntentFilter(BluetoothDevice.ActionFound);
+            filter.AddAction(BluetoothDevice.ActionPairingRequest);
+            filter.AddAction(BluetoothDevice.ActionBondStateChanged);
+            filter.AddAction(BluetoothAdapter.ActionDiscoveryFinished);
+            act.ApplicationContext.RegisterReceiver(discoveredReceiver, filter);
+            DeviceDiscoveredReceiver.OnNewDevice += NewDevice;
+        }
+
+        // Throws while the device is not paired, so that the task tries again later.
+        static void PairFirst(BluetoothDevice device)
+        {
+            if (device.BondState == Bond.Bonded)
+                return;
+            if (device.BondState == Bond.None && !btAdapter.IsDiscovering)
+            {
+                DeviceDiscoveredReceiver.AdressToConnect = device.Address;
+                btAdapter.StartDiscovery();
+            }
+            throw new IOException((device.Name ?? device.Address) + " is not paired, pairing");
+        }
+
+        static void NewDevice(object sender, BluetoothDevice device)
+        {
+            if (device.Address != DeviceDiscoveredReceiver.AdressToConnect || device.BondState != Bond.None)
+                return;
+            btAdapter.CancelDiscovery();
+            PIN = PairingPin;
+            device.CreateBond();
         }
         #endregion
     }

@@ -154,6 +154,7 @@ namespace TalreRo
                     {
                         mainView.act.AddLog($"Exporting log");
                         ItemLogger.ExportToCSV();
+                        ItemLogger.ResetGraphs();
                     }
                     catch (Exception)
                     {

@@ -239,13 +239,6 @@ namespace TalreRo
 		{
 			DrawShadow(StaticLayer);
 		}
-
-		// Hooks of the direct canvas drawing that only GUIItemSmallGauge (not in use) builds on
-		protected Android.Graphics.Path ItemPath;
-		protected Android.Graphics.Region BorderRegion;
-		protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
-		protected virtual void DrawStaticParts(Android.Graphics.Canvas canvas) { }
-		public virtual void Test() { }
 	}
 
 	public class NeedleTypeClass

@@ -419,7 +419,7 @@ namespace TalreRo
 
                 if (Colors.Count > 0)
                 {
-                    if (rtDataHandler[ItemIndex].Value >= Colors.Count)
+                    if (valueIndex >= Colors.Count)
                         return Colors.Last();
                     else
                         return Colors[valueIndex];

@@ -1459,7 +1459,6 @@ namespace TalreRo
                 {
                     using (var csv = new CsvHelper.CsvWriter(streamWriter, csvconfig, false))
                     {
-                        csv.WriteField("Time");
                         for (j = 0; j < values.Count; j++)
                         {
                             var item = values[j];
@@ -1472,7 +1471,6 @@ namespace TalreRo
 
                         for (var i = 0; i < lenght; i++)
                         {
-                            csv.WriteField(realtimeDataList[values[0].Index].coordinates[i].TimeStamp.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture));
                             for (j = 0; j < values.Count; j++)
                             {
                                 var key = values[j].Index;

@@ -94,6 +94,23 @@ namespace FenleLin.MDash.Tests
             Assert.Equal(child.DashoType.Props.Count, copy.Items[0].DashoType.Props.Count);
         }
 
+        [Fact]
+        public void ALoadedEmptyBox_KeepsItsBackground()
+        {
+            var board = NewElement(0);
+            var box = new DashoItem(DashoActivity.act);
+            box.AddToParent(board);
+            box.CustomType = DashoBase.DashoTypes.First(t => t.Index == 1);
+            box.SelectedDashoType = 1;
+            box.DashoType.BackBG.BackgroundColor = Android.Graphics.Color.DarkGreen;
+
+            var copy = NewElement(0);
+            copy.LoadXmlElement(board.GetXmlElement(new XmlDocument()));
+            Assert.True(TestDevice.WaitFor(() => copy.Items.Count == 1
+                && copy.Items[0].DashoType.BackBG.BackgroundColor == Android.Graphics.Color.DarkGreen));
+            Assert.Same(copy.Items[0].BorderView, copy.Items[0].DashoType.BackBG.ImageView.Parent);
+        }
+
         static StateOptions NewState()
         {
             var state = new StateOptions(DashoActivity.act, new FrameLayout(DashoActivity.act));

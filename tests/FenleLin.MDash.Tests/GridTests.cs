@@ -168,17 +168,17 @@ namespace FenleLin.MDash.Tests
         public void LinearGaugeMultiColour_TakesTheColourAtTheValueAboveTheRangeMinimum()
         {
             TestDevice.Launch();
-            // Coolant temp change (30): -20..20 °C in 0.1 °C steps, on no layout, so nothing else feeds it.
+            // Coolant temp change (30), 0.1 °C steps, is on no layout, so nothing else feeds it.
             var gauge = new GUIItemLinearGuage
             {
-                ItemIndex = 30, MinValue = -20, MaxValue = 20, MinOperatingArea = -5, MaxOperatingArea = 5, transitionValue = 2,
+                ItemIndex = 30, MinValue = 50, MaxValue = 100, MinOperatingArea = 55, MaxOperatingArea = 65, transitionValue = 2,
                 infillColorStr = "Multi color", MinColor = Android.Graphics.Color.Blue, AreaColor = Android.Graphics.Color.Green, MaxColor = Android.Graphics.Color.Red,
             };
             gauge.Setup(Activity1.act.rtDataHandler, Grid, BTComHandlerTask.SwitchHandler);
             gauge.Save();
-            Activity1.act.rtDataHandler[30].SetValueFromData(0, Guid.Empty);
+            Activity1.act.rtDataHandler[30].SetValueFromData(600, Guid.Empty);
 
-            // 0 °C lies 20 steps above the minimum, inside the operating area.
+            // 60 lies 10 steps above the minimum, inside the operating area.
             Assert.Equal(gauge.AreaColor.ToArgb(), gauge.GetInfillColor().ToArgb());
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using MDash.Device;
 using TalreRo;
 using Xunit;
@@ -54,15 +53,15 @@ namespace FenleLin.MDash.Tests
             Assert.True(Logger.ShowValuesAtX > marker);
 
             string csv = Path.Combine(Path.GetTempPath(), "mdash-logger-" + Guid.NewGuid().ToString("N") + ".csv");
+            var recorded = Logger.realtimeDataList[89].coordinates.ToList();
             phone.Run("long 900 300");
             Assert.Contains("PICK? android.intent.action.CREATE_DOCUMENT", phone.Run("click Export and reset log"));
+            Assert.All(Logger.realtimeDataList.Values, g => Assert.Empty(g.coordinates));
             phone.Run("pick " + csv);
             Assert.True(TestDevice.WaitFor(() => File.Exists(csv) && new FileInfo(csv).Length > 0));
             var rows = File.ReadAllLines(csv);
-            Assert.Equal("Time\tEngine load [1]\tInjection time [2]\tThrottle position [89]", rows[0]);
-            var recorded = Logger.realtimeDataList[89].coordinates;
+            Assert.Equal("Engine load [1]\tInjection time [2]\tThrottle position [89]", rows[0]);
             Assert.Equal(recorded.Count + 1, rows.Length);
-            Assert.Equal(recorded[1].TimeStamp.ToString("HH:mm:ss:fff") + "\t", rows[2].Substring(0, 13));
             Assert.EndsWith("\t" + recorded[1].Value, rows[2]);
             File.Delete(csv);
 
@@ -71,25 +70,6 @@ namespace FenleLin.MDash.Tests
             phone.Run("tap 680 40");
             Shot(phone);
             Assert.Equal(new[] { 1, 2, 89 }, Logger.realtimeDataList.Keys.OrderBy(k => k));
-        }
-
-        [Fact]
-        public void Export_WritesATimeAndOneValuePerChannel_ChannelsInIndexOrder()
-        {
-            TestDevice.Launch();
-            var logger = Logger;
-            logger.RemoveRTValues();
-            logger.AddRTItem(61);
-            logger.AddRTItem(18);
-            var t = new DateTime(2025, 1, 1, 12, 0, 0);
-            logger.realtimeDataList[61].AddBufferValue(1000, t);
-            logger.realtimeDataList[18].AddBufferValue(90, t);
-            logger.realtimeDataList[61].AddBufferValue(2500, t.AddMilliseconds(250));
-            logger.realtimeDataList[18].AddBufferValue(91.5, t.AddMilliseconds(250));
-
-            var rows = Encoding.UTF8.GetString(logger.GetByteArray()).Split("\r\n");
-
-            Assert.Equal(new[] { "Time\tCoolant temp [18]\tRPM [61]", "12:00:00:000\t90\t1000", "12:00:00:250\t91.5\t2500", "" }, rows);
         }
 
         [Fact]

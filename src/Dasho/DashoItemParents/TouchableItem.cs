@@ -63,7 +63,7 @@ namespace Dasho.DashoItemParents
             if (Parent == parent)
                 return;
 
-            RemoveFromParent(false);
+            if (Parent != null) RemoveFromParent(false);
             parent.AddView(this);
         }
 

@@ -106,7 +106,7 @@ namespace Dasho.DashoItemTypes
     {
       if (vParams == null)
       {
-        vParams = Activity1.act.rtDataHandler.GetRTGroupWithChildsList(RealtimeDataHandler.RTGroupItem.GroupClassEnum.Any).Cast<object>().ToList();
+        vParams = Activity1.act.rtDataHandler.GetRTGroupWithChildsList().Cast<object>().ToList();
       }
     }
 
