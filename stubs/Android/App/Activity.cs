@@ -163,7 +163,6 @@ namespace Android.App
             NotificationManager.Show(notification);
         }
 
-        public void StopSelf() => DeviceHost.StopService(this);
     }
 
     public enum StartCommandResult

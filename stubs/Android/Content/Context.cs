@@ -2,7 +2,6 @@
 // context shares the same resources, preferences, files, receivers and system services.
 // The UI members (StartActivity) are in App/ContextUi.cs.
 using System;
-using System.IO;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.StandIn;
@@ -69,23 +68,6 @@ namespace Android.Content
 
         public Permission CheckSelfPermission(string permission) => DeviceHost.IsGranted(permission) ? Permission.Granted : Permission.Denied;
 
-        #region Files
-
-        public Java.IO.File FilesDir => AppDir("files");
-
-        public Java.IO.File CacheDir => AppDir("cache");
-
-        public Java.IO.File GetExternalFilesDir(string type) => AppDir(type == null ? "external" : Path.Combine("external", type));
-
-        static Java.IO.File AppDir(string name)
-        {
-            var dir = new Java.IO.File(Path.Combine(DeviceHost.DataDir, name));
-            dir.Mkdirs();
-            return dir;
-        }
-
-        #endregion
-
         #region Services
 
         /// <summary>Starts the app's service named by the intent's component (OnCreate once, then OnStartCommand).</summary>
@@ -99,8 +81,6 @@ namespace Android.Content
             DeviceHost.Post(() => DeviceHost.StartService(type, service));
             return service.Component;
         }
-
-        public ComponentName StartForegroundService(Intent service) => StartService(service);
 
         #endregion
     }

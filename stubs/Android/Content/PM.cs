@@ -181,7 +181,6 @@ namespace Android.Content.PM
                 .ToList();
         }
 
-        public string GetApplicationLabel(ApplicationInfo info) => LabelOf(info?.PackageName);
 
         /// <summary>A plain square in a colour of its own for each app.</summary>
         public Drawable GetApplicationIcon(string packageName)

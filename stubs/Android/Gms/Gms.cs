@@ -207,7 +207,6 @@ namespace Android.Gms.Wearable
     {
         string Path { get; }
         string SourceNodeId { get; }
-        int RequestId { get; }
         byte[] GetData();
     }
 
@@ -225,8 +224,6 @@ namespace Android.Gms.Wearable
     public partial interface INode
     {
         string Id { get; }
-        string DisplayName { get; }
-        bool IsNearby { get; }
     }
 
     public partial interface INodeApiGetConnectedNodesResult : IResult
@@ -275,9 +272,7 @@ namespace Android.Gms.Wearable
 
         public void PutBoolean(string key, bool value) => Put(key, value);
         public void PutDouble(string key, double value) => Put(key, value);
-        public void PutFloat(string key, float value) => Put(key, value);
         public void PutInt(string key, int value) => Put(key, value);
-        public void PutLong(string key, long value) => Put(key, value);
         public void PutString(string key, string value) => Put(key, value);
 
         public override string ToString() =>
@@ -328,7 +323,6 @@ namespace Android.Gms.Wearable
 
         public string Path { get; }
         public string SourceNodeId { get; }
-        public int RequestId => 0;
         public byte[] GetData() => data;
     }
 
@@ -337,12 +331,9 @@ namespace Android.Gms.Wearable
         public Node(int n)
         {
             Id = "watch" + n;
-            DisplayName = "Watch " + n;
         }
 
         public string Id { get; }
-        public string DisplayName { get; }
-        public bool IsNearby => true;
     }
 
     sealed class MessageApiImpl : Java.Lang.Object, IMessageApi

@@ -523,14 +523,6 @@ namespace Android.StandIn
             return s;
         }
 
-        public static void StopService(Android.App.Service s)
-        {
-            if (services.Remove(s))
-            {
-                RunGuarded(s.OnDestroy);
-            }
-        }
-
         /// <summary>A non-abstract type of the app assignable to baseType, by full name, short name or manifest name.</summary>
         public static Type FindType(string name, Type baseType)
         {

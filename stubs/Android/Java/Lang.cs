@@ -61,10 +61,6 @@ namespace Java.Lang
         public override double DoubleValue() => value;
         protected override object Boxed => value;
 
-        public static Integer ValueOf(int value) => new Integer(value);
-
-        public static int ParseInt(string s) => int.Parse(s, CultureInfo.InvariantCulture);
-
         /// <summary>Unsigned lower-case hex as in Java: -16777216 gives "ff000000".</summary>
         public static string ToHexString(int value) => ((uint)value).ToString("x");
     }
@@ -158,11 +154,7 @@ namespace Java.Lang
 
         public string Name { get; set; }
 
-        public bool Daemon { get; set; }
-
         public bool IsAlive => thread?.IsAlive ?? false;
-
-        public bool IsInterrupted => interrupted;
 
         public virtual void Run()
         {
@@ -205,14 +197,6 @@ namespace Java.Lang
             thread?.Interrupt();
         }
 
-        public static bool Interrupted()
-        {
-            var t = CurrentThread();
-            bool was = t.interrupted;
-            t.interrupted = false;
-            return was;
-        }
-
         public static Thread CurrentThread() => current.Value ??= new Thread { Name = System.Threading.Thread.CurrentThread.Name };
 
         public void Join() => thread?.Join();
@@ -235,8 +219,6 @@ namespace Java.Lang
     public static partial class JavaSystem
     {
         public static long CurrentTimeMillis() => System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-
-        public static long NanoTime() => (long)(System.Diagnostics.Stopwatch.GetTimestamp() * (1e9 / System.Diagnostics.Stopwatch.Frequency));
     }
 
     public partial class Throwable : System.Exception
@@ -246,8 +228,6 @@ namespace Java.Lang
         public Throwable(string message) : base(message) { }
 
         public Throwable(string message, Throwable cause) : base(message, cause) { }
-
-        public void PrintStackTrace() => System.Console.Error.WriteLine(ToString());
     }
 
     public partial class Exception : Throwable

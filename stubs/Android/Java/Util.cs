@@ -59,19 +59,11 @@ namespace Java.Util.Concurrent
 
         TimeUnit(long nanos) { this.nanos = nanos; }
 
-        public static TimeUnit Nanoseconds { get; } = new TimeUnit(1);
-        public static TimeUnit Microseconds { get; } = new TimeUnit(1_000);
-        public static TimeUnit Milliseconds { get; } = new TimeUnit(1_000_000);
         public static TimeUnit Seconds { get; } = new TimeUnit(1_000_000_000);
-        public static TimeUnit Minutes { get; } = new TimeUnit(60_000_000_000);
-        public static TimeUnit Hours { get; } = new TimeUnit(3_600_000_000_000);
-        public static TimeUnit Days { get; } = new TimeUnit(86_400_000_000_000);
 
         long To(long duration, long unitNanos) => nanos >= unitNanos ? duration * (nanos / unitNanos) : duration / (unitNanos / nanos);
 
-        public long ToNanos(long duration) => To(duration, 1);
         public long ToMillis(long duration) => To(duration, 1_000_000);
-        public long ToSeconds(long duration) => To(duration, 1_000_000_000);
     }
 }
 

@@ -47,12 +47,6 @@ namespace Android.Locations
 
         public abstract partial class Callback : Java.Lang.Object
         {
-            public virtual void OnStarted() { }
-
-            public virtual void OnStopped() { }
-
-            public virtual void OnFirstFix(int ttffMillis) { }
-
             public virtual void OnSatelliteStatusChanged(GnssStatus status) { }
         }
     }

@@ -49,21 +49,13 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
 
-        /// <summary>file:///absolute/path with each segment encoded.</summary>
-        public static Uri FromFile(Java.IO.File file) =>
-            new Uri("file://" + string.Join("/", file.AbsolutePath.Split('/').Select(System.Uri.EscapeDataString)));
-
         static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s);
 
         public string Scheme { get; }
 
         public bool IsOpaque { get; }
 
-        public bool IsHierarchical => !IsOpaque;
-
         public string EncodedSchemeSpecificPart { get; }
-
-        public string SchemeSpecificPart => Decode(EncodedSchemeSpecificPart);
 
         public string EncodedAuthority { get; }
 
@@ -76,8 +68,6 @@ namespace Android.Net
         public string Path => Decode(EncodedPath);
 
         public string EncodedQuery { get; }
-
-        public string Query => Decode(EncodedQuery);
 
         public string EncodedFragment { get; }
 

@@ -14,7 +14,6 @@ namespace Android.Util
             return msg?.Length ?? 0;
         }
 
-        public static int Verbose(string tag, string msg) => Print('V', tag, msg);
 
         public static int Debug(string tag, string msg) => Print('D', tag, msg);
 
@@ -64,23 +63,6 @@ namespace Android.Util
         Pt = 3,
         In = 4,
         Mm = 5,
-    }
-
-    public partial class TypedValue : Java.Lang.Object
-    {
-        /// <summary>The value in pixels for the unit on a screen with these metrics.</summary>
-        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
-        {
-            switch (unit)
-            {
-                case ComplexUnitType.Dip: return value * metrics.Density;
-                case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
-                case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
-                case ComplexUnitType.In: return value * metrics.Xdpi;
-                case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
-                default: return value;
-            }
-        }
     }
 
     public partial interface IAttributeSet

@@ -42,8 +42,6 @@ namespace Android.Views
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
-            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
 
             public void SetMargins(int left, int top, int right, int bottom)
             {
@@ -55,7 +53,6 @@ namespace Android.Views
         internal View[] Children { get { lock (children) return children.ToArray(); } }
         public int ChildCount { get { lock (children) return children.Count; } }
         public View GetChildAt(int index) { lock (children) return index >= 0 && index < children.Count ? children[index] : null; }
-        public int IndexOfChild(View child) { lock (children) return children.IndexOf(child); }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
@@ -91,7 +88,6 @@ namespace Android.Views
             if (removed) Detach(view);
         }
 
-        public virtual void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
 
         public virtual void RemoveAllViews()
         {

@@ -299,7 +299,6 @@ namespace Android.Widget
     public partial class ImageView : View
     {
         Bitmap bitmap;
-        Drawable drawable;
         int resource;
         ColorFilter colorFilter;
 
@@ -308,13 +307,11 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public void SetImageResource(int resId) { Clear(); resource = resId; }
-        public void SetImageBitmap(Bitmap bm) { Clear(); bitmap = bm; }
-        public void SetImageDrawable(Drawable d) { Clear(); drawable = d; }
         public void SetColorFilter(Color color) => colorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
 
         void Clear()
         {
-            bitmap = null; drawable = null; resource = 0;
+            bitmap = null; resource = 0;
         }
 
         Bitmap Image
@@ -326,12 +323,12 @@ namespace Android.Widget
                     try { bitmap = BitmapFactory.DecodeResource(Resources, resource); }
                     catch (Exception) { resource = 0; }
                 }
-                return bitmap ?? (drawable as BitmapDrawable)?.Bitmap;
+                return bitmap;
             }
         }
 
-        internal override int ContentWidth() => Image?.Width ?? Math.Max(0, drawable?.IntrinsicWidth ?? 0);
-        internal override int ContentHeight(int widthMeasureSpec) => Image?.Height ?? Math.Max(0, drawable?.IntrinsicHeight ?? 0);
+        internal override int ContentWidth() => Image?.Width ?? 0;
+        internal override int ContentHeight(int widthMeasureSpec) => Image?.Height ?? 0;
 
         // Scaled to fit inside the padding, keeping its aspect ratio, centred (FitCenter).
         protected override void OnDraw(Canvas canvas)
@@ -347,11 +344,6 @@ namespace Android.Widget
                 var paint = new Paint { AntiAlias = true };
                 paint.SetColorFilter(colorFilter);
                 canvas.DrawBitmap(bm, null, new Rect(x, y, x + dw, y + dh), paint);
-            }
-            else if (drawable != null)
-            {
-                drawable.SetBounds(x, y, x + dw, y + dh);
-                drawable.Draw(canvas);
             }
         }
     }
