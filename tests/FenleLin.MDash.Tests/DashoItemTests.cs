@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using Android.StandIn;
@@ -6,15 +7,18 @@ using Android.Widget;
 using Dasho;
 using Dasho.DashoItemTypes;
 using Dasho.DashoItemTypes.Gauge;
+using MDash.Device;
 using Xunit;
 
 namespace FenleLin.MDash.Tests
 {
     public class DashoItemTests : IDisposable
     {
+        readonly Phone phone;
+
         public DashoItemTests()
         {
-            var (phone, _) = TestDevice.Launch();
+            (phone, _) = TestDevice.Launch();
             phone.Run("start Dasho.DashoActivity");
             // The first start builds the built-in themes and loads the first one on the screens.
             Assert.True(TestDevice.WaitFor(() => DashoScreens.Main?.LandscapeScreens.Count > 0 && DashoTypeFactory.AddProps
@@ -38,6 +42,76 @@ namespace FenleLin.MDash.Tests
             item.CustomType = DashoBase.DashoTypes.First(t => t.Index == index);
             item.SelectedDashoType = index;
             return item;
+        }
+
+        static DashoScreen Screen => DashoScreens.Main.LandscapeScreens[0];
+
+        static int ItemsOnScreen1 => DashoScreens.Main.LandscapeScreens.FirstOrDefault()?.Items.Count ?? 0;
+
+        // The "Coolant temp" label of the Classic theme's first screen, 204x176 at 537,96.
+        static DashoBase CoolantLabel => Screen.Items.Single(i => (int)i.GetX() == 537 && (int)i.GetY() == 96);
+
+        static string PropsBesidesPlace(DashoBase item)
+        {
+            var ele = item.GetXmlElement(new XmlDocument());
+            ele.RemoveAttribute("PositionX");
+            ele.RemoveAttribute("PositionY");
+            return ele.OuterXml;
+        }
+
+        [Fact]
+        public void ItemMenu_Duplicate_AddsACopyWithTheSameProps()
+        {
+            var label = CoolantLabel;
+            var items = Screen.Items.ToList();
+            phone.Run("long 600 150");
+            phone.Run("click Duplicate");
+
+            var copy = Screen.Items.Except(items).Single();
+            Assert.True(TestDevice.WaitFor(() => PropsBesidesPlace(copy) == PropsBesidesPlace(label)));
+        }
+
+        [Fact]
+        public void EditHandles_ADragMovesTheItemByTheSwipe_AndTheScaleHandleResizesIt()
+        {
+            var label = CoolantLabel;
+            float x = label.X.Get("p"), y = label.Y.Get("p"), w = label.W.Get("p");
+            phone.Run("long 600 150");
+            phone.Run("click Edit mode off"); // the button names the state it leaves
+            phone.Run("swipe 600 150 700 250");
+            Assert.Equal((100, 100), (Math.Round(label.X.Get("p") - x), Math.Round(label.Y.Get("p") - y)));
+
+            phone.Run("swipe 817 348 917 448"); // the scale handle, at the bottom right corner
+            Assert.InRange(label.W.Get("p") - w, 99, 101);
+        }
+
+        [Fact]
+        public void MainSettings_ExportedThemeIsImported_AndChoosingItBringsBackItsScreens()
+        {
+            phone.Run("long 600 150");
+            phone.Run("click Duplicate");
+            Assert.True(TestDevice.WaitFor(() => ItemsOnScreen1 == 11));
+            string file = Path.Combine(Path.GetTempPath(), "mdash-" + Guid.NewGuid().ToString("N") + ".mdecu");
+
+            phone.Run("tap 1228 33"); // the settings button
+            phone.Run("click Export");
+            phone.Run("type #Username My theme");
+            phone.Run("click OK");
+            phone.Run("pick " + file);
+            Assert.True(TestDevice.WaitFor(() => File.Exists(file) && new FileInfo(file).Length > 0));
+            phone.Run("click Import");
+            phone.Run("pick " + file);
+            Assert.True(TestDevice.WaitFor(() => phone.Run("dump").Contains("of 7")));
+            phone.Run("select Theme 2"); // Race
+            phone.Run("click Save");
+            Assert.True(TestDevice.WaitFor(() => ItemsOnScreen1 == 7, 15000));
+
+            phone.Run("tap 1228 265"); // Race's settings button
+            phone.Run("select Theme 6");
+            Assert.Contains("\"My theme\" of 7", phone.Run("dump"));
+            phone.Run("click Save");
+            Assert.True(TestDevice.WaitFor(() => ItemsOnScreen1 == 11, 15000));
+            File.Delete(file);
         }
 
         [Theory]

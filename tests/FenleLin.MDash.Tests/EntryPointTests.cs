@@ -46,25 +46,18 @@ namespace FenleLin.MDash.Tests
         }
 
         [Fact]
-        public void PairingRequest_IsAnsweredWithThePinOnce_AndOnlyForTheEcu()
+        public void AnUnpairedEcuToConnectOnStart_IsPairedWithThePin_AndConnected()
         {
-            var (phone, _) = TestDevice.Launch();
-            var ecu = BTComHandlerTask.btAdapter.GetRemoteDevice(TestDevice.EcuMac);
-            var stranger = BTComHandlerTask.btAdapter.GetRemoteDevice("00:11:22:33:44:99");
-            void Request(BluetoothDevice d)
-            {
-                DeviceHost.SendBroadcast(new Intent(BluetoothDevice.ActionPairingRequest).PutExtra(BluetoothDevice.ExtraDevice, d));
-                phone.Run("wait 100");
-            }
-            BTComHandlerTask.PIN = "1234";
+            TestDevice.Launch();
+            Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private).Edit()
+                .PutString("LastMAC", TestDevice.UnpairedEcuMac).PutBoolean("AutoConnect", true).Commit();
 
-            Request(stranger);
-            Assert.Equal("1234", BTComHandlerTask.PIN);
-            Request(ecu);
-            Assert.Equal(string.Empty, BTComHandlerTask.PIN);
-            Request(ecu);
+            var (phone, _) = TestDevice.Launch(freshInstall: false);
 
-            Assert.Single(Regex.Matches(phone.Run("dump"), "Paring to FenleLin_0001 with 1234"));
+            Assert.True(TestDevice.WaitFor(() => Activity1.act.HaveECUVersion, 15000));
+            Assert.Equal(TestDevice.UnpairedEcuMac, BTComHandlerTask.deviceToConnect.Address);
+            Assert.Equal(Bond.Bonded, BTComHandlerTask.deviceToConnect.BondState);
+            Assert.Single(Regex.Matches(phone.Run("dump"), "Paring to FenleLin_0002"));
         }
     }
 }

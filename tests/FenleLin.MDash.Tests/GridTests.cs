@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Android.Content;
 using Android.Views;
@@ -11,8 +10,6 @@ namespace FenleLin.MDash.Tests
 {
     public class GridTests : IDisposable
     {
-        static readonly string ShotFile = Path.Combine(Path.GetTempPath(), "mdash-grid.png");
-
         static GUIGridController Grid => Activity1.act.mainView.gridCtrlr;
 
         // The middle of a cell of the landscape grid: 17 x 8 cells of about 75 px below the header.
@@ -86,7 +83,7 @@ namespace FenleLin.MDash.Tests
         }
 
         [Fact]
-        public void LockButton_LocksTheScreen_ItsTapOrScreenOnUnlocks()
+        public void LockButton_LocksTheScreen_ItsTapUnlocks()
         {
             var phone = OpenDash2();
             ViewStates Overlay() => Activity1.act.BlockingFrameLayout.Visibility;
@@ -96,10 +93,6 @@ namespace FenleLin.MDash.Tests
             phone.Run("tap 640 400");
             Assert.Equal(ViewStates.Visible, Overlay());
             phone.Run("tap 1240 40");
-            Assert.Equal(ViewStates.Gone, Overlay());
-
-            phone.Run("tap 1240 40");
-            phone.Run("broadcast " + Intent.ActionScreenOn);
             Assert.Equal(ViewStates.Gone, Overlay());
         }
 

@@ -15,12 +15,14 @@ namespace FenleLin.MDash.Tests
     public static class TestDevice
     {
         public const string EcuMac = "00:11:22:33:44:55";
+        // The same ECU, in range under a second name but not paired.
+        public const string UnpairedEcuMac = "00:11:22:33:44:66";
         public static readonly EcuServer Ecu = new EcuServer { Output = _ => { } };
 
         static TestDevice()
         {
             Ecu.Start(0);
-            Environment.SetEnvironmentVariable("MDASH_BT", $"FenleLin_0001={EcuMac}@127.0.0.1:{Ecu.Port}");
+            Environment.SetEnvironmentVariable("MDASH_BT", $"FenleLin_0001={EcuMac}@127.0.0.1:{Ecu.Port};~FenleLin_0002={UnpairedEcuMac}@127.0.0.1:{Ecu.Port}");
         }
 
         /// <summary>A phone with a new data folder (a fresh install).</summary>
@@ -58,9 +60,10 @@ namespace FenleLin.MDash.Tests
                 DeviceHost.FinishActivity(a);
             }
             DeviceHost.RunUi(50);
-            // As a new start of the app: demo mode until an ECU is chosen.
+            // As a new start of the app: demo mode until an ECU is chosen, no themes loaded yet.
             TalreRo.BTComHandlerTask.OfflineMode = true;
             TalreRo.BTComHandlerTask.deviceToConnect = null;
+            Dasho.DashoScreens.Themes.Clear();
         }
 
         /// <summary>Runs the UI queue until the condition holds or the time is up.</summary>

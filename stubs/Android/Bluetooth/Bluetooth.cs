@@ -175,18 +175,20 @@ namespace Android.Bluetooth
         }
 
         /// <summary>Pairing: BOND_STATE_CHANGED (bonding), the ordered PAIRING_REQUEST (a receiver may
-        /// answer it with SetPin), then BOND_STATE_CHANGED (bonded).</summary>
+        /// answer it with SetPin), then BOND_STATE_CHANGED: bonded when it was answered with a PIN,
+        /// else none (the request timed out).</summary>
         public bool CreateBond()
         {
             if (BondState != Bond.None || !InRange)
             {
                 return false;
             }
+            pin = null;
             SetBond(Bond.Bonding);
             DeviceHost.SendBroadcast(new Intent(ActionPairingRequest)
                 .PutExtra(ExtraDevice, this)
                 .PutExtra(ExtraPairingVariant, PairingVariantPin));
-            DeviceHost.Post(() => SetBond(Bond.Bonded));
+            DeviceHost.Post(() => SetBond(pin?.Length > 0 ? Bond.Bonded : Bond.None));
             return true;
         }
 
