@@ -27,7 +27,7 @@ namespace FenleLin.MDash.Tests
 
         public void Dispose() => TestDevice.Close();
 
-        static DashoBase NewElement(int index)
+        static DashoBase NewElement(int index, DashoBase parent = null)
         {
             var screen = DashoScreens.Main.LandscapeScreens[0];
             if (index == DashoScreenType.TYPE_INDEX)
@@ -38,7 +38,7 @@ namespace FenleLin.MDash.Tests
                 return s;
             }
             var item = new DashoItem(DashoActivity.act);
-            item.AddToParent(screen);
+            item.AddToParent(parent ?? screen);
             item.CustomType = DashoBase.DashoTypes.First(t => t.Index == index);
             item.SelectedDashoType = index;
             return item;
@@ -155,10 +155,7 @@ namespace FenleLin.MDash.Tests
         public void ACopiedBoard_GivesItsChildEachPropOnce()
         {
             var board = NewElement(0);
-            var child = new DashoItem(DashoActivity.act);
-            child.AddToParent(board);
-            child.CustomType = DashoBase.DashoTypes.First(t => t.Index == 2);
-            child.SelectedDashoType = 2;
+            var child = NewElement(2, board);
             child.X.Set("40p");
 
             // Loaded as a duplicate is; the child loads in the background.
@@ -172,10 +169,7 @@ namespace FenleLin.MDash.Tests
         public void ALoadedEmptyBox_KeepsItsBackground()
         {
             var board = NewElement(0);
-            var box = new DashoItem(DashoActivity.act);
-            box.AddToParent(board);
-            box.CustomType = DashoBase.DashoTypes.First(t => t.Index == 1);
-            box.SelectedDashoType = 1;
+            var box = NewElement(1, board);
             box.DashoType.BackBG.BackgroundColor = Android.Graphics.Color.DarkGreen;
 
             var copy = NewElement(0);
