@@ -46,7 +46,9 @@ namespace FenleLin.MDash.Tests
 
         static DashoScreen Screen => DashoScreens.Main.LandscapeScreens[0];
 
-        static int ItemsOnScreen1 => DashoScreens.Main.LandscapeScreens.FirstOrDefault()?.Items.Count ?? 0;
+        // Until a theme has loaded, its loading dialog covers the screen.
+        static int ItemsOnScreen1 => DashoScreens.LoadingDialog?.IsShowing == true ? -1
+            : DashoScreens.Main.LandscapeScreens.FirstOrDefault()?.Items.Count ?? 0;
 
         // The "Coolant temp" label of the Classic theme's first screen, 204x176 at 537,96.
         static DashoBase CoolantLabel => Screen.Items.Single(i => (int)i.GetX() == 537 && (int)i.GetY() == 96);
