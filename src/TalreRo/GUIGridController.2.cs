@@ -154,7 +154,6 @@ namespace TalreRo
                     {
                         mainView.act.AddLog($"Exporting log");
                         ItemLogger.ExportToCSV();
-                        ItemLogger.ResetGraphs();
                     }
                     catch (Exception)
                     {

@@ -1436,6 +1436,7 @@ namespace TalreRo
             if (saveThing != null)
             {
                 await fp.SaveFile2(saveThing.Uri, bytes);
+                ResetGraphs();
             }
         }
 

@@ -56,9 +56,13 @@ namespace FenleLin.MDash.Tests
             var recorded = Logger.realtimeDataList[89].coordinates.ToList();
             phone.Run("long 900 300");
             Assert.Contains("PICK? android.intent.action.CREATE_DOCUMENT", phone.Run("click Export and reset log"));
-            Assert.All(Logger.realtimeDataList.Values, g => Assert.Empty(g.coordinates));
+            phone.Run("back");
+            Assert.Equal(recorded, Logger.realtimeDataList[89].coordinates);
+            phone.Run("long 900 300");
+            Assert.Contains("PICK? android.intent.action.CREATE_DOCUMENT", phone.Run("click Export and reset log"));
             phone.Run("pick " + csv);
-            Assert.True(TestDevice.WaitFor(() => File.Exists(csv) && new FileInfo(csv).Length > 0));
+            Assert.True(TestDevice.WaitFor(() => File.Exists(csv) && Logger.realtimeDataList.Values.All(g => g.coordinates.Count == 0)));
+            Assert.True(TestDevice.WaitFor(() => phone.CurrentActivity is Activity1));
             var rows = File.ReadAllLines(csv);
             Assert.Equal("Engine load [1]\tInjection time [2]\tThrottle position [89]", rows[0]);
             Assert.Equal(recorded.Count + 1, rows.Length);

@@ -419,11 +419,21 @@ namespace Android.StandIn
             windows.RemoveAll(w => w.Owner == a || (w.Owner is Dialog d && d.Context == a));
         }
 
-        /// <summary>The back key: cancels the top dialog or popup, else goes to the top activity.</summary>
+        /// <summary>The back key: cancels the newest document request (OnActivityResult(Canceled)), else the top
+        /// dialog or popup, else goes to the top activity.</summary>
         public static void Back()
         {
             var top = TopWindow;
-            if (top?.Owner is Dialog d)
+            if (picks.Count > 0)
+            {
+                var p = picks[picks.Count - 1];
+                picks.RemoveAt(picks.Count - 1);
+                if (p.RequestCode >= 0 && p.Caller is Activity a)
+                {
+                    Post(() => a.PerformActivityResult(p.RequestCode, Result.Canceled, null));
+                }
+            }
+            else if (top?.Owner is Dialog d)
             {
                 if (d.Cancelable)
                 {
