@@ -162,7 +162,6 @@ namespace Android.App
             }
             NotificationManager.Show(notification);
         }
-
     }
 
     public enum StartCommandResult

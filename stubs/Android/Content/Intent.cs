@@ -77,7 +77,6 @@ namespace Android.Content
 
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 
-
         public Intent AddCategory(string category)
         {
             if (!categories.Contains(category))

@@ -181,7 +181,6 @@ namespace Android.Content.PM
                 .ToList();
         }
 
-
         /// <summary>A plain square in a colour of its own for each app.</summary>
         public Drawable GetApplicationIcon(string packageName)
         {

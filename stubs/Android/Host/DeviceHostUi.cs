@@ -426,12 +426,7 @@ namespace Android.StandIn
             var top = TopWindow;
             if (picks.Count > 0)
             {
-                var p = picks[picks.Count - 1];
-                picks.RemoveAt(picks.Count - 1);
-                if (p.RequestCode >= 0 && p.Caller is Activity a)
-                {
-                    Post(() => a.PerformActivityResult(p.RequestCode, Result.Canceled, null));
-                }
+                Answer(picks.Count - 1, Result.Canceled, null);
             }
             else if (top?.Owner is Dialog d)
             {
@@ -457,14 +452,19 @@ namespace Android.StandIn
             {
                 return false;
             }
-            var p = picks[0];
-            picks.RemoveAt(0);
-            var data = new Intent((string)null, Android.Net.Uri.Parse("file://" + System.IO.Path.GetFullPath(path)));
+            Answer(0, Result.Ok, new Intent((string)null, Android.Net.Uri.Parse("file://" + System.IO.Path.GetFullPath(path))));
+            return true;
+        }
+
+        // Takes the document request at index out of the queue; the asking activity gets OnActivityResult.
+        static void Answer(int index, Result result, Intent data)
+        {
+            var p = picks[index];
+            picks.RemoveAt(index);
             if (p.RequestCode >= 0 && p.Caller is Activity a)
             {
-                Post(() => a.PerformActivityResult(p.RequestCode, Result.Ok, data));
+                Post(() => a.PerformActivityResult(p.RequestCode, result, data));
             }
-            return true;
         }
 
         public static void ApplyRequestedOrientation(ScreenOrientation o)

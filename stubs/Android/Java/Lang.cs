@@ -140,7 +140,6 @@ namespace Java.Lang
         readonly IRunnable target;
         readonly System.Action action;
         System.Threading.Thread thread;
-        volatile bool interrupted;
 
         public Thread() { }
 
@@ -193,7 +192,6 @@ namespace Java.Lang
 
         public void Interrupt()
         {
-            interrupted = true;
             thread?.Interrupt();
         }
 

@@ -14,7 +14,6 @@ namespace Android.Util
             return msg?.Length ?? 0;
         }
 
-
         public static int Debug(string tag, string msg) => Print('D', tag, msg);
 
         public static int Info(string tag, string msg) => Print('I', tag, msg);

@@ -88,7 +88,6 @@ namespace Android.Views
             if (removed) Detach(view);
         }
 
-
         public virtual void RemoveAllViews()
         {
             foreach (var c in Children) RemoveView(c);

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.StandIn;
 using Android.Text;
 using Android.Util;
