@@ -43,7 +43,8 @@ namespace FenleLin.MDash.Tests
                 printed += phone.Run("wait 100");
             }
             Assert.Contains("TOAST: Screen 1", printed);
-            printed += phone.Run("wait 500");
+            // The leaf items may still be loading: their dialog covers the screen until the last one counts.
+            Assert.True(TestDevice.WaitFor(() => Dasho.DashoScreens.LoadingDialog?.IsShowing != true, 30000));
             Assert.Equal("DashoActivity", phone.CurrentActivity.GetType().Name);
             Assert.DoesNotContain("EXCEPTION", printed);
 
