@@ -165,7 +165,7 @@ namespace Dasho
                     await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Plugin.Permissions.Abstractions.Permission.Location);
 
                     // Request permission
-                    await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
+                    status = await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
                 }
 
                 if (status == PermissionStatus.Granted)

@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Xml;
 using Android.Content;
 using Android.Graphics;
@@ -240,9 +239,10 @@ namespace Dasho
                         if (foundType)
                         {
                             // Elements with nested children load on the calling thread, so their
-                            // subtree is built in order. Leaf elements are loaded in a thread-pool
-                            // task. Whether the factory gave the type its props is read now, before
-                            // a load that ends switches the factory's flag on.
+                            // subtree is built in order. Leaf elements are loaded on the UI thread,
+                            // queued when the load runs on another thread, as a theme's does. Whether
+                            // the factory gave the type its props is read now, before a load that
+                            // ends switches the factory's flag on.
                             bool factoryGaveProps = DashoTypeFactory.AddProps;
                             if (item.HasChildNodes)
                             {
@@ -267,7 +267,7 @@ namespace Dasho
                                 }
                             }
                             else
-                                Task.Run(async () =>
+                                DashoActivity.act.RunOnUiThread(() =>
                                 {
                                     try
                                     {

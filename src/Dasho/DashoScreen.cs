@@ -55,6 +55,7 @@ namespace Dasho
         {
             base.OnLayout(changed, left, top, right, bottom);
 
+            bool resized = W.Get("p", true) != right || H.Get("p", true) != bottom;
             if (W.Get("p", true) != right)
             {
                 if (right > 0)
@@ -78,7 +79,9 @@ namespace Dasho
                 {
                     H.SetFromPixel(Resources.DisplayMetrics.HeightPixels);
                 }
-
+            }
+            if (resized)
+            {
                 foreach (var item in Items)
                 {
                     item.DashoType.AfterSettingsSave();

@@ -295,7 +295,7 @@ namespace Dasho
                         var nodes = document.GetElementsByTagName("Themes");
                         if (nodes.Count > 0)
                         {
-                            ShowLoading(nodes.Count, Context.Resources.GetString(Resource.String.Loading));
+                            ShowLoading(nodes[0].ChildNodes.Count, Context.Resources.GetString(Resource.String.Loading));
                             Themes.Clear();
                             Themes.Add(new DashoTheme("Custom Theme", ""));
 
@@ -304,6 +304,8 @@ namespace Dasho
                                 Themes.Add(new DashoTheme().LoadXml(item));
                                 IncreaseLoadingProgeressAndClose(1);
                             }
+                            if (nodes[0].ChildNodes.Count == 0)
+                                IncreaseLoadingProgeressAndClose(0);
                         }
                     }
                     else

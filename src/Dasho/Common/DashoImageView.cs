@@ -150,10 +150,13 @@ namespace Dasho.Common
 
         Bitmap imageBitmap;
 
+        /// <summary>
+        /// The loader thread sets it too, so the redraw is posted to the UI thread.
+        /// </summary>
         public Bitmap ImageBitmap
         {
             get { return imageBitmap; }
-            set { imageBitmap = value; Control.Invalidate(); }
+            set { imageBitmap = value; Control.PostInvalidate(); }
         }
 
         /// <summary>
@@ -251,7 +254,7 @@ namespace Dasho.Common
                 if(cachedImage != null)
                 {
                     ImageBitmap = cachedImage;
-                    Invalidate();
+                    Control.PostInvalidate();
 
                     return;
                 }
@@ -312,7 +315,7 @@ namespace Dasho.Common
                 }
 
                 // Every branch ends here except a cache hit, which redraws and returns early.
-                Invalidate();
+                Control.PostInvalidate();
             })).Start();
         }
 

@@ -391,9 +391,17 @@ namespace Dasho.Common
                 {
                     var xd = new XmlDocument();
                     // A null XmlResolver stops the parser from fetching external resources, such
-                    // as DTDs or entities, that the imported file refers to.
+                    // as DTDs or entities, that the imported file refers to. A file that is not
+                    // well-formed XML is not imported.
                     xd.XmlResolver = null;
-                    xd.LoadXml(file);
+                    try
+                    {
+                        xd.LoadXml(file);
+                    }
+                    catch (XmlException)
+                    {
+                        return;
+                    }
 
                     // Only the first MDashTheme element supplies the theme header, yet the
                     // complete file text is stored under the theme's GUID.

@@ -38,7 +38,7 @@ namespace Dasho.Common
             float density = (int)Resources.DisplayMetrics.DensityDpi / 160f;
             int p = (int)(8 * density);
             header = new TextView(context);
-            header.TextSize = (int)(DashoMainSettings.SettingsLabelFontSize * density);
+            header.TextSize = DashoMainSettings.SettingsLabelFontSize;
             header.SetTextColor(Color.White);
             header.SetBackgroundColor(Color.Argb(255, 60, 60, 60));
             header.SetPadding(p, p, p, p);

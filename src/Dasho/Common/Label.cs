@@ -25,7 +25,19 @@ namespace Dasho.Common
 {
     class Label : FrameLayout
     {
-        public int MaxLinesCount { get; set; } = 1;
+        public int MaxLinesCount
+        {
+            get
+            {
+                return maxLinesCount;
+            }
+            set
+            {
+                maxLinesCount = value;
+                if(TextView!=null)
+                    TextView.SetMaxLines(maxLinesCount);
+            }
+        }
         public bool Visible { 
             get
             {
@@ -83,6 +95,7 @@ namespace Dasho.Common
         }
 
         private bool visible=true;
+        int maxLinesCount = 1;
         Color textColor = Color.White;
         Color textShadowColor = Color.White;
         public AutoResizeTextView TextView { get; set; }

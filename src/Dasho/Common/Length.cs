@@ -83,6 +83,8 @@ namespace Dasho.Common
             foreach (var depend in PercentOfs)
             {
                 var dependency = depend.Value;
+                if (dependency == null)
+                    continue;
                 lock (dependency.Percents)
                 {
                     dependency.Percents.Remove(this);
@@ -238,13 +240,13 @@ namespace Dasho.Common
                         if (percentOf == null)
                             coef = 1;
                         else
-                            coef = percentOf.Get(PIXEL_UNIT, true);
+                            coef = percentOf.Get(DP_UNIT, true);
                         return coef * val / 100;
                     }
                     else
                     {
                         var first = PercentOfs.FirstOrDefault();
-                        coef = first.Value != null ? first.Value.Get(PIXEL_UNIT, true) : 1;
+                        coef = first.Value != null ? first.Value.Get(DP_UNIT, true) : 1;
                         return coef * val / 100;
                     }
                 case DP_UNIT:

@@ -10,7 +10,7 @@ namespace Dasho.Common
             double NextAngle_Rd = angleInDegrees * (Math.PI / 180);
             double cos = Math.Cos(NextAngle_Rd);
             double sin = Math.Sin(NextAngle_Rd);
-            double NewDx =  (Dx * cos) + (Dy * sin);
+            double NewDx =  (Dx * cos) - (Dy * sin);
             return NewDx;
         }
 

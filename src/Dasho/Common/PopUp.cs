@@ -70,6 +70,8 @@ namespace Dasho.Common
             int padding = convertDpToPixel(Padding);
             view.SetPadding(padding, padding, padding, padding);
             ScrollView scrollView = this;
+            // A second call takes the scroll view out of the first dialog before the new one shows it.
+            (scrollView.Parent as ViewGroup)?.RemoveView(scrollView);
             scrollView.RemoveAllViews();
             scrollView.VerticalScrollBarEnabled = true;
             scrollView.AddView(view);
@@ -83,7 +85,7 @@ namespace Dasho.Common
             popUp.Window.SetSoftInputMode(SoftInput.AdjustResize);
             popUp.SetTitle(Title);
             popUp.SetContentView(scrollView);
-            popUp.DismissEvent += (a, b) => { PopupMenuOpen = false; OnClose?.Invoke(); };
+            popUp.DismissEvent += (a, b) => { IsOpen = false; PopupMenuOpen = false; OnClose?.Invoke(); };
         }
 
         void View_Measure()

@@ -40,8 +40,10 @@ namespace Dasho.Common.GroupList
 
         private void Adapter_ItemClicked(int arg1, int arg2)
         {
-            this.itempos = arg2;
-            this.grouppos = arg1;
+            // The adapter's positions index the list it shows (searched, advanced groups left
+            // out); SelectItem keeps the clicked item as positions in the unfiltered list.
+            List<ItemsGroup> shown = ShowAdvanced ? Items : Items.Where(q => !q.Advanced).ToList();
+            SelectItem(shown[arg1].LstSecondLevel[arg2].Index);
             this.Text = SelectedItem().Name;
             if (ItemSelected != null)
             {
@@ -111,9 +113,9 @@ namespace Dasho.Common.GroupList
             //Select the item in the list
             bool found = false;
             if (ExpandableListView == null) { return found; }
-            for (int i = 0; i < Items.Count; i++)
+            for (int i = 0; i < _itemsWithoutFilter.Count; i++)
             {
-                ItemsGroup group = Items[i];
+                ItemsGroup group = _itemsWithoutFilter[i];
                 for (int j = 0; j < group.LstSecondLevel.Count; j++)
                 {
                     ItemsGroupItem item = group.LstSecondLevel[j];
@@ -141,11 +143,11 @@ namespace Dasho.Common.GroupList
         {
             //Return selected item
             ItemsGroupItem item = new ItemsGroupItem("", -1);
-            if (ExpandableListView == null || Items.Count <= grouppos || grouppos == -1 || Items[grouppos].LstSecondLevel.Count <= itempos || itempos == -1)
+            if (ExpandableListView == null || _itemsWithoutFilter.Count <= grouppos || grouppos == -1 || _itemsWithoutFilter[grouppos].LstSecondLevel.Count <= itempos || itempos == -1)
             {
                 return item;
             }
-            item = Items[grouppos].LstSecondLevel[itempos];
+            item = _itemsWithoutFilter[grouppos].LstSecondLevel[itempos];
             return item;
         }
 
@@ -161,11 +163,11 @@ namespace Dasho.Common.GroupList
         {
             //Return selected group
             ItemsGroup item = new ItemsGroup() { ID = -1 };
-            if (ExpandableListView == null || Items.Count <= grouppos || grouppos == -1)
+            if (ExpandableListView == null || _itemsWithoutFilter.Count <= grouppos || grouppos == -1)
             {
                 return item;
             }
-            item = Items[grouppos];
+            item = _itemsWithoutFilter[grouppos];
             return item;
         }
 
