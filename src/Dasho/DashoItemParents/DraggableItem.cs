@@ -79,22 +79,22 @@ namespace Dasho.DashoItemParents
             float X1, X2, Y1, Y2;
 
             X1 = (float)X + Dx;
-            X2 = dv.Right + Dx;
+            X2 = X1 + dv.Width;
 
             Y1 = (float)Y + Dy;
-            Y2 = dv.Bottom + Dy;
+            Y2 = Y1 + dv.Height;
 
             if (!AllowDragOutsideScreen)
             {
                 if (X1 < -ControlsMargin)
                     X1 = -ControlsMargin;
                 if (X2 - ControlsMargin > pv.Width)
-                    X1 = X2 - dv.Width;
+                    X1 = pv.Width + ControlsMargin - dv.Width;
 
                 if (Y1 < -ControlsMargin)
                     Y1 = -ControlsMargin;
                 if (Y2 - ControlsMargin > pv.Height)
-                    Y1 = Y2 - dv.Height;
+                    Y1 = pv.Height + ControlsMargin - dv.Height;
             }
 
             X.SetFromPixel(X1);

@@ -115,8 +115,8 @@ namespace Dasho.DashoItemParents
                     double d = Math.Max(dx, dy);
                     d = Math.Round(d);
 
-                    W.SetFromPixel((int)W - (int)d);
-                    H.SetFromPixel((int)H - (int)d);
+                    W.SetFromPixel(Math.Max((int)W - (int)d, 1));
+                    H.SetFromPixel(Math.Max((int)H - (int)d, 1));
                     OnScaling(false);
                 }
 

@@ -73,6 +73,7 @@ namespace Dasho.DashoItemParents
             });
 
             var dialog = builder.Create();
+            dialog.CancelEvent += (sender, args) => tcs.TrySetResult(false);
             dialog.Show();
             return tcs.Task;
         }

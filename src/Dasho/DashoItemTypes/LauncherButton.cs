@@ -62,7 +62,7 @@ namespace Dasho.DashoItemTypes
 
     void openApp ()
     {
-      if (SelectedApp == -1 && AppsManager.AppGroups.Count > 0)
+      if (SelectedApp == -1 || AppsManager.AppGroups.Count == 0)
         return;
       try
       {

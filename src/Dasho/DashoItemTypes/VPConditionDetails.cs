@@ -90,9 +90,10 @@ namespace Dasho.DashoItemTypes
             var values = val.Split("**");
             if(values.Count() == 3)
             {
-                VPIndex = int.Parse(values[0]);
+                // Relation and value first: setting the index evaluates the condition, as in Clone.
                 Relation = int.Parse(values[1]);
                 Value = int.Parse(values[2]);
+                VPIndex = int.Parse(values[0]);
             }
         }
 

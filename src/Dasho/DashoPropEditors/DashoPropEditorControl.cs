@@ -97,9 +97,8 @@ namespace Dasho.DashoPropEditors
             if (val != null)
             {
                 index = (int)val;
-
+                spinner?.SetSelection(index);
             }
-            spinner?.SetSelection((int)val);
         }
 
         public override object GetEditorValue(Type type=null)
@@ -292,7 +291,13 @@ namespace Dasho.DashoPropEditors
         void EditText_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
 
-            vPConditionDetails.Value = (int)convertStringToType(typeof(int), editString != null && editString.Text != "" ? editString.Text : "0");
+            // The field also takes a lone minus sign or a decimal point on the way to a number; the
+            // value changes only when the text is a whole number.
+            int value;
+            if (int.TryParse(editString != null && editString.Text != "" ? editString.Text : "0", out value))
+            {
+                vPConditionDetails.Value = value;
+            }
 
             OnValueChange?.Invoke(vPConditionDetails);
 
@@ -533,6 +538,12 @@ namespace Dasho.DashoPropEditors
 
         void Act_OnActResult(int requestCode, Result resultCode, Intent data)
         {
+            // Attached for one pick: a cancelled pick detaches it too, or a later pick would find it
+            // a second time, perhaps after this editor's controls were released.
+            if (requestCode == pickImageId)
+            {
+                DashoActivity.act.OnActResult -= Act_OnActResult;
+            }
 
             if (requestCode == pickImageId && resultCode == Result.Ok)
             {
@@ -541,7 +552,6 @@ namespace Dasho.DashoPropEditors
                 {
                     var uri = data.Data;
                     editString.Text = "local:" + uri.ToString();
-                    DashoActivity.act.OnActResult -= Act_OnActResult;
                     OnValueChange?.Invoke(uri);
 
 

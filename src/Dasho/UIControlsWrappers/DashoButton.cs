@@ -18,7 +18,7 @@ namespace Dasho.UIControlsWrappers
             Button = new Button(context);
             Control = Button;
 
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
 
             if (!DefaultValuesSet)
             {
@@ -47,7 +47,7 @@ namespace Dasho.UIControlsWrappers
             base.Clear();
 
             Text = "";
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
             SetPadding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom);
         }
     }

@@ -21,7 +21,7 @@ namespace Dasho.UIControlsWrappers
             CheckBox = new CheckBox(context);
             Control = CheckBox;
 
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
 
             CheckBox.CheckedChange += CheckBox_CheckedChange;
 
@@ -63,7 +63,7 @@ namespace Dasho.UIControlsWrappers
             base.Clear();
 
             Text = "";
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
             SetPadding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom);
         }
     }

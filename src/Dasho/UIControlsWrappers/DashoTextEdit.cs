@@ -24,7 +24,7 @@ namespace Dasho.UIControlsWrappers
             EditText = new EditText(context);
             Control = EditText;
 
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
             EditText.ImeOptions = ImeAction.Done;
             EditText.TextChanged += EditText_TextChanged;
 
@@ -72,7 +72,7 @@ namespace Dasho.UIControlsWrappers
             base.Clear();
 
             Text = "";
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
             InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
             SetPadding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom);
         }

@@ -173,7 +173,7 @@ namespace Dasho.UIControlsWrappers
         {
             TextView = new TextView(context);
             Control = TextView;
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
 
             if (!DefaultValuesSet)
             {
@@ -201,7 +201,7 @@ namespace Dasho.UIControlsWrappers
         {
             base.Clear();
             Text = "";
-            TextSize = convertDpToPixel(DashoMainSettings.SettingsLabelFontSize);
+            TextSize = DashoMainSettings.SettingsLabelFontSize;
             SetPadding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom);
         }
     }

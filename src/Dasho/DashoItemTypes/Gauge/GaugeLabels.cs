@@ -240,9 +240,9 @@ namespace Dasho.DashoItemTypes.Gauge
     }
     public void CreateLabels()
     {
+      scale.Visible = Visible;
       if (!visible)
         return;
-      scale.Visible = Visible;
       scale.MaxFontSize.Set(MaxFontSize);
       scale.TextShadowDx.Set(TextShadowDx);
       scale.TextShadowDy.Set(TextShadowDy);

@@ -331,7 +331,8 @@ namespace Dasho.DashoItemTypes.Gauge
 						}
 					}
 				}
-				if (!showGhost)
+				// An endless ghost never fades, so only a fading one needs the redraws.
+				if (!showGhost || GhostLifeTime <= 0)
 				{
 					updateGhostAlpahTimer.Stop();
 				}
@@ -499,6 +500,7 @@ namespace Dasho.DashoItemTypes.Gauge
 
 		public override void Clean()
 		{
+			updateGhostAlpahTimer.Stop();
 			PointerLength?.Clean();
 			ArcPointerWidth?.Clean();
 			PointerCloseWidth?.Clean();
