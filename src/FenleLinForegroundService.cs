@@ -1,8 +1,8 @@
 /*
- * Android service that runs in the foreground with a low-importance notification and, each time it
- * is started, registers a ScreenReceiver for screen off, screen on, user unlocked and power
- * connected broadcasts. It does not support binding. On Android 8.0 and later it first creates the
- * notification channel the notification is posted to.
+ * Android service that runs in the foreground with a low-importance notification and, on its first
+ * start, registers a ScreenReceiver for screen off, screen on, user unlocked and power connected
+ * broadcasts, unregistered when the service is destroyed. It does not support binding. On Android
+ * 8.0 and later it first creates the notification channel the notification is posted to.
  */
 using Android.App;
 using Android.Content;
@@ -68,8 +68,21 @@ public class FenleLinForegroundService : Service
         return StartCommandResult.Sticky;
     }
 
+    public override void OnDestroy()
+    {
+        if (_screenReceiver != null)
+        {
+            UnregisterReceiver(_screenReceiver);
+        }
+        base.OnDestroy();
+    }
+
     private void RegisterLockScreenReceiver()
     {
+        if (_screenReceiver != null)
+        {
+            return;
+        }
         _screenReceiver = new ScreenReceiver();
         var filter = new IntentFilter(Android.Content.Intent.ActionScreenOff);
         filter.AddAction(Android.Content.Intent.ActionScreenOn);

@@ -301,6 +301,11 @@ namespace FenleLin.Helpers
     {
         public double DisplayValueToECUValue(double displayValue, double ECUScale)
         {
+            // Entered bar is taken back the way ECUValueToDisplayValue shows it: 1.5 bar gives
+            // 1.5 * 100 + 100 = 250 kPa.
+            if (Units.PressureBar)
+                return Math.Round(displayValue * 100.0 + 100.0, FenleLin.Misc.MiscStatic.GetDecimalsFromScale(ECUScale));
+
             if (!Units.PressureImperial)
                 return Math.Round(displayValue, FenleLin.Misc.MiscStatic.GetDecimalsFromScale(ECUScale));
 
@@ -358,6 +363,9 @@ namespace FenleLin.Helpers
     {
         public double DisplayValueToECUValue(double displayValue, double ECUScale)
         {
+            if (Units.PressureBar)
+                return Math.Round(displayValue * 100.0, FenleLin.Misc.MiscStatic.GetDecimalsFromScale(ECUScale));
+
             if (!Units.PressureImperial)
                 return Math.Round(displayValue, FenleLin.Misc.MiscStatic.GetDecimalsFromScale(ECUScale));
 
@@ -366,7 +374,7 @@ namespace FenleLin.Helpers
 
         public double ECUValueToDisplayValue(double ECUValue, double DisplayScale, string unit = "")
         {
-            if (Units.PressureBar)
+            if (unit == "Bar" || Units.PressureBar)
             {
                 // Relative kPa to bar is a plain divide by 100 with one extra decimal place: 150
                 // kPa shows as 1.5 bar.

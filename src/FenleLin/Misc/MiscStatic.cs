@@ -137,11 +137,11 @@ namespace FenleLin.Misc
 
 				if (z_table[index + 1] >= z_table[index])
 				{
-					Output = z_table[index] + (y * (int)(z_table[index + 1] - z_table[index])) / 1024;
+					Output = z_table[index] + (y * (z_table[index + 1] - z_table[index])) / 1024;
 				}
 				else
 				{
-					Output = z_table[index] - (y * (int)(z_table[index] - z_table[index + 1])) / 1024;
+					Output = z_table[index] - (y * (z_table[index] - z_table[index + 1])) / 1024;
 				}
 			}
 			else
@@ -187,11 +187,11 @@ namespace FenleLin.Misc
 
 				if (z_table[SearchLength - 1 - (index + 1)] >= z_table[SearchLength - 1 - index])
 				{
-					Output = z_table[SearchLength - 1 - index] + (y * (int)(z_table[SearchLength - 1 - (index + 1)] - z_table[SearchLength - 1 - index])) / 1024;
+					Output = z_table[SearchLength - 1 - index] + (y * (z_table[SearchLength - 1 - (index + 1)] - z_table[SearchLength - 1 - index])) / 1024;
 				}
 				else
 				{
-					Output = z_table[SearchLength - 1 - index] - (y * (int)(z_table[SearchLength - 1 - index] - z_table[SearchLength - 1 - (index + 1)])) / 1024;
+					Output = z_table[SearchLength - 1 - index] - (y * (z_table[SearchLength - 1 - index] - z_table[SearchLength - 1 - (index + 1)])) / 1024;
 				}
 			}
 
