@@ -10,8 +10,8 @@ public class Show_Dialog
 {
 	public static Task<string> DisplayCustomDialog(Context context, string dialogTitle, string dialogMessage, string dialogPositiveBtnLabel, string dialogNegativeBtnLabel)
 	{
-		// The button callbacks complete this source, and they run only after Show has already
-		// returned the task.
+		// The button and cancel callbacks complete this source, and they run only after Show has
+		// already returned the task.
 		var tcs = new TaskCompletionSource<string>();
 		AlertDialog.Builder builder = new AlertDialog.Builder(context);
 
@@ -28,7 +28,12 @@ public class Show_Dialog
 			tcs.SetResult(dialogNegativeBtnLabel);
 		});
 
-		builder.Create().Show();
+		AlertDialog dialog = builder.Create();
+		dialog.CancelEvent += (sender, args) =>
+		{
+			tcs.TrySetResult(dialogNegativeBtnLabel);
+		};
+		dialog.Show();
 		return tcs.Task;
 	}
 }

@@ -147,9 +147,10 @@ namespace TalreRo
             Intent saveFileIntent = new Intent(Intent.ActionCreateDocument);
             saveFileIntent.AddCategory(Intent.CategoryOpenable);
             saveFileIntent.SetType("application/FenleLin-log");
-            saveFileIntent.SetFlags(ActivityFlags.NewTask);
             saveFileIntent.PutExtra(Intent.ExtraTitle, filename);
-            StartActivity(Intent.CreateChooser(saveFileIntent, "test"));
+            // The chosen location comes back through OnActivityResult (OnActResult); a new task
+            // would cancel the result at once.
+            StartActivityForResult(Intent.CreateChooser(saveFileIntent, "test"), 11109);
         }
 
         public bool IsLocationAvailable()
@@ -209,41 +210,47 @@ namespace TalreRo
             scrollView.AddView(Logtext);
 
             base.OnCreate(bundle);
+            // Only one permission request can run at a time, so the missing ones are asked for together.
+            var permissions = new List<string>();
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.Bluetooth) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.Bluetooth }, 11101);
+                permissions.Add(Manifest.Permission.Bluetooth);
             }
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.BluetoothAdmin) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.BluetoothAdmin }, 11104);
+                permissions.Add(Manifest.Permission.BluetoothAdmin);
             }
 
             if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.BluetoothConnect) == Permission.Denied)
                 {
-                    RequestPermissions(new[] { Manifest.Permission.BluetoothConnect }, 11102);
+                    permissions.Add(Manifest.Permission.BluetoothConnect);
                 }
                 if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.BluetoothScan) == Permission.Denied)
                 {
-                    RequestPermissions(new[] { Manifest.Permission.BluetoothScan }, 11103);
+                    permissions.Add(Manifest.Permission.BluetoothScan);
                 }
             }
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.AccessCoarseLocation) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.AccessCoarseLocation }, 11105);
+                permissions.Add(Manifest.Permission.AccessCoarseLocation);
             }
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.AccessFineLocation) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.AccessFineLocation }, 11106);
+                permissions.Add(Manifest.Permission.AccessFineLocation);
             }
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.ReadExternalStorage) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.ReadExternalStorage }, 11107);
+                permissions.Add(Manifest.Permission.ReadExternalStorage);
             }
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteExternalStorage) == Permission.Denied)
             {
-                RequestPermissions(new[] { Manifest.Permission.WriteExternalStorage }, 11108);
+                permissions.Add(Manifest.Permission.WriteExternalStorage);
+            }
+            if (permissions.Count > 0)
+            {
+                RequestPermissions(permissions.ToArray(), 11101);
             }
 
             ScreenHeight = (float)(Resources.DisplayMetrics.HeightPixels / Resources.DisplayMetrics.Xdpi);

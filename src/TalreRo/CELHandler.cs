@@ -257,7 +257,7 @@ namespace TalreRo
             string defaultCelWarningText = " (level 1 reached)";
 
             // Set the default CEL warning level text
-            for (int i = 1; i < 16; i++)
+            for (int i = 1; i <= 16; i++)
             {
                 GlobalWarnings.WarningLevel[i] = defaultCelWarningText;
             }
@@ -322,10 +322,7 @@ namespace TalreRo
             {
                 UInt16 value = BitConverter.ToUInt16(inputData, i * 2);
 
-                if (value != 0x2C && value != 0x2D)
-                {
-                    CelList[x++] = value;
-                }
+                CelList[x++] = value;
             }
 
             // Set amount of CEL codes loaded

@@ -145,7 +145,7 @@ namespace TalreRo
                 exportToCSVBtn.Enabled = ItemLogger.IsPaused;
                 if (!ItemLogger.IsPaused)
                     exportToCSVBtn.Text = GlobalVars.Texts.ExportResetLogTextDisabled;
-                exportToCSVBtn.Click += (a, b) =>
+                exportToCSVBtn.Click += async (a, b) =>
                 {
                     IsStaticDirty = true;
                     popUp.Dismiss();
@@ -153,11 +153,11 @@ namespace TalreRo
                     try
                     {
                         mainView.act.AddLog($"Exporting log");
-                        ItemLogger.ExportToCSV();
+                        await ItemLogger.ExportToCSV();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        throw new Exception($"Error exporting log");
+                        mainView.act.AddLog($"Error exporting log: {ex.Message}");
                     }
                     mainView.Invalidate();
                 };

@@ -106,7 +106,7 @@ namespace TalreRo
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(3, 2));
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(4, 1));
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(4, 2));
-                TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(2, 3));
+                TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(1, 3));
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(2, 3));
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(2, 4));
             }

@@ -453,7 +453,8 @@ namespace TalreRo
 
                 showMinMax.CheckedChange += (object sender, CompoundButton.CheckedChangeEventArgs e) =>
                 {
-                    UseAsGearIndicator.Checked = !e.IsChecked;
+                    if (e.IsChecked)
+                        UseAsGearIndicator.Checked = false;
                 };
 
                 UseAsGearIndicator.CheckedChange += (object sender, CompoundButton.CheckedChangeEventArgs e) =>

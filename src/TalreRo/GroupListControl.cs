@@ -84,8 +84,11 @@ namespace TalreRo
 		{
 			if (!IsMultiActive)
 			{
-				this.itempos = arg2;
-				this.grouppos = arg1;
+				// The clicked positions index the list as shown, which the search may have filtered;
+				// the selection is kept in the full list, which the next open shows.
+				var index = Items[arg1].LstSecondLevel[arg2].Index;
+				Items = _itemsWithoutFilter;
+				SelectItem(index);
 				Text = this.SelectedItem().Name;
                 if (ItemSelected != null)
                 {
@@ -218,11 +221,17 @@ namespace TalreRo
 						newMenu.DismissEvent += (y, z) =>
 						{
 							layout2.RemoveAllViews();
+							Items = _itemsWithoutFilter;
 						};
 						newMenu.Show();
 					}
 					else
 					{
+						menu.DismissEvent += (t, v) =>
+						{
+							layout2.RemoveAllViews();
+							Items = _itemsWithoutFilter;
+						};
 						menu.SetContentView(layout2);
 						menu.Show();
 					}

@@ -212,7 +212,9 @@ namespace TalreRo
                     {
 
                         // Only the Bitmap is kept, paired with the catalogue name; the drawable
-                        // wrapper itself is not stored.
+                        // wrapper itself is not stored. It is marked as displayed, so the image
+                        // cache does not recycle the bitmap when it evicts or reuses the drawable.
+                        svgImage.SetIsDisplayed(true);
                         Icons.Add((icon.name, svgImage.Bitmap));
                     }
                 }

@@ -38,6 +38,10 @@ namespace TalreRo
         {
             base.OnPause();
             GPSService.Instance.StopListening();
+        }
+        protected override void OnStop()
+        {
+            base.OnStop();
             Finish();
         }
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)

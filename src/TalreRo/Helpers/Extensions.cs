@@ -42,7 +42,7 @@ namespace TalreRo.Helpers
         {
             dictionaryToAppendFrom.ToList().ForEach(pair =>
             {
-                if (excludeEmptyValues || pair.Value != null)
+                if (!excludeEmptyValues || pair.Value != null)
                 {
                     // Assignment through the indexer overwrites a key that is already present
                     // instead of adding a duplicate.

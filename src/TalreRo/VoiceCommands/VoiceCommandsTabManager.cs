@@ -479,7 +479,7 @@ namespace TalreRo.VoiceCommands
             measureLeftSide.AddView(TimeSpinner);
         }
 
-        void OnEcuConnect()
+        void OnEcuConnect(object sender, EventArgs e)
         {
             if (Activity1.act.EcuFWVersion == 0)
             {
@@ -505,7 +505,8 @@ namespace TalreRo.VoiceCommands
 
             currentECUfw = new TextView(Activity1.act);
 
-            BTComHandlerTask.OnEcuConnect += (object e, EventArgs o) => { OnEcuConnect(); };
+            BTComHandlerTask.OnEcuConnect -= OnEcuConnect;
+            BTComHandlerTask.OnEcuConnect += OnEcuConnect;
 
 
             if (Activity1.act.EcuFWVersion == 0)
@@ -609,7 +610,7 @@ namespace TalreRo.VoiceCommands
             foreach (BluetoothDevice dev in pairedDevices)
             {
 
-                if (dev.Name.Contains("FenleLin"))
+                if (dev.Name != null && dev.Name.Contains("FenleLin"))
                 {
                     var serviceStr = "";
 

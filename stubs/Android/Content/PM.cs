@@ -226,7 +226,7 @@ namespace Android.StandIn
             lock (typeof(PackageManager))
             {
                 IsGranted("");
-                if (permissions.Any(p => granted.Add(p)))
+                if (permissions.Count(p => granted.Add(p)) > 0)
                 {
                     System.IO.Directory.CreateDirectory(DataDir);
                     System.IO.File.WriteAllLines(PermissionsFile, granted);

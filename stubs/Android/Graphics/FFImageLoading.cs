@@ -158,6 +158,9 @@ namespace FFImageLoading.Drawables
     public partial class SelfDisposingBitmapDrawable : BitmapDrawable
     {
         public SelfDisposingBitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) : base(res, bitmap) { }
+
+        /// <summary>A displayed drawable is not freed; this stand-in has no cache that frees one.</summary>
+        public void SetIsDisplayed(bool isDisplayed) { }
     }
 }
 
