@@ -98,6 +98,7 @@ namespace TalreRo
             ValueTextPaint.Color = GlobalVars.DashColorSettings.DashLabelColor;
             MarkerTextPaint.Color = GlobalVars.DashColorSettings.DashLabelColor;
             BorderPaint.Color = GlobalVars.DashColorSettings.DashBorderColor;
+            PointerPaint.Color = GlobalVars.DashColorSettings.DashNeedleColor;
         }
 
         public override void ChangeAlpha(int alpha)

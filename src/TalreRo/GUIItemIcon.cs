@@ -313,7 +313,10 @@ namespace TalreRo
             ActiveColor = this.activeColorBtn.SelectedColor;
             HideBackground = this.hideBackgroundCheckbox.Checked;
             HideBorder = this.hideBorderCheckbox.Checked;
-            threshold = double.Parse(thresholdValue.Textvalue);
+            if (double.TryParse(thresholdValue.Textvalue, out double value))
+            {
+                threshold = value;
+            }
             Condition = Conditions.ElementAt(this.ConditionSpinner.SelectedItemPosition);
             var iconName = IconLoader.Icons.ElementAt(this.IconSpinner.SelectedItemPosition);
             this.SetIcon(iconName.Item1);

@@ -415,7 +415,7 @@ namespace TalreRo
         {
             if (infillColorStr.ToLower() == "multi color")
             {
-                int valueIndex = (int)(rtDataHandler[ItemIndex].Value - MinValue);
+                int valueIndex = Math.Max(0, (int)(rtDataHandler[ItemIndex].Value - MinValue));
 
                 if (Colors.Count > 0)
                 {

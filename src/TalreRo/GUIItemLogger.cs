@@ -266,6 +266,7 @@ namespace TalreRo
             }
 
             rtDataHandler.bufferList.Remove(index);
+            rtNames.Remove(index);
             updateRTList();
         }
 
@@ -572,7 +573,7 @@ namespace TalreRo
             {
                 float c_hard = 1; //1 fast ... higher 2 slow
 
-                if (realtimeDataList.Values.Count < 1)
+                if (realtimeDataList.Values.FirstOrDefault(x => x.ShowCoords.Count > 0)?.ShowCoords.Any(n => n.currentX <= click_x) != true)
                 {
                     return;
                 }
@@ -623,7 +624,7 @@ namespace TalreRo
                 if(Highlight)
                 { highlightGraph(click_x, y); }
                 graphPressed = true;
-                if (!realtimeDataList.Values.Any(x => x.ShowCoords.Count > 0))
+                if (realtimeDataList.Values.FirstOrDefault(x => x.ShowCoords.Count > 0)?.ShowCoords.Any(n => n.currentX <= click_x) != true)
                 {
                     return;
                 }
@@ -658,7 +659,11 @@ namespace TalreRo
 
         private void highlightGraph(int click_x, int click_y)
         {
-            var tempCoord = realtimeDataList.Values.SelectMany(a => a.ShowCoords).OrderBy(num => Math.Abs(num.currentX - click_x)).First();
+            var tempCoord = realtimeDataList.Values.SelectMany(a => a.ShowCoords).OrderBy(num => Math.Abs(num.currentX - click_x)).FirstOrDefault();
+            if (tempCoord == null)
+            {
+                return;
+            }
             var tempCoord2 = realtimeDataList.Values.SelectMany(e => e.ShowCoords)
                 .Where(c => c.currentX == tempCoord.currentX)
                 .OrderBy(num => Math.Abs(num.currentY - click_y)).First();
@@ -788,10 +793,7 @@ namespace TalreRo
 
             textPaint.TextAlign = Paint.Align.Right;
             canvas.DrawText(rtItem.ToString(value) ?? "", rtValueSurface.Right - 5, currentRTNameYPosition + offset, textPaint);
-            if (!rtNames.ContainsKey(rtItem.Index))
-            {
-                rtNames.Add(rtItem.Index, new RectF(rtValueSurface.Left + 5, currentRTNameYPosition + offset - rtNameTextSize - 10, rtValueSurface.Right - 5, currentRTNameYPosition + offset + 10));
-            }
+            rtNames[rtItem.Index] = new RectF(rtValueSurface.Left + 5, currentRTNameYPosition + offset - rtNameTextSize - 10, rtValueSurface.Right - 5, currentRTNameYPosition + offset + 10);
             currentRTNameYPosition += rtNameTextPaint.TextSize;
         }
 
@@ -1140,7 +1142,7 @@ namespace TalreRo
             var Indexes = realtimeDataList.Select((kvp, idx) => new { Index = idx, RtIndex = kvp.Key, Graph = kvp.Value }).ToList();
             if (IsPaused)
             {
-                if (forwardPressed)
+                if (forwardPressed && realtimeDataList.Count > 0)
                 {
                     int c = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
                     if (c != realtimeDataList.Values.FirstOrDefault().ShowCoords.Count - 1)
@@ -1150,7 +1152,7 @@ namespace TalreRo
                     }
                     forwardPressed = false;
                 }
-                if (backwardPressed)
+                if (backwardPressed && realtimeDataList.Count > 0)
                 {
                     int c = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
                     if (c > 0)
@@ -1435,7 +1437,9 @@ namespace TalreRo
             var saveThing = await fp.SaveFile(filename);
             if (saveThing != null)
             {
-                await fp.SaveFile2(saveThing.Uri, bytes);
+                // A log that could not be written is kept, and the failure goes to the caller.
+                if (!await fp.SaveFile2(saveThing.Uri, bytes))
+                    throw new IOException("The log could not be written");
                 ResetGraphs();
             }
         }
@@ -1444,7 +1448,7 @@ namespace TalreRo
         {
             var values = realtimeDataList.Values.Select(x => x.rtItem).OrderBy(x => x.Index).ToList();
 
-            var lenght = realtimeDataList.Values.FirstOrDefault().GetValuesCount();
+            var lenght = realtimeDataList.Values.FirstOrDefault()?.GetValuesCount() ?? 0;
             int j;
 
 

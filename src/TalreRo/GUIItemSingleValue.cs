@@ -110,7 +110,7 @@ namespace TalreRo
                 if (value < minValue) minValue = value;
 
                 NameStr += " Min / Max";
-                ValueStr = string.Format("{0} / {1} {2}", minValue, maxValue, unitStr);
+                ValueStr = string.Format("{0} / {1} {2}", rtDataHandler[ItemIndex].FormatAsStringNoUnit(minValue, CustomUnit), rtDataHandler[ItemIndex].FormatAsStringNoUnit(maxValue, CustomUnit), unitStr);
             }
 
             InitRect();

@@ -483,8 +483,8 @@ namespace TalreRo
 
             if (UsePushButton)
             {
-                ActivePaint.SetColorFilter(new PorterDuffColorFilter(ActiveColor, PorterDuff.Mode.SrcIn));
-                PassivePaint.SetColorFilter(new PorterDuffColorFilter(PassiveColor, PorterDuff.Mode.SrcIn));
+                ActivePaint.SetColorFilter(new PorterDuffColorFilter(ActiveColor != default(Color) ? ActiveColor : Color.Green, PorterDuff.Mode.SrcIn));
+                PassivePaint.SetColorFilter(new PorterDuffColorFilter(PassiveColor != default(Color) ? PassiveColor : Color.Gray, PorterDuff.Mode.SrcIn));
                 InitBitmaps();
             }
         }

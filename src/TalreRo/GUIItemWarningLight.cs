@@ -199,11 +199,11 @@ namespace TalreRo
                         warningColor = UseLowStateColor1 ? LowStateColor : WarningStateColor;
                     }
 
-                    if (warning2)
+                    if (warning2 && ABCRelation != 0)
                     {
                         warningColor = UseLowStateColor2 ? LowStateColor : WarningStateColor;
                     }
-                    if (warning3)
+                    if (warning3 && ABCRelation == 3)
                     {
                         warningColor = UseLowStateColor3 ? LowStateColor : WarningStateColor;
                     }
