@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Android.StandIn;
 using TalreRo;
 using Xunit;
 
@@ -55,6 +57,18 @@ namespace FenleLin.MDash.Tests
             Assert.Contains("\"RPM\"", dump);
             Assert.Contains("\"Coolant temp\"", dump);
             Assert.True(TestDevice.WaitFor(() => phone.Run("dump") != dump));
+        }
+
+        [Fact]
+        public void LocationGrantedAtTheNewGuisPrompt_StartsGpsListening()
+        {
+            var (phone, _) = TestDevice.Launch();
+            oldGuiTask = Activity1.act.btComHandler;
+            // Location is not granted yet when the new GUI starts; its prompt grants it.
+            typeof(DeviceHost).GetField("granted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            File.Delete(Path.Combine(Environment.GetEnvironmentVariable("MDASH_DATA"), "permissions.txt"));
+            phone.Run("start Dasho.DashoActivity");
+            Assert.True(TestDevice.WaitFor(() => Xamarians.GPS.GPSService.Instance.IsListening));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace FenleLin.MDash.Tests
 {
     public class EcuLinkTests : IDisposable
     {
-        static Phone ConnectThroughSettings()
+        internal static Phone ConnectThroughSettings()
         {
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
@@ -103,6 +103,14 @@ namespace FenleLin.MDash.Tests
 
             rt.LoadValuesFromDataPackage(Package(1000, 100).Take(2).ToArray(), Guid.NewGuid());
             Assert.Equal(6500, rt[61].Value);
+        }
+
+        [Fact]
+        public void CelPackage_KeepsEveryCode_WarningLevelsToo()
+        {
+            var cel = new CELHandler();
+            cel.LoadValuesFromDataPackage2(new ushort[] { 12, 44, 45, 221 }.SelectMany(BitConverter.GetBytes).ToArray());
+            Assert.Equal(new[] { 12, 44, 45, 221 }, cel.CelList.Take(cel.CelCodeCount));
         }
 
         [Fact]

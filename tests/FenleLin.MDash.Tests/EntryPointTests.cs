@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Android.Bluetooth;
 using Android.Content;
 using Android.StandIn;
@@ -33,12 +34,34 @@ namespace FenleLin.MDash.Tests
         }
 
         [Fact]
+        public async Task PermissionDialog_ClosedWithBackOrAnOutsideTap_AnswersNo()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("long 100 100");
+
+            var back = Show_Dialog.DisplayCustomDialog(Activity1.act, "Location Permission", "Allow location?", "YES", "NO");
+            phone.Run("back");
+            Assert.True(TestDevice.WaitFor(() => back.IsCompleted, 1000));
+            Assert.Equal("NO", await back);
+
+            var outside = Show_Dialog.DisplayCustomDialog(Activity1.act, "Location Permission", "Allow location?", "YES", "NO");
+            phone.Run("tap 5 5");
+            Assert.True(TestDevice.WaitFor(() => outside.IsCompleted, 1000));
+            Assert.Equal("NO", await outside);
+        }
+
+        [Fact]
         public void ForegroundService_ShowsItsNotification_AndScreenOnUnlocksTheDashboard()
         {
             var (phone, _) = TestDevice.Launch();
             phone.Run("long 100 100");
 
             Assert.Contains("NOTIFICATION: FenleLin foreground service", phone.Run("start FenleLinForegroundService"));
+            // A second start keeps the one screen receiver.
+            var service = (FenleLinForegroundService)DeviceHost.StartService(typeof(FenleLinForegroundService));
+            var receiver = service._screenReceiver;
+            DeviceHost.StartService(typeof(FenleLinForegroundService));
+            Assert.Same(receiver, service._screenReceiver);
             phone.Run("tap 1240 40");
             Assert.True(Activity1.ScreenLockEnabled());
             phone.Run("broadcast " + Intent.ActionScreenOn);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Android.Content;
 using Android.Views;
@@ -54,6 +55,32 @@ namespace FenleLin.MDash.Tests
             OpenDash2(freshInstall: false);
             item = Assert.IsType<GUIItemSingleValue>(Assert.Single(Grid.guiLayoutList[1]));
             Assert.Equal((61, (2, 1)), (item.ItemIndex, Pos(item)));
+        }
+
+        [Fact]
+        public void AddMenu_TextItem_UncheckingMinMaxLeavesTheHiddenGearIndicatorOff()
+        {
+            var phone = OpenDash2();
+            Run(phone, "long " + Cell(2, 1), "click Value text", "click Select RealTime Data value", "click Engine", "click RPM");
+            Run(phone, "tap 618 462", "tap 618 462", "click Add item"); // Show Min/Max on, then off
+
+            var item = Assert.IsType<GUIItemSingleValue>(Assert.Single(Grid.guiLayoutList[1]));
+            Assert.False(item.ShowMinMax);
+            Assert.False(item.UseAsGearIndicator);
+        }
+
+        [Fact]
+        public void AddMenu_ValuePicker_KeepsAValueChosenFromASearch_AndOpensAgainAfterBack()
+        {
+            var phone = OpenDash2();
+            // The search field is at the top of the picker.
+            Run(phone, "long " + Cell(2, 1), "click Value text", "click Select RealTime Data value", "type @640,264 oil", "click Pressures", "click Oil pressure");
+            Run(phone, "click Oil pressure", "back");
+            Assert.Contains("Search value", phone.Run("click Oil pressure") + phone.Run("dump"));
+            Run(phone, "type @640,264 rpm", "back", "click Add item");
+
+            var item = Assert.Single(Grid.guiLayoutList[1]);
+            Assert.Equal("Oil pressure", Activity1.act.rtDataHandler[item.ItemIndex].Name);
         }
 
         [Fact]
@@ -173,6 +200,45 @@ namespace FenleLin.MDash.Tests
 
             // 60 lies 10 steps above the minimum, inside the operating area.
             Assert.Equal(gauge.AreaColor.ToArgb(), gauge.GetInfillColor().ToArgb());
+            // 40 lies below the minimum.
+            Activity1.act.rtDataHandler[30].SetValueFromData(400, Guid.Empty);
+            Assert.Equal(gauge.MinColor.ToArgb(), gauge.GetInfillColor().ToArgb());
+        }
+
+        [Fact]
+        public void SymbolDialog_ANonNumericThresholdKeepsTheOldOne_AndTheSymbolIsSaved()
+        {
+            var phone = OpenDash2();
+            Run(phone, "long " + Cell(0, 0), "click Symbol", "click Select RealTime Data value", "click Engine", "click RPM",
+                "type @524,506 abc");
+
+            Assert.DoesNotContain("EXCEPTION", phone.Run("click Add item"));
+            var icon = Assert.IsType<GUIItemIcon>(Assert.Single(Grid.guiLayoutList[1]));
+            Assert.Equal((0.0, "Left arrow"), (icon.threshold, icon.ActiveIconName));
+        }
+
+        [Fact]
+        public void EditDialog_APushButtonSavedWithoutColoursLooksTheSameAfterApply()
+        {
+            TestDevice.Launch();
+            Activity1.act.GetSharedPreferences("GUILayout1", FileCreationMode.Private).Edit()
+                .PutString("GUIItemSwitch", "{\"ItemIndex\":1,\"UsePushButton\":true,\"ActiveIconName\":\"Left arrow\",\"PassiveIconName\":\"Left arrow\",\"GridPos\":{\"X\":0,\"Y\":0},\"GridSize\":{\"X\":2,\"Y\":2}}\n")
+                .Apply();
+            var phone = OpenDash2(freshInstall: false);
+            var rect = Grid.guiLayoutList[1].Single().GetItemRect();
+            string shot = Path.Combine(Path.GetTempPath(), "mdash-switch-" + Guid.NewGuid().ToString("N") + ".png");
+            uint[] Pixels()
+            {
+                phone.Run("shot " + shot);
+                using var bitmap = SkiaSharp.SKBitmap.Decode(shot);
+                return Enumerable.Range((int)rect.Top, (int)rect.Height()).SelectMany(y => Enumerable.Range((int)rect.Left, (int)rect.Width())
+                    .Select(x => (uint)bitmap.GetPixel(x, y))).ToArray();
+            }
+
+            var before = Pixels();
+            Run(phone, "long " + Cell(0, 0), "click Edit...", "click Apply");
+            Assert.Equal(before, Pixels());
+            File.Delete(shot);
         }
     }
 }

@@ -24,12 +24,7 @@ namespace FenleLin.MDash.Tests
         [Fact]
         public void LogTab_RecordsChosenChannels_PausesAndExportsThemAsCsv_AndKeepsThemAfterARestart()
         {
-            var (phone, _) = TestDevice.Launch();
-            phone.Run("long 100 100");
-            phone.Run("tap 1095 40");
-            phone.Run("click FenleLin serial:0001");
-            phone.Run("click Save and connect");
-            Assert.True(TestDevice.WaitFor(() => Activity1.act.HaveECUVersion, 8000));
+            var phone = EcuLinkTests.ConnectThroughSettings();
             phone.Run("tap 680 40");
             Shot(phone);
 
@@ -77,6 +72,48 @@ namespace FenleLin.MDash.Tests
         }
 
         [Fact]
+        public void Paused_WithNoChannels_TapsOnTheGraphAndTheStepButtonsDoNothing()
+        {
+            var phone = EcuLinkTests.ConnectThroughSettings();
+            phone.Run("tap 680 40");
+            phone.Run("long 900 300");
+            phone.Run("click Remove all logging channels");
+            phone.Run("tap 150 515"); // Live -> Paused
+            Assert.True(Logger.IsPaused);
+
+            Assert.DoesNotContain("EXCEPTION", phone.Run("tap 900 300"));
+            phone.Run("tap 227 593"); // >
+            phone.Run("tap 75 593"); // <
+            Shot(phone);
+            Assert.DoesNotContain("Draw failed", Activity1.act.Logtext.Text);
+        }
+
+        [Fact]
+        public void ChannelNames_AfterAChannelIsRemoved_ATapOnTheFirstNameHighlightsTheChannelNowShownThere()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("long 100 100");
+            phone.Run("tap 680 40");
+            phone.Run("long 900 300");
+            phone.Run("click Remove all logging channels");
+            Logger.AddRTItem(1);
+            Logger.AddRTItem(2);
+            Shot(phone);
+            var first = Logger.rtNames[1];
+
+            phone.Run("long 900 300");
+            phone.Run("click Select RealTime Data value");
+            phone.Run("click Engine");
+            phone.Run("tap 175 287"); // Engine load (1)
+            phone.Run("click Close");
+            Shot(phone);
+            phone.Run($"tap {first.CenterX()} {first.CenterY()}");
+
+            Assert.Equal(new[] { 2 }, Logger.realtimeDataList.Keys);
+            Assert.True(Logger.realtimeDataList[2].Highlight);
+        }
+
+        [Fact]
         public void ChannelList_RefusesAnEleventhChannel_AndKeepsTheRecording()
         {
             var (phone, _) = TestDevice.Launch();
@@ -98,6 +135,29 @@ namespace FenleLin.MDash.Tests
             Assert.DoesNotContain(89, Logger.realtimeDataList.Keys);
             Assert.Equal(GUIItemLogger.maxRTNames, Logger.realtimeDataList.Count);
             Assert.Contains(Logger.realtimeDataList[61].coordinates, c => c.Value == 3000);
+        }
+
+        [Fact]
+        public void Export_OfALogWithNoChannels_IsWritten_AndAFailedOneShowsTheErrorInTheStartLog()
+        {
+            var (phone, _) = TestDevice.Launch();
+            phone.Run("long 100 100");
+            phone.Run("tap 680 40");
+            phone.Run("long 900 300");
+            phone.Run("click Remove all logging channels");
+            phone.Run("tap 150 515"); // Live -> Paused
+
+            string csv = Path.Combine(Path.GetTempPath(), "mdash-logger-" + Guid.NewGuid().ToString("N") + ".csv");
+            phone.Run("long 900 300");
+            phone.Run("click Export and reset log");
+            phone.Run("pick " + csv);
+            Assert.True(TestDevice.WaitFor(() => File.Exists(csv)));
+            File.Delete(csv);
+
+            phone.Run("long 900 300");
+            phone.Run("click Export and reset log");
+            phone.Run("pick " + Path.GetTempPath()); // a folder, which cannot be written as a file
+            Assert.True(TestDevice.WaitFor(() => Activity1.act.Logtext.Text.Contains("Error exporting log")));
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using FenleLin.Helpers;
 using MDash.Device;
 using TalreRo;
+using TalreRo.Helpers;
 using Xunit;
 
 namespace FenleLin.MDash.Tests
@@ -120,6 +122,30 @@ namespace FenleLin.MDash.Tests
             Assert.Contains("Import File Error", phone.Run("dump"));
         }
 
+        [Fact]
+        public void SaveFile_HandsBackTheChosenLocation()
+        {
+            var (phone, _) = TestDevice.Launch();
+            Android.Net.Uri chosen = null;
+            Activity1.act.OnActResult += (code, result, data) => chosen = data?.Data;
+            Activity1.act.SaveFile("drive.log");
+            phone.Run("pick " + Path.Combine(folder, "drive.log"));
+            Assert.True(TestDevice.WaitFor(() => chosen != null, 1000));
+            Assert.Equal("drive.log", chosen.LastPathSegment);
+        }
+
+        [Fact]
+        public void Append_KeepsNullValues_UnlessAskedToExcludeThem()
+        {
+            var all = new Dictionary<string, string> { { "Error", "x" } };
+            all.Append(new Dictionary<string, string> { { "Name", "a" }, { "Empty", null } });
+            Assert.Equal(new[] { "Error", "Name", "Empty" }, all.Keys);
+
+            var filled = new Dictionary<string, string> { { "Error", "x" } };
+            filled.Append(new Dictionary<string, string> { { "Name", "a" }, { "Empty", null } }, true);
+            Assert.Equal(new[] { "Error", "Name" }, filled.Keys);
+        }
+
         [Theory]
         [InlineData("speed", "SpeedImperial", 100, 62.1, "km/h", "mph")]
         [InlineData("speed", "SpeedKnop", 100, 54.0, "km/h", "Knot")]
@@ -130,6 +156,8 @@ namespace FenleLin.MDash.Tests
         [InlineData("volumeL", "VolumeImperial", 100, 26.4, "L", "gal")]
         [InlineData("fuelCons", "FuelConsumptionImperial", 10, 23.5, "L/100km", "MPG")]
         [InlineData("fuelCons", "FuelConsumptionImperial", 0, 0, "L/100km", "MPG")]
+        [InlineData("abspressure", "PressureBar", 250, 1.5, "kPa", "Bar")]
+        [InlineData("relpressure", "PressureBar", 150, 1.5, "kPa", "Bar")]
         public void UnitConverters_ShowEcuValuesInTheChosenUnit_AndTakeThemBack(string unitClass, string flag, double ecu, double shown, string metric, string other)
         {
             var converter = ValueConverters.CreateValueConverter(unitClass);
@@ -140,6 +168,23 @@ namespace FenleLin.MDash.Tests
             Assert.Equal(shown, converter.ECUValueToDisplayValue(ecu, 0.1));
             Assert.Equal(ecu, converter.DisplayValueToECUValue(shown, 0.1), 0.15);
             Assert.Equal(other, converter.GetUnit());
+        }
+
+        [Theory]
+        [InlineData("abspressure", 250)]
+        [InlineData("relpressure", 150)]
+        public void UnitConverters_ShowAnExplicitBarUnitInBar_WithTheBarFlagOff(string unitClass, double ecu)
+        {
+            var converter = ValueConverters.CreateValueConverter(unitClass);
+            Assert.Equal(1.5, converter.ECUValueToDisplayValue(ecu, 0.1, "Bar"));
+            Assert.Equal("Bar", converter.GetUnit("Bar"));
+        }
+
+        [Fact]
+        public void InterpTable_KeepsFractionalStepsBetweenTablePoints()
+        {
+            Assert.Equal(0.25, FenleLin.Misc.MiscStatic.interpTable_1Ds16(5, new double[] { 0, 10 }, new double[] { 0, 0.5 }), 3);
+            Assert.Equal(0.25, FenleLin.Misc.MiscStatic.interpTable_1Ds16(5, new double[] { 10, 0 }, new double[] { 0.5, 0 }), 3);
         }
     }
 }
