@@ -577,9 +577,9 @@ namespace TalreRo
         {
             DateTime dateTime = DateTime.Now;
             string date = dateTime.ToString("HH:mm:ss.ff ");
-            string txtConcate = "\n" + date + " - " + text;
-            LogText += txtConcate;
-            Console.WriteLine(txtConcate);
+            string logLine = "\n" + date + " - " + text;
+            LogText += logLine;
+            Console.WriteLine(logLine);
             if (IsLogHidden == false)
             {
                 ScrollLogToBottom();

@@ -382,8 +382,8 @@ namespace TalreRo
             if (index == 61)
             {
                 // RPM: idle, then pulls through the gears, every 14 s
-                double c = t % 14;
-                value = c < 2 ? 900 + 50 * Math.Sin(t * 7) : c < 5 ? 900 + 6300 * (c - 2) / 3 : 4300 + 2900 * ((c - 5) % 3) / 3;
+                double phase = t % 14;
+                value = phase < 2 ? 900 + 50 * Math.Sin(t * 7) : phase < 5 ? 900 + 6300 * (phase - 2) / 3 : 4300 + 2900 * ((phase - 5) % 3) / 3;
             }
             else if (index == 73)
                 value = (SwitchHandler?.switchStates[0] ?? 0) + 1;

@@ -275,7 +275,7 @@ namespace TalreRo
 
             // Retrieve the length of the data
             var inputLength = inputData.Length;
-            int x = 0;
+            int codeCount = 0;
 
             // Limit to 32
             if (inputLength > 32)
@@ -289,12 +289,12 @@ namespace TalreRo
                 if (inputData[i] != 0x2C && inputData[i] != 0x2D)
                 {
                     var celCode = inputData[i];
-                    CelList[x++] = celCode;
+                    CelList[codeCount++] = celCode;
                 }
             }
 
             // Set amount of CEL codes loaded
-            CelCodeCount = x;
+            CelCodeCount = codeCount;
         }
 
         // Decodes an array of bytes into CEL codes
@@ -309,7 +309,7 @@ namespace TalreRo
 
             // Retrieve the length of the data
             var inputLength = inputData.Length / 2;
-            int x = 0;
+            int codeCount = 0;
 
             // Limit to 32
             if (inputLength > 32)
@@ -322,11 +322,11 @@ namespace TalreRo
             {
                 UInt16 value = BitConverter.ToUInt16(inputData, i * 2);
 
-                CelList[x++] = value;
+                CelList[codeCount++] = value;
             }
 
             // Set amount of CEL codes loaded
-            CelCodeCount = x;
+            CelCodeCount = codeCount;
         }
     }
 }

@@ -196,9 +196,9 @@ namespace TalreRo
                     
                     if (IsStaticDirty)
                     {
-                        foreach(GUIItemBase thing in guiLayoutList[CurrentLayoutNr])
+                        foreach(GUIItemBase item in guiLayoutList[CurrentLayoutNr])
                         {
-                            thing.SetStaticDrawing(StaticLayer);
+                            item.SetStaticDrawing(StaticLayer);
                         }
                         IsStaticDirty = false;
                     }
@@ -304,9 +304,9 @@ namespace TalreRo
                         if (IsStaticDirty)
                         {
                             ItemLogger.SetStaticDrawing(StaticLayer);
-                            foreach (GUIItemBase thing in guiLayoutList[CurrentLayoutNr])
+                            foreach (GUIItemBase item in guiLayoutList[CurrentLayoutNr])
                             {
-                                thing.SetStaticDrawing(StaticLayer);
+                                item.SetStaticDrawing(StaticLayer);
                             }
                             IsStaticDirty = false;
                         }
@@ -460,12 +460,12 @@ namespace TalreRo
                 AlertDialog.Builder alertDialogBuilder = new AlertDialog.Builder(mainView.act);
                 alertDialogBuilder.SetView(promptView);
                 alertDialogBuilder.SetTitle(title);
-                TextView o = promptView.FindViewById<TextView>(Resource.Id.tvhint);
-                Button b = promptView.FindViewById<Button>(Resource.Id.btn1);
-                b.Text = buttonText;
-                o.Text = message;
+                TextView hintText = promptView.FindViewById<TextView>(Resource.Id.tvhint);
+                Button dismissButton = promptView.FindViewById<Button>(Resource.Id.btn1);
+                dismissButton.Text = buttonText;
+                hintText.Text = message;
                 AlertDialog alertD = alertDialogBuilder.Create();
-                b.Click += (s, e) =>
+                dismissButton.Click += (s, e) =>
                 {
                     alertD.Dismiss();
                 };

@@ -267,11 +267,11 @@ namespace TalreRo
 
         internal void UpdateColors()
         {
-            foreach (var item in guiLayoutList)
+            foreach (var layout in guiLayoutList)
             {
-                foreach (var subitem in item)
+                foreach (var item in layout)
                 {
-                    subitem.SetColors();
+                    item.SetColors();
                 }
             }
             BorderPaint.Color = GlobalVars.DashColorSettings.DashBorderColor;

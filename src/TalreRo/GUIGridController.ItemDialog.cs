@@ -597,10 +597,10 @@ namespace TalreRo
                 var ShiftTypeOptionlayout = new LinearLayout(mainView.act);
                 ShiftTypeOptionlayout.Focusable = true;
                 ShiftTypeOptionlayout.FocusableInTouchMode = true;
-                int width2 = (int)(mainView.act.MainLayout.Width / 2f);
+                int shiftTypeWidth = (int)(mainView.act.MainLayout.Width / 2f);
                 if (Activity1.act.Orientation == Android.Content.Res.Orientation.Portrait)
-                    width2 = (int)(mainView.act.MainLayout.Width / 1.2f);
-                ShiftTypeOptionlayout.LayoutParameters = new LinearLayout.LayoutParams(width2, ViewGroup.LayoutParams.WrapContent);
+                    shiftTypeWidth = (int)(mainView.act.MainLayout.Width / 1.2f);
+                ShiftTypeOptionlayout.LayoutParameters = new LinearLayout.LayoutParams(shiftTypeWidth, ViewGroup.LayoutParams.WrapContent);
                 var ShiftTypeOptionlayout_Grid = CreateAndAddGrid(ShiftTypeOptionlayout, mainView, 5);
 
                 AddToGrid(ShiftTypeOptionlayout_Grid, GetText(GlobalVars.Texts.ChooseShiftLightTypeTitle), 1, 1);
@@ -660,14 +660,14 @@ namespace TalreRo
                 var SwitchYSetttingLayout = new LinearLayout(mainView.act);
                 SwitchYSetttingLayout.Focusable = true;
                 SwitchYSetttingLayout.FocusableInTouchMode = true;
-                int width3 = (int)(mainView.act.MainLayout.Width / 1.5f);
+                int switchSettingsWidth = (int)(mainView.act.MainLayout.Width / 1.5f);
                 if (Activity1.act.Orientation == Android.Content.Res.Orientation.Portrait)
-                    width3 = (int)(mainView.act.MainLayout.Width / 1.2f);
-                SwitchYSetttingLayout.LayoutParameters = new LinearLayout.LayoutParams(width3, ViewGroup.LayoutParams.WrapContent);
+                    switchSettingsWidth = (int)(mainView.act.MainLayout.Width / 1.2f);
+                SwitchYSetttingLayout.LayoutParameters = new LinearLayout.LayoutParams(switchSettingsWidth, ViewGroup.LayoutParams.WrapContent);
                 var LeftSideSwitchGrid = CreateAndAddGrid(SwitchYSetttingLayout, mainView, 5);
                 var VLine = CreateVericalLine(mainView);
                 SwitchYSetttingLayout.AddView(VLine);
-                var RightRightGrid = CreateAndAddGrid(SwitchYSetttingLayout, mainView, 5);
+                var RightSideSwitchGrid = CreateAndAddGrid(SwitchYSetttingLayout, mainView, 5);
 
 
                 SwitchItemNamesList.Add(new RealtimeDataHandler.RTNameIndexPair(BTComHandlerTask.SwitchHandler.getSwitchName(0), 0));
@@ -737,7 +737,7 @@ namespace TalreRo
                     IconSpinner.SetSelection(Xamarin.Forms.Internals.EnumerableExtensions.IndexOf(IconLoader.Icons,
                         x => x.Item1 == lastSwitch.ActiveIconName));
                     EnableSymbol.Checked = lastSwitch.UsePushButton;
-                    RightRightGrid.Visibility = EnableSymbol.Checked ? ViewStates.Visible : ViewStates.Gone;
+                    RightSideSwitchGrid.Visibility = EnableSymbol.Checked ? ViewStates.Visible : ViewStates.Gone;
                     VLine.Visibility = EnableSymbol.Checked ? ViewStates.Visible : ViewStates.Gone;
 
                     PassiveColorBtn.SetColor((int)lastSwitch.PassiveColor);
@@ -753,7 +753,7 @@ namespace TalreRo
                 else
                 {
                     EnableSymbol.Checked = false;
-                    RightRightGrid.Visibility = ViewStates.Gone;
+                    RightSideSwitchGrid.Visibility = ViewStates.Gone;
                     VLine.Visibility = ViewStates.Gone;
                 }
 
@@ -764,7 +764,7 @@ namespace TalreRo
                     ItemSizeSpin.Adapter = NewItemSizeAdapter;
                     ItemSizeSpin.SetSelection(0);
 
-                    RightRightGrid.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;
+                    RightSideSwitchGrid.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;
                     VLine.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;
                 };
 
@@ -786,16 +786,16 @@ namespace TalreRo
                 AddToGrid(LeftSideSwitchGrid, EnableSymbolLabel, 4, 1);
                 AddToGrid(LeftSideSwitchGrid, EnableSymbol, 4, 2);
                 
-                AddToGrid(RightRightGrid, GetTitleText(GlobalVars.Texts.SymbolSettingText), 1, 1);
+                AddToGrid(RightSideSwitchGrid, GetTitleText(GlobalVars.Texts.SymbolSettingText), 1, 1);
 
-                AddToGrid(RightRightGrid, GetText(GlobalVars.Texts.ChooseSymbolText), 2, 1);
-                AddToGrid(RightRightGrid, IconSpinner, 2, 2);
+                AddToGrid(RightSideSwitchGrid, GetText(GlobalVars.Texts.ChooseSymbolText), 2, 1);
+                AddToGrid(RightSideSwitchGrid, IconSpinner, 2, 2);
 
-                AddToGrid(RightRightGrid, GetText(GlobalVars.Texts.ChoosePassiveColorText), 3, 1);
-                AddToGrid(RightRightGrid, PassiveColorBtn.FrameLayout, 3, 2);
+                AddToGrid(RightSideSwitchGrid, GetText(GlobalVars.Texts.ChoosePassiveColorText), 3, 1);
+                AddToGrid(RightSideSwitchGrid, PassiveColorBtn.FrameLayout, 3, 2);
 
-                AddToGrid(RightRightGrid, GetText(GlobalVars.Texts.ChooseActiveColorText), 4, 1);
-                AddToGrid(RightRightGrid, ActiveColorBtn.FrameLayout, 4, 2);
+                AddToGrid(RightSideSwitchGrid, GetText(GlobalVars.Texts.ChooseActiveColorText), 4, 1);
+                AddToGrid(RightSideSwitchGrid, ActiveColorBtn.FrameLayout, 4, 2);
 
                 BaseLayout.AddView(SwitchYSetttingLayout);
             }
@@ -899,10 +899,10 @@ namespace TalreRo
                 var GaugeOptionslayout = new LinearLayout(mainView.act);
                 GaugeOptionslayout.Focusable = true;
                 GaugeOptionslayout.FocusableInTouchMode = true;
-                int width4 = (int)(mainView.act.MainLayout.Width / 1.8f);
+                int gaugeOptionsWidth = (int)(mainView.act.MainLayout.Width / 1.8f);
                 if (Activity1.act.Orientation == Android.Content.Res.Orientation.Portrait)
-                    width4 = (int)(mainView.act.MainLayout.Width / 1.2f);
-                GaugeOptionslayout.LayoutParameters = new LinearLayout.LayoutParams(width4, ViewGroup.LayoutParams.WrapContent);
+                    gaugeOptionsWidth = (int)(mainView.act.MainLayout.Width / 1.2f);
+                GaugeOptionslayout.LayoutParameters = new LinearLayout.LayoutParams(gaugeOptionsWidth, ViewGroup.LayoutParams.WrapContent);
                 BaseLayout.AddView(GaugeOptionslayout);
 
                 var leftGrid = CreateAndAddGrid(GaugeOptionslayout, mainView);
@@ -1503,25 +1503,25 @@ namespace TalreRo
 
                 if (itemType == ItemType.SWITCH)
                 {
-                    GUIItemSwitch Gauge = (GUIItemSwitch)selectedItem;
-                    Gauge.UsePushButton = EnableSymbol.Checked;
+                    GUIItemSwitch SwitchItem = (GUIItemSwitch)selectedItem;
+                    SwitchItem.UsePushButton = EnableSymbol.Checked;
                     if (EnableSymbol.Checked)
                     {
-                        Gauge.PassiveColor = PassiveColorBtn.SelectedColor;
-                        Gauge.ActiveColor = ActiveColorBtn.SelectedColor;
+                        SwitchItem.PassiveColor = PassiveColorBtn.SelectedColor;
+                        SwitchItem.ActiveColor = ActiveColorBtn.SelectedColor;
 
                         var tuple = IconLoader.Icons.ElementAt(IconSpinner.SelectedItemPosition);
-                        Gauge.SetIcon(tuple.Item1);
+                        SwitchItem.SetIcon(tuple.Item1);
                     }
-                    Gauge.Save();
+                    SwitchItem.Save();
                 }
 
                 if (itemType == ItemType.LINEARGUAGE)
                 {
                     GUIItemLinearGuage Gauge = (GUIItemLinearGuage)selectedItem;
                     Gauge.MinMaxEnabled = LINEARGUAGE_ShowMinMaxValue.Checked;
-                    var colorString = lineargaugeInfillColorSp.SelectedItemPosition;
-                    Gauge.infillColorStr = InfillColorList.FirstOrDefault(x => x == InfillColorList[colorString]);
+                    var colorIndex = lineargaugeInfillColorSp.SelectedItemPosition;
+                    Gauge.infillColorStr = InfillColorList.FirstOrDefault(x => x == InfillColorList[colorIndex]);
                     Gauge.infillColor = GUIItemLinearGuage.GetColor(Gauge.infillColorStr);
                     if (double.TryParse(rangeLowEdit.Textvalue, out double result)) { Gauge.MinValue = result; }
                     if (double.TryParse(rangeHighEdit.Textvalue, out result)) { Gauge.MaxValue = result; }

@@ -456,9 +456,9 @@ namespace TalreRo
                     btnAddIcon.Click += (a, b) =>
                     {
                         popUp.Dismiss();
-                        string ShitftLightsTitle = "";
-                        layout = CreateAddTextItemMenu(ItemType.ICON, out ShitftLightsTitle);
-                        CreateAndDisplayPopup(layout, ShitftLightsTitle);
+                        string IconTitle = "";
+                        layout = CreateAddTextItemMenu(ItemType.ICON, out IconTitle);
+                        CreateAndDisplayPopup(layout, IconTitle);
                         PopupMenuOpen = true;
                     };
 
@@ -473,9 +473,9 @@ namespace TalreRo
                     btnAddValueMapper.Click += (a, b) =>
                     {
                         popUp.Dismiss();
-                        string ShitftLightsTitle = "";
-                        layout = CreateAddTextItemMenu(ItemType.VALUEMAPPER, out ShitftLightsTitle);
-                        CreateAndDisplayPopup(layout, ShitftLightsTitle);
+                        string ValueMapperTitle = "";
+                        layout = CreateAddTextItemMenu(ItemType.VALUEMAPPER, out ValueMapperTitle);
+                        CreateAndDisplayPopup(layout, ValueMapperTitle);
                         PopupMenuOpen = true;
                     };
 

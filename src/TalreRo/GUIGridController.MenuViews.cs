@@ -18,22 +18,22 @@ namespace TalreRo
 
             var maxx = gridRects.GetLength(0);
             var maxy = gridRects.GetLength(1);
-            GridPos p = new GridPos(0, 0);
+            GridPos topLeft = new GridPos(0, 0);
             if(!IsVertical)
             {
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 2, maxy), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 3, maxy), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 4, maxy), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 5, maxy), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 6, maxy), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 2, maxy), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 3, maxy), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 4, maxy), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 5, maxy), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx - 6, maxy), topLeft, ItemLogger);
             }
             else
             {
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-2), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-3), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-4), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-5), p, ItemLogger);
-                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-6), p, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-2), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-3), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-4), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-5), topLeft, ItemLogger);
+                TestIfSizeFitsSpotAndAddToList(ref sizes, new GridSize(maxx, maxy-6), topLeft, ItemLogger);
             }
 
 
@@ -107,13 +107,13 @@ namespace TalreRo
 
         private TextView AddTitleTextToLayout(ref LinearLayout layout, string text)
         {
-            TextView t = new TextView(mainView.act);
-            t.Text = text;
+            TextView textView = new TextView(mainView.act);
+            textView.Text = text;
             //Magic number with only this text looks reasonably cool
-            t.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+            textView.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
 
-            layout.AddView(t);
-            return t;
+            layout.AddView(textView);
+            return textView;
         }
 
 
@@ -135,33 +135,33 @@ namespace TalreRo
 
         private TextView AddItemTextToLayout(ref LinearLayout layout, string text)
         {
-            TextView t = new TextView(mainView.act);
-            t.Text = text;
+            TextView textView = new TextView(mainView.act);
+            textView.Text = text;
 
-            layout.AddView(t);
-            return t;
+            layout.AddView(textView);
+            return textView;
         }
 
 
 
         protected TextView GetTitleText(string text, bool center = false)
         {
-            TextView t = new TextView(Activity1.act);
-            t.Text = text;
+            TextView textView = new TextView(Activity1.act);
+            textView.Text = text;
             //Magic number with only this text looks reasonably cool
-            t.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+            textView.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
             if(center)
             {
-                t.Gravity=Android.Views.GravityFlags.Center;
+                textView.Gravity=Android.Views.GravityFlags.Center;
             }
-            return t;
+            return textView;
         }
 
         protected TextView GetText(string text)
         {
-            TextView t = new TextView(Activity1.act);
-            t.Text = text;
-            return t;
+            TextView textView = new TextView(Activity1.act);
+            textView.Text = text;
+            return textView;
         }
 
 

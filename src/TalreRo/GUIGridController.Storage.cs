@@ -57,11 +57,11 @@ namespace TalreRo
                 while ((line = reader.ReadLine()) != null)
                 {
 
-                    GUIItemSingleValue up = JsonConvert.DeserializeObject<GUIItemSingleValue>(line);
-                    if (up != null)
+                    GUIItemSingleValue singleValue = JsonConvert.DeserializeObject<GUIItemSingleValue>(line);
+                    if (singleValue != null)
                     {
-                        up.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
-                        lstGui.Add(up);
+                        singleValue.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
+                        lstGui.Add(singleValue);
                     }
                 }
             }
@@ -203,11 +203,11 @@ namespace TalreRo
                 while ((line = reader.ReadLine()) != null)
                 {
                     
-                    GUIItemShiftlightrow warningLight = JsonConvert.DeserializeObject<GUIItemShiftlightrow>(line);
-                    if (warningLight != null)
+                    GUIItemShiftlightrow shiftLightRow = JsonConvert.DeserializeObject<GUIItemShiftlightrow>(line);
+                    if (shiftLightRow != null)
                     {
-                        warningLight.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
-                        lstGui.Add(warningLight);
+                        shiftLightRow.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
+                        lstGui.Add(shiftLightRow);
                     }
                 }
             }
@@ -220,11 +220,11 @@ namespace TalreRo
                 while ((line = reader.ReadLine()) != null)
                 {
 
-                    GUIItemIcon warningLight = JsonConvert.DeserializeObject<GUIItemIcon>(line);
-                    if (warningLight != null)
+                    GUIItemIcon icon = JsonConvert.DeserializeObject<GUIItemIcon>(line);
+                    if (icon != null)
                     {
-                        warningLight.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
-                        lstGui.Add(warningLight);
+                        icon.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
+                        lstGui.Add(icon);
                     }
                 }
             }
@@ -237,11 +237,11 @@ namespace TalreRo
                 while ((line = reader.ReadLine()) != null)
                 {
 
-                    GUIItemValueMapper warningLight = JsonConvert.DeserializeObject<GUIItemValueMapper>(line);
-                    if (warningLight != null)
+                    GUIItemValueMapper valueMapper = JsonConvert.DeserializeObject<GUIItemValueMapper>(line);
+                    if (valueMapper != null)
                     {
-                        warningLight.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
-                        lstGui.Add(warningLight);
+                        valueMapper.Setup(Activity1.act.rtDataHandler, this, BTComHandlerTask.SwitchHandler);
+                        lstGui.Add(valueMapper);
                     }
                 }
             }

@@ -159,10 +159,10 @@ namespace TalreRo
 
             voiceCommandsTabManager = new VoiceCommandsTabManager(mainView.act, BTComHandlerTask.SwitchHandler);
 
-            System.Timers.Timer t = new System.Timers.Timer();
-            t.Elapsed += (a, b) => { blinkSignal = !blinkSignal; };
-            t.Interval = 250;
-            t.Enabled = true;
+            System.Timers.Timer blinkTimer = new System.Timers.Timer();
+            blinkTimer.Elapsed += (a, b) => { blinkSignal = !blinkSignal; };
+            blinkTimer.Interval = 250;
+            blinkTimer.Enabled = true;
 
             #region Paint
             PaintGridMarker.Color = Color.Gray;

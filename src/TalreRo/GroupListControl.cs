@@ -80,13 +80,13 @@ namespace TalreRo
 			ItemChecked?.Invoke(item, IsAdded);
 		}
 
-		private void Adapter_ItemClicked(int arg1, int arg2)
+		private void Adapter_ItemClicked(int groupPosition, int childPosition)
 		{
 			if (!IsMultiActive)
 			{
 				// The clicked positions index the list as shown, which the search may have filtered;
 				// the selection is kept in the full list, which the next open shows.
-				var index = Items[arg1].LstSecondLevel[arg2].Index;
+				var index = Items[groupPosition].LstSecondLevel[childPosition].Index;
 				Items = _itemsWithoutFilter;
 				SelectItem(index);
 				Text = this.SelectedItem().Name;
@@ -105,7 +105,7 @@ namespace TalreRo
 					newMenu.Dismiss();
 				}
             }
-			layout2.RemoveAllViews();
+			menuLayout.RemoveAllViews();
 		}
 
 		public event Action ItemSelected;
@@ -115,7 +115,7 @@ namespace TalreRo
 		public ExpandableListView ExpandableListView { get; set; }
 		public string Prompt { get; set; }
 
-		private Android.Widget.RelativeLayout layout2;
+		private Android.Widget.RelativeLayout menuLayout;
 		public GroupListControl(Context context, bool IsMultiActive = false, bool IsClearActive = false) : base(context)
 		{
 			this.SetBackgroundResource(Resource.Drawable.edittext);
@@ -132,8 +132,8 @@ namespace TalreRo
 					menu = new Dialog(context);
 					menu.SetTitle("Search value");
 					ExpandableListView.SetPadding(0, 100, 0, 0);
-					layout2 = new Android.Widget.RelativeLayout(context);
-					layout2.LayoutParameters = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent);
+					menuLayout = new Android.Widget.RelativeLayout(context);
+					menuLayout.LayoutParameters = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent);
 					var editText = new EditText(context);
 					editText.LayoutParameters = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.WrapContent);
 					editText.TextChanged += delegate (object o, Android.Text.TextChangedEventArgs v)
@@ -175,27 +175,27 @@ namespace TalreRo
 							}
 						}
 					};
-					layout2.AddView(ExpandableListView);
-					layout2.AddView(editText);
+					menuLayout.AddView(ExpandableListView);
+					menuLayout.AddView(editText);
 					if (IsMultiActive)
 					{
 						menu.DismissEvent += (t, v) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 						};
 
 						var builder = new AlertDialog.Builder(context)
 						.SetTitle("Search value")
 						.SetPositiveButton("Close", (s, x) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 						})
-						.SetView(layout2);
+						.SetView(menuLayout);
 		
 						newMenu = builder.Create(); ;
 						newMenu.DismissEvent += (y, z) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 						};
 						newMenu.Show();
 					}
@@ -203,7 +203,7 @@ namespace TalreRo
                     {
 						menu.DismissEvent += (t, v) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 						};
 						
 						var builder = new AlertDialog.Builder(context)
@@ -215,12 +215,12 @@ namespace TalreRo
 							newMenu.Dismiss();
 							this.Text = GlobalVars.Texts.RTValueText;
 						})
-						.SetView(layout2);
+						.SetView(menuLayout);
 
 						newMenu = builder.Create(); ;
 						newMenu.DismissEvent += (y, z) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 							Items = _itemsWithoutFilter;
 						};
 						newMenu.Show();
@@ -229,16 +229,16 @@ namespace TalreRo
 					{
 						menu.DismissEvent += (t, v) =>
 						{
-							layout2.RemoveAllViews();
+							menuLayout.RemoveAllViews();
 							Items = _itemsWithoutFilter;
 						};
-						menu.SetContentView(layout2);
+						menu.SetContentView(menuLayout);
 						menu.Show();
 					}
 				}
 				catch (Exception ex)
 				{
-					this.layout2.RemoveAllViews();
+					this.menuLayout.RemoveAllViews();
 					Activity1.act.AddLog("Failed to build menu");
                 }
 			};
