@@ -253,8 +253,8 @@ namespace TalreRo
                 RequestPermissions(permissions.ToArray(), 11101);
             }
 
-            ScreenHeight = (float)(Resources.DisplayMetrics.HeightPixels / Resources.DisplayMetrics.Xdpi);
-            ScreenWidth = (float)(Resources.DisplayMetrics.WidthPixels / Resources.DisplayMetrics.Ydpi);
+            ScreenHeight = Resources.DisplayMetrics.HeightPixels / Resources.DisplayMetrics.Xdpi;
+            ScreenWidth = Resources.DisplayMetrics.WidthPixels / Resources.DisplayMetrics.Ydpi;
             var tmp = ScreenHeight > ScreenWidth ? ScreenHeight : ScreenWidth;
             ScreenHeight = ScreenHeight > ScreenWidth ? ScreenWidth : ScreenHeight;
             ScreenWidth = tmp;

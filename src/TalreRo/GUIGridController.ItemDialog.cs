@@ -27,52 +27,52 @@ namespace TalreRo
             {
                 if (LastSelectedItem.GetType() == typeof(GUIItemSingleValue))
                 {
-                    selectedItem = (GUIItemSingleValue)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.TEXTVALUE;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemSwitch))
                 {
-                    selectedItem = (GUIItemSwitch)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.SWITCH;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemGauge))
                 {
-                    selectedItem = (GUIItemGauge)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.GAUGE;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemClock))
                 {
-                    selectedItem = (GUIItemClock)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.CLOCK;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemWarningLight))
                 {
-                    selectedItem = (GUIItemWarningLight)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.WARNINGLIGHT;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemLinearGuage))
                 {
-                    selectedItem = (GUIItemLinearGuage)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.LINEARGUAGE;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemGraph))
                 {
-                    selectedItem = (GUIItemGraph)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.GRAPH;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemShiftlightrow))
                 {
-                    selectedItem = (GUIItemShiftlightrow)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.ShiftLightRow;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemIcon))
                 {
-                    selectedItem = (GUIItemIcon)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.ICON;
                 }
                 else if (LastSelectedItem.GetType() == typeof(GUIItemValueMapper))
                 {
-                    selectedItem = (GUIItemValueMapper)LastSelectedItem;
+                    selectedItem = LastSelectedItem;
                     itemType = ItemType.VALUEMAPPER;
                 }
 
@@ -317,7 +317,7 @@ namespace TalreRo
                     List<string> CustomUnitList = new List<string>() { "Default" };
                     CustomUnitList.AddRange(Activity1.act.rtDataHandler[selectedItem.ItemIndex].Units);
 
-                    var Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, CustomUnitList.ToArray(), (int)(14));
+                    var Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, CustomUnitList.ToArray(), 14);
                     CustomUnitSpin.Adapter = Adapter;
                     CustomUnitSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
                     CustomUnitSpin.Prompt = GlobalVars.Texts.CustomUnitText;
@@ -379,7 +379,7 @@ namespace TalreRo
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(1, 1));
             }
 
-            var ItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), (int)(14));
+            var ItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
             ItemSizeSpin.Adapter = ItemSizeAdapter;
             ItemSizeSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
             ItemSizeSpin.Prompt = GlobalVars.Texts.SizeText;
@@ -721,7 +721,7 @@ namespace TalreRo
                 }
 
                 var IconSpinnerAdapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
-                    IconLoader.Icons.Select(x => x.Item1).ToArray(), (int)(14));
+                    IconLoader.Icons.Select(x => x.Item1).ToArray(), 14);
                 IconSpinner.Adapter = IconSpinnerAdapter;
                 IconSpinner.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 IconSpinner.Prompt = GlobalVars.Texts.ChooseSymbolTitle;
@@ -745,7 +745,7 @@ namespace TalreRo
 
                     gridSizeList = CreateAndAddSize(itemType, gridSizeList, lastSwitch.UsePushButton);
 
-                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), (int)(14));
+                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
                     ItemSizeSpin.Adapter = NewItemSizeAdapter;
 
                     SetLastSpinValue(itemType, LastSelectedItem, ItemSizeSpin, gridSizeList);
@@ -760,7 +760,7 @@ namespace TalreRo
                 EnableSymbol.CheckedChange += (sender, e) =>
                 {
                     gridSizeList = CreateAndAddSize(itemType, gridSizeList, e.IsChecked);
-                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), (int)(14));
+                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
                     ItemSizeSpin.Adapter = NewItemSizeAdapter;
                     ItemSizeSpin.SetSelection(0);
 
@@ -926,7 +926,7 @@ namespace TalreRo
                 ItemScaleList.Add("x 1000");
 
                 ItemScaleSpin.Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
-                    ItemScaleList.ToArray(), (int)(14));
+                    ItemScaleList.ToArray(), 14);
                 ItemScaleSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 ItemScaleSpin.Prompt = GlobalVars.Texts.ScaleText;
 
@@ -939,7 +939,7 @@ namespace TalreRo
                 ItemRedlineList.Add(GlobalVars.Texts.RedlineLowText);
 
                 ItemRedlineSpin.Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
-                    ItemRedlineList.ToArray(), (int)(14));
+                    ItemRedlineList.ToArray(), 14);
                 ItemRedlineSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 ItemRedlineSpin.Prompt = GlobalVars.Texts.RedlineSelectTitle;
 
@@ -1147,11 +1147,11 @@ namespace TalreRo
                     stepCountEdit.Textvalue = GUIItemGauge.CalcStepCountFromRange(Min, Max, 1).ToString();
                 };
 
-                ((TextView)rangeHighEdit.editText).AfterTextChanged += (object a, Android.Text.AfterTextChangedEventArgs b) =>
+                rangeHighEdit.editText.AfterTextChanged += (object a, Android.Text.AfterTextChangedEventArgs b) =>
                 {
                     updateStepCountHandler(true, null);
                 };
-                ((TextView)rangeLowEdit.editText).AfterTextChanged += (object a, Android.Text.AfterTextChangedEventArgs b) =>
+                rangeLowEdit.editText.AfterTextChanged += (object a, Android.Text.AfterTextChangedEventArgs b) =>
                 {
                     updateStepCountHandler(true, null);
                 };
@@ -1218,7 +1218,7 @@ namespace TalreRo
                 AddToGrid(RowOne_Grid, new TextView(mainView.act) { Text = GlobalVars.Texts.SettingTitle }, 1, 1);
 
                 lineargaugeInfillColorSp.Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
-                    InfillColorList.ToArray(), (int)(14));
+                    InfillColorList.ToArray(), 14);
                 lineargaugeInfillColorSp.Prompt = GlobalVars.Texts.ColorInfillText;
                 lineargaugeInfillColorSp.LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
 
