@@ -575,8 +575,7 @@ namespace TalreRo
 
         public void AddLog(string text)
         {
-            DateTime dateTime = DateTime.Now;
-            string date = dateTime.ToString("HH:mm:ss.ff ");
+            string date = DateTime.Now.ToString("HH:mm:ss.ff ");
             string logLine = "\n" + date + " - " + text;
             LogText += logLine;
             Console.WriteLine(logLine);

@@ -288,8 +288,7 @@ namespace TalreRo
             {
                 if (inputData[i] != 0x2C && inputData[i] != 0x2D)
                 {
-                    var celCode = inputData[i];
-                    CelList[codeCount++] = celCode;
+                    CelList[codeCount++] = inputData[i];
                 }
             }
 
@@ -320,9 +319,7 @@ namespace TalreRo
             // Decode CEL codes
             for (int i = 0; i < inputLength; i++)
             {
-                UInt16 value = BitConverter.ToUInt16(inputData, i * 2);
-
-                CelList[codeCount++] = value;
+                CelList[codeCount++] = BitConverter.ToUInt16(inputData, i * 2);
             }
 
             // Set amount of CEL codes loaded

@@ -27,7 +27,6 @@ namespace TalreRo
 
                 var guiSwitches = guiLayoutList
           .SelectMany(x => x)
-          .Select(x => x)
           .Where(x => x.GetType() == typeof(GUIItemSwitch));
                 var duplicates = guiSwitches
                     .GroupBy(x => x.ItemIndex)
@@ -38,7 +37,7 @@ namespace TalreRo
 
                     List<string> duplicateName = new List<string>();
 
-                    foreach (GUIItemSwitch mySwitch in guiSwitches.GroupBy(x => x.ItemIndex).Where(x => x.Count() > 1).SelectMany(x => x).Select(x => x).Select(x => x))
+                    foreach (GUIItemSwitch mySwitch in guiSwitches.GroupBy(x => x.ItemIndex).Where(x => x.Count() > 1).SelectMany(x => x))
                     {
                         duplicateName.Add(mySwitch.GetNameOfSwitch());
                     }
@@ -275,10 +274,9 @@ namespace TalreRo
                             {
                                 int userWarnNr = CelCodeToUserWarningSystemChannel(mainView.celHandler.CelList[iDrawGUI]);
 
-                                int indexTicket = userWarnNr;
-                                if (GlobalWarnings.WarningString[indexTicket] != "")
+                                if (GlobalWarnings.WarningString[userWarnNr] != "")
                                 {
-                                    str = string.Format(GlobalVars.Texts.WarningSystemText+" {0}, ", userWarnNr) + GlobalWarnings.WarningString[indexTicket] + GlobalWarnings.WarningLevel[indexTicket];
+                                    str = string.Format(GlobalVars.Texts.WarningSystemText+" {0}, ", userWarnNr) + GlobalWarnings.WarningString[userWarnNr] + GlobalWarnings.WarningLevel[userWarnNr];
                                 }
                             }
                             canvas.DrawText(str, 70, HeaderRect.Bottom + 100 + iDrawGUI * 35, TextPaint);
@@ -401,11 +399,10 @@ namespace TalreRo
                     Activity1.act.RunOnUiThread(() =>
                     {
 
-                        string aString = GlobalVars.Texts.OldECUMessage;
       
                         Toast.MakeText(
                             mainView.act,
-                            "Warning: " + aString,
+                            "Warning: " + GlobalVars.Texts.OldECUMessage,
                             ToastLength.Short)
                             .Show();
 

@@ -317,8 +317,7 @@ namespace TalreRo
                     List<string> CustomUnitList = new List<string>() { "Default" };
                     CustomUnitList.AddRange(Activity1.act.rtDataHandler[selectedItem.ItemIndex].Units);
 
-                    var Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, CustomUnitList.ToArray(), 14);
-                    CustomUnitSpin.Adapter = Adapter;
+                    CustomUnitSpin.Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, CustomUnitList.ToArray(), 14);
                     CustomUnitSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
                     CustomUnitSpin.Prompt = GlobalVars.Texts.CustomUnitText;
 
@@ -379,8 +378,7 @@ namespace TalreRo
                 TestIfSizeFitsSpotAndAddToList(ref gridSizeList, new GridSize(1, 1));
             }
 
-            var ItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
-            ItemSizeSpin.Adapter = ItemSizeAdapter;
+            ItemSizeSpin.Adapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
             ItemSizeSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
             ItemSizeSpin.Prompt = GlobalVars.Texts.SizeText;
             if (itemType == ItemType.GAUGE || itemType == ItemType.SWITCH)
@@ -560,8 +558,7 @@ namespace TalreRo
                     "Green yellow red",
                     "Blue indicator"
                 };
-                ArrayAdapter<string> ShiftLightTypeAdapter = new ArrayAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTypeList);
-                ShiftLightType.Adapter = ShiftLightTypeAdapter;
+                ShiftLightType.Adapter = new ArrayAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTypeList);
                 ShiftLightType.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 ShiftLightType.Prompt = GlobalVars.Texts.ChooseShiftLightTypeText;
 
@@ -589,8 +586,7 @@ namespace TalreRo
                         };
                 }
                 
-                ArrayAdapter<ShiftLightDirectionMap> ShiftLightTDirectionAdapter = new ArrayAdapter<ShiftLightDirectionMap>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTDirectionList);
-                ShiftLightTDirection.Adapter = ShiftLightTDirectionAdapter;
+                ShiftLightTDirection.Adapter = new ArrayAdapter<ShiftLightDirectionMap>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTDirectionList);
                 ShiftLightTDirection.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 ShiftLightTDirection.Prompt = GlobalVars.Texts.ChooseShiftLightDirectionText;
 
@@ -689,8 +685,7 @@ namespace TalreRo
                     SwitchItemNamesList.Add(new RealtimeDataHandler.RTNameIndexPair(BTComHandlerTask.SwitchHandler.getSwitchName(3, true), 13));
                 }
 
-                ArrayAdapter<RealtimeDataHandler.RTNameIndexPair> SwitchItemNameAdapter = new ArrayAdapter<RealtimeDataHandler.RTNameIndexPair>(Activity1.act, Android.Resource.Layout.SimpleListItem1, SwitchItemNamesList);
-                SwitchItemNameSpin.Adapter = SwitchItemNameAdapter;
+                SwitchItemNameSpin.Adapter = new ArrayAdapter<RealtimeDataHandler.RTNameIndexPair>(Activity1.act, Android.Resource.Layout.SimpleListItem1, SwitchItemNamesList);
                 SwitchItemNameSpin.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 SwitchItemNameSpin.Prompt = GlobalVars.Texts.SwitchFunctionText;
 
@@ -720,9 +715,8 @@ namespace TalreRo
                     EnableControl.Checked = (selectedItem as GUIItemSwitch).EnableControl;
                 }
 
-                var IconSpinnerAdapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
+                IconSpinner.Adapter = new TalreRo.Components.SpinnerAdapter<string>(mainView.act, Android.Resource.Layout.SimpleListItem1,
                     IconLoader.Icons.Select(x => x.Item1).ToArray(), 14);
-                IconSpinner.Adapter = IconSpinnerAdapter;
                 IconSpinner.SetBackgroundResource(Resource.Drawable.spinner_bg);
                 IconSpinner.Prompt = GlobalVars.Texts.ChooseSymbolTitle;
 
@@ -745,8 +739,7 @@ namespace TalreRo
 
                     gridSizeList = CreateAndAddSize(itemType, gridSizeList, lastSwitch.UsePushButton);
 
-                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
-                    ItemSizeSpin.Adapter = NewItemSizeAdapter;
+                    ItemSizeSpin.Adapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
 
                     SetLastSpinValue(itemType, LastSelectedItem, ItemSizeSpin, gridSizeList);
                 }
@@ -760,8 +753,7 @@ namespace TalreRo
                 EnableSymbol.CheckedChange += (sender, e) =>
                 {
                     gridSizeList = CreateAndAddSize(itemType, gridSizeList, e.IsChecked);
-                    var NewItemSizeAdapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
-                    ItemSizeSpin.Adapter = NewItemSizeAdapter;
+                    ItemSizeSpin.Adapter = new TalreRo.Components.SpinnerAdapter<GridSize>(mainView.act, Android.Resource.Layout.SimpleListItem1, gridSizeList.ToArray(), 14);
                     ItemSizeSpin.SetSelection(0);
 
                     RightSideSwitchGrid.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;
@@ -821,8 +813,7 @@ namespace TalreRo
                         new ShiftLightDirectionMap("Symmetrical progression", ShiftLightDirection.OutToMiddle)
                     };
 
-                    ArrayAdapter<ShiftLightDirectionMap> ShiftLightTDirectionAdapter = new ArrayAdapter<ShiftLightDirectionMap>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTDirectionList);
-                    ShiftLightTDirection.Adapter = ShiftLightTDirectionAdapter;
+                    ShiftLightTDirection.Adapter = new ArrayAdapter<ShiftLightDirectionMap>(mainView.act, Android.Resource.Layout.SimpleListItem1, ShiftLightTDirectionList);
 
                     if (LastSelectedItem != null)
                     {
@@ -1338,7 +1329,7 @@ namespace TalreRo
                 }
                 else if (RTValueControl.SelectedItem().Index == -1 && itemType == GUIGridController.ItemType.SWITCH)
                 {
-                    if (guiLayoutList.SelectMany(x => x).Select(x => x).Where(x => x.GetType() == typeof(GUIItemSwitch)).Where(x => x.ItemIndex == SwitchItemNamesList[SwitchItemNameSpin.SelectedItemPosition].Index && x != LastSelectedItem).ToList().Count > 0)
+                    if (guiLayoutList.SelectMany(x => x).Where(x => x.GetType() == typeof(GUIItemSwitch)).Where(x => x.ItemIndex == SwitchItemNamesList[SwitchItemNameSpin.SelectedItemPosition].Index && x != LastSelectedItem).ToList().Count > 0)
                     {
                         DisplaySwitchErrorMessage();
                         return;
@@ -1380,7 +1371,6 @@ namespace TalreRo
                 else if (itemType == ItemType.CLOCK)
                 {
                     selectedItem.ItemIndex = 10003;
-                    var item1 = Activity1.act.rtDataHandler[10003];
                     ((GUIItemClock)selectedItem).MinValue = 1;
                     ((GUIItemClock)selectedItem).MaxValue = 12;
                     ((GUIItemClock)selectedItem).StepCount = 12;
@@ -1481,16 +1471,15 @@ namespace TalreRo
 
                 if (itemType == ItemType.TEXTVALUE || itemType == ItemType.LINEARGUAGE || itemType == ItemType.GAUGE)
                 {
-                    var itme = selectedItem;
                     if (Activity1.act.rtDataHandler[selectedItem.ItemIndex].Units != null)
                     {
                         if (CustomUnitSpin.SelectedItemPosition == 0)
                         {
-                            itme.CustomUnit = "";
+                            selectedItem.CustomUnit = "";
                         }
                         else if (CustomUnitSpin.SelectedItem != null)
                         {
-                            itme.CustomUnit = CustomUnitSpin.SelectedItem.ToString();
+                            selectedItem.CustomUnit = CustomUnitSpin.SelectedItem.ToString();
                         }
                     }
                 }
@@ -1510,8 +1499,7 @@ namespace TalreRo
                         SwitchItem.PassiveColor = PassiveColorBtn.SelectedColor;
                         SwitchItem.ActiveColor = ActiveColorBtn.SelectedColor;
 
-                        var tuple = IconLoader.Icons.ElementAt(IconSpinner.SelectedItemPosition);
-                        SwitchItem.SetIcon(tuple.Item1);
+                        SwitchItem.SetIcon(IconLoader.Icons.ElementAt(IconSpinner.SelectedItemPosition).Item1);
                     }
                     SwitchItem.Save();
                 }

@@ -30,7 +30,7 @@ namespace TalreRo
 				_itemsWithoutFilter = _items;
 				adapter = new TaskListSecondLevelAdapter(_context, Items, selectedItems, selectedGroups, IsMultiActive);
 				adapter.ItemClicked += Adapter_ItemClicked;
-				adapter.ItemChecked += Adapter_ItemChecked; ;
+				adapter.ItemChecked += Adapter_ItemChecked;
 				ExpandableListView.SetAdapter(adapter);
 			}
 		}
@@ -192,7 +192,7 @@ namespace TalreRo
 						})
 						.SetView(menuLayout);
 		
-						newMenu = builder.Create(); ;
+						newMenu = builder.Create();
 						newMenu.DismissEvent += (y, z) =>
 						{
 							menuLayout.RemoveAllViews();
@@ -217,7 +217,7 @@ namespace TalreRo
 						})
 						.SetView(menuLayout);
 
-						newMenu = builder.Create(); ;
+						newMenu = builder.Create();
 						newMenu.DismissEvent += (y, z) =>
 						{
 							menuLayout.RemoveAllViews();

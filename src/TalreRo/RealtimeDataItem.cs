@@ -339,12 +339,11 @@ namespace TalreRo
                 return;
 
             double avFactor = 0.0;
-            double dataD = (double)data;
 
             if (Index == 21)
                 avFactor = 0.9;
 
-            Value = (this.TempValue * avFactor) + (dataD * Scale * (1.0 - avFactor));
+            Value = (this.TempValue * avFactor) + (data * Scale * (1.0 - avFactor));
             if (valueSet)
                 displayedMissed++;
             valueSet = true;

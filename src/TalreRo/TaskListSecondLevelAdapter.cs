@@ -88,9 +88,7 @@ namespace TalreRo
                         {
                             text.SetTextColor(Android.Graphics.Color.White);
                         }
-                        int gr = groupPosition;
-                        int it = childPosition;                       
-                        ItemChecked?.Invoke(gr, it, box.Checked);
+                        ItemChecked?.Invoke(groupPosition, childPosition, box.Checked);
                     };
                     text.Text = sublistItem;
                 }
@@ -100,10 +98,8 @@ namespace TalreRo
                     var text = convertView.FindViewById<TextView>(Resource.Id.expandsubItem);
                     convertView.Click += (s, e) =>
                     {
-                        int gr = groupPosition;
-                        int it = childPosition;
                         text.SetTextColor(Android.Graphics.Color.Green);
-                        ItemClicked?.Invoke(gr, it);
+                        ItemClicked?.Invoke(groupPosition, childPosition);
                     };
                     text.Text = sublistItem;
                 }
@@ -137,9 +133,7 @@ namespace TalreRo
                         {
                             text.SetTextColor(Android.Graphics.Color.White);
                         }
-                        int gr = groupPosition;
-                        int it = childPosition;
-                        ItemChecked?.Invoke(gr, it, box.Checked);
+                        ItemChecked?.Invoke(groupPosition, childPosition, box.Checked);
                     };
                     if (box.Checked)
                     {
@@ -157,10 +151,8 @@ namespace TalreRo
                     text.Text = sublistItem;
                     convertView.Click += (s, e) =>
                     {
-                        int gr = groupPosition;
-                        int it = childPosition;
                         text.SetTextColor(Android.Graphics.Color.Green);
-                        ItemClicked?.Invoke(gr, it);
+                        ItemClicked?.Invoke(groupPosition, childPosition);
                     };
                 }
                 

@@ -127,8 +127,7 @@ namespace TalreRo
 
             for(int i = 0; i < warningCount; i++)
             {
-                int index_ = inputData[i];
-                WarningChannelsToLoad[i] = index_;
+                WarningChannelsToLoad[i] = inputData[i];
                 Console.WriteLine($"DataPackage2() - Channels received: inputData[{i}] = {inputData[i]}");
             }
 
