@@ -578,9 +578,9 @@ namespace TalreRo
 
         private void CreateAndDisplayPopup(LinearLayout layout, string Title)
         {
-            layout.LayoutParameters = new ViewGroup.LayoutParams(-1, -1);
+            layout.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             ScrollView scrollView = new ScrollView(mainView.act);
-            scrollView.LayoutParameters = new ViewGroup.LayoutParams(-2, -2);
+            scrollView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             scrollView.VerticalScrollBarEnabled = true;
             scrollView.AddView(layout);
             popUp = new Dialog(mainView.act);

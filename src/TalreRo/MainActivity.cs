@@ -51,7 +51,7 @@ namespace TalreRo
         }
         public async System.Threading.Tasks.Task CheckAppPermissions()
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 return;
 
             if (PackageManager.CheckPermission(Android.Manifest.Permission.ReadExternalStorage, PackageName) != Android.Content.PM.Permission.Granted
