@@ -292,7 +292,7 @@ namespace TalreRo
 
                     title = GlobalVars.Texts.AddItemTitle;
 
-                    LinearLayout horlayout = new LinearLayout(mainView.act)
+                    LinearLayout columnsLayout = new LinearLayout(mainView.act)
                     {
                         LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent),
                         Orientation = Orientation.Horizontal,
@@ -304,25 +304,25 @@ namespace TalreRo
                         Orientation = Orientation.Horizontal,
                     }.SetBackgroundColor(Android.Graphics.Color.Red);
 
-                    LinearLayout verlayout = new LinearLayout(mainView.act)
+                    LinearLayout indicatorsColumn = new LinearLayout(mainView.act)
                     {
                         LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1),
                         Orientation = Orientation.Vertical,
                     };
-                    LinearLayout verlayout2 = new LinearLayout(mainView.act)
+                    LinearLayout gaugesColumn = new LinearLayout(mainView.act)
                     {
                         LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1),
                         Orientation = Orientation.Vertical,
                     };
-                    LinearLayout verlayout3 = new LinearLayout(mainView.act)
+                    LinearLayout interactiveColumn = new LinearLayout(mainView.act)
                     {
                         LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1),
                         Orientation = Orientation.Vertical,
                     };
 
-                    horlayout.AddView(verlayout);
-                    horlayout.AddView(verlayout2);
-                    horlayout.AddView(verlayout3);
+                    columnsLayout.AddView(indicatorsColumn);
+                    columnsLayout.AddView(gaugesColumn);
+                    columnsLayout.AddView(interactiveColumn);
 
 
                 //Multi text element
@@ -492,17 +492,17 @@ Button btnResetGauges = new Button(new ContextThemeWrapper(mainView.act, Resourc
                         ResetAllGaugeGhosts();
                     };
 
-                LinearLayout linearLayout1 = new LinearLayout(mainView.act);
-                linearLayout1.Focusable = true;
-                linearLayout1.FocusableInTouchMode = true;
+                LinearLayout addButtonsLayout = new LinearLayout(mainView.act);
+                addButtonsLayout.Focusable = true;
+                addButtonsLayout.FocusableInTouchMode = true;
 
-                linearLayout1.LayoutParameters = new LinearLayout.LayoutParams((int)((mainView.act.MainLayout.Width) / 1.3f), ViewGroup.LayoutParams.WrapContent);
+                addButtonsLayout.LayoutParameters = new LinearLayout.LayoutParams((int)((mainView.act.MainLayout.Width) / 1.3f), ViewGroup.LayoutParams.WrapContent);
 
 
 
-                GridLayout grid = CreateAndAddGrid(linearLayout1, mainView, 8, 3);
+                GridLayout grid = CreateAndAddGrid(addButtonsLayout, mainView, 8, 3);
 
-                AddTitleTextToLayout(ref verlayout, GlobalVars.Texts.AddItemIndicatorsTitle).Gravity = GravityFlags.CenterHorizontal;
+                AddTitleTextToLayout(ref indicatorsColumn, GlobalVars.Texts.AddItemIndicatorsTitle).Gravity = GravityFlags.CenterHorizontal;
                 AddToGrid(grid, GetTitleText(GlobalVars.Texts.AddItemIndicatorsTitle, true), 1, 1, 1, 1, 1, 1, false);
                 AddToGrid(grid, btnAddValue, 2, 1, 1, 1, 1, 1, true);
                 AddToGrid(grid, btnAddIcon, 3, 1, 1, 1, 1, 1, true);
@@ -511,14 +511,14 @@ Button btnResetGauges = new Button(new ContextThemeWrapper(mainView.act, Resourc
                 AddToGrid(grid, btnAddWarnLight, 6, 1, 1, 1, 1, 1, true);
 
 
-                AddTitleTextToLayout(ref verlayout2, GlobalVars.Texts.AddItemGaugesTitle).Gravity = GravityFlags.CenterHorizontal;
+                AddTitleTextToLayout(ref gaugesColumn, GlobalVars.Texts.AddItemGaugesTitle).Gravity = GravityFlags.CenterHorizontal;
                 AddToGrid(grid, GetTitleText(GlobalVars.Texts.AddItemGaugesTitle, true), 1, 2, 1, 1, 1, 1, false);
                 AddToGrid(grid, btnAddGauge, 2, 2, 1, 1, 1, 1, true);
                 AddToGrid(grid, btnAddLinearGauge, 3, 2, 1, 1, 1, 1, true);
                 AddToGrid(grid, btnAddClock, 4, 2, 1, 1, 1, 1, true);
 
 
-                AddTitleTextToLayout(ref verlayout3, GlobalVars.Texts.AddItemInteractiveTitle).Gravity = GravityFlags.CenterHorizontal;
+                AddTitleTextToLayout(ref interactiveColumn, GlobalVars.Texts.AddItemInteractiveTitle).Gravity = GravityFlags.CenterHorizontal;
                 AddToGrid(grid, GetTitleText(GlobalVars.Texts.AddItemInteractiveTitle, true), 1, 3, 1, 1, 1, 1, false);
                 AddToGrid(grid, btnAddSwitch, 2, 3, 1, 1, 1, 1, false);
 
@@ -531,7 +531,7 @@ Button btnResetGauges = new Button(new ContextThemeWrapper(mainView.act, Resourc
                 seperatorView.SetBackgroundColor(Android.Graphics.Color.Gray);
 
 
-                layout.AddView(linearLayout1);
+                layout.AddView(addButtonsLayout);
 
                 AddHorizontalLine(ref layout);
                     layout.AddView(btnResetGauges);
