@@ -259,13 +259,13 @@ namespace TalreRo
         {
             InitNames();
             PointerType = GlobalVars.DashColorSettings.PointerType;
-            double revAngle = rtDataHandler[487].Value;
+            double revLimit = rtDataHandler[487].Value;
             InitRects();
             DrawValueText(canvas);
             DrawPointer(canvas);
             if (ShowRevLimit)
             {
-                double angle = ValueToAngle(revAngle);
+                double angle = ValueToAngle(revLimit);
                 drawPointer(angle, markerMiddleRect, markerPath, RevLimitPointerPaint, canvas, rect);
             }
             if (ShowSubPointer)
@@ -858,7 +858,7 @@ namespace TalreRo
 		public static int CalcStepCountFromRange(double minValue, double maxValue, double scale)
 		{
 			int offset = 4;
-            List<double> list = new List<double>();
+            List<double> scores = new List<double>();
             while (13 > offset++)
 			{
                 List<string> svalues = new List<string>();
@@ -881,15 +881,15 @@ namespace TalreRo
 					}
 				}
 				double score = diffs / offset - offset * 2;
-				list.Add(score);
+				scores.Add(score);
                 Console.WriteLine(offset.ToString() + " " + diffs.ToString() + " " + score.ToString());
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < scores.Count; i++)
 			{
 				bool found = false;
-				for (int j = 0; j < list.Count; j++)
+				for (int j = 0; j < scores.Count; j++)
 				{
-					if (list[i] > list[j] && i != j)
+					if (scores[i] > scores[j] && i != j)
 					{
 						found = true;
 						break;

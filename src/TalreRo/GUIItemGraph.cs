@@ -254,10 +254,10 @@ namespace TalreRo {
                 ShowCoords = coordinates.TakeLast(Size).ToList();
             }
 
-            var list = new List<float>();
+            var lineCoords = new List<float>();
 
 
-            List<(float currentX, float currentY)> tuple = new List<(float currentX, float currentY)>();
+            List<(float currentX, float currentY)> pathPoints = new List<(float currentX, float currentY)>();
 
             int x = 0;
             foreach (Coordinate coord in ShowCoords) {
@@ -270,10 +270,10 @@ namespace TalreRo {
                 if (coord.currentY > rect.Bottom) {
                     coord.currentY = rect.Bottom;
                 }
-                list.Add(coord.currentX);
-                list.Add(coord.currentY);
+                lineCoords.Add(coord.currentX);
+                lineCoords.Add(coord.currentY);
 
-                tuple.Add((coord.currentX, coord.currentY));
+                pathPoints.Add((coord.currentX, coord.currentY));
                 x++;
 
                 if (coord != ShowCoords.Last()) {
@@ -286,14 +286,14 @@ namespace TalreRo {
                         cury = rect.Bottom;
                     }
 
-                    tuple.Add((curx, cury));
-                    list.Add(curx);
-                    list.Add(cury);
+                    pathPoints.Add((curx, cury));
+                    lineCoords.Add(curx);
+                    lineCoords.Add(cury);
                 }
 
             }
 
-            if (list.Count > 3) {
+            if (lineCoords.Count > 3) {
 
                 if (Highlight) {
                     ShowPaint.Color = HighLightColor;
@@ -302,8 +302,8 @@ namespace TalreRo {
                     ShowPaint.Color = GraphColor;
                 }
                 path.Rewind();
-                foreach (var coord in tuple) {
-                    var first = tuple.First();
+                foreach (var coord in pathPoints) {
+                    var first = pathPoints.First();
                     if (coord.currentX == first.currentX && coord.currentY == first.currentY) {
                         path.MoveTo(coord.currentX, coord.currentY);
                     }

@@ -266,16 +266,16 @@ namespace TalreRo
             
             ConditionSpinner = new Spinner(mainView.act);
 
-            SpinnerAdapter<string> adapter = new SpinnerAdapter<string>(mainView.act, global::Android.Resource.Layout.SimpleSpinnerItem, IconLoader.Icons.Select(x => x.Item1).ToArray(), 14);
-            IconSpinner.Adapter = adapter;
+            SpinnerAdapter<string> iconAdapter = new SpinnerAdapter<string>(mainView.act, global::Android.Resource.Layout.SimpleSpinnerItem, IconLoader.Icons.Select(x => x.Item1).ToArray(), 14);
+            IconSpinner.Adapter = iconAdapter;
             IconSpinner.SetBackgroundResource(Resource.Drawable.spinner_background);
 
 #pragma warning disable CA1416 // Validate platform compatibility
             this.IconSpinner.Prompt = GlobalVars.Texts.ChooseSymbolTitle;
 #pragma warning restore CA1416 // Validate platform compatibility
 
-            SpinnerAdapter<string> adapter1 = new SpinnerAdapter<string>(mainView.act, global::Android.Resource.Layout.SimpleSpinnerItem, Conditions.ToArray(), 14);
-            ConditionSpinner.Adapter = adapter1;
+            SpinnerAdapter<string> conditionAdapter = new SpinnerAdapter<string>(mainView.act, global::Android.Resource.Layout.SimpleSpinnerItem, Conditions.ToArray(), 14);
+            ConditionSpinner.Adapter = conditionAdapter;
             ConditionSpinner.SetBackgroundResource(Resource.Drawable.spinner_background);
 
 #pragma warning disable CA1416 // Validate platform compatibility
@@ -318,8 +318,8 @@ namespace TalreRo
                 threshold = value;
             }
             Condition = Conditions.ElementAt(this.ConditionSpinner.SelectedItemPosition);
-            var iconName = IconLoader.Icons.ElementAt(this.IconSpinner.SelectedItemPosition);
-            this.SetIcon(iconName.Item1);
+            var icon = IconLoader.Icons.ElementAt(this.IconSpinner.SelectedItemPosition);
+            this.SetIcon(icon.Item1);
             InitRect();
             ActivePaint.SetColorFilter(new PorterDuffColorFilter(ActiveColor, PorterDuff.Mode.SrcIn));
             PassivePaint.SetColorFilter(new PorterDuffColorFilter(PassiveColor, PorterDuff.Mode.SrcIn));

@@ -195,7 +195,7 @@ namespace TalreRo
 
             RealtimeDataItem item = rtDataHandler[ItemIndex];
 
-            RectF rect2 = new RectF(rect.Left, rect.Top, rect.Right - GetLength(MaxValue, MinValue, MaxValue), rect.Bottom);
+            RectF infillRect = new RectF(rect.Left, rect.Top, rect.Right - GetLength(MaxValue, MinValue, MaxValue), rect.Bottom);
 
             if (currentItem != item)
             {
@@ -206,13 +206,13 @@ namespace TalreRo
             currentValue = item.Value;
 
             if (IsVertical)
-                rect2 = new RectF(rect.Left, rect.Top + GetLength(currentValue, MinValue, MaxValue), rect.Right, rect.Bottom);
+                infillRect = new RectF(rect.Left, rect.Top + GetLength(currentValue, MinValue, MaxValue), rect.Right, rect.Bottom);
             else
-                rect2 = new RectF(rect.Left, rect.Top, rect.Right - GetLength(currentValue, MinValue, MaxValue), rect.Bottom);
+                infillRect = new RectF(rect.Left, rect.Top, rect.Right - GetLength(currentValue, MinValue, MaxValue), rect.Bottom);
 
             BorderRadius = IsVertical ? rect.Width() * 0.1f : rect.Height() * 0.1f;
 
-            DrawVaueInfill(canvas, rect2);
+            DrawVaueInfill(canvas, infillRect);
 
             DrawCorners(canvas);
 
@@ -222,7 +222,7 @@ namespace TalreRo
             innerHeight = rect.Height() - BorderPaint.StrokeWidth * 2;
             valueTextHeight = innerHeight * 0.48f * 1.33f;
 
-            PrintCurrentValue(canvas, item, rect2);
+            PrintCurrentValue(canvas, item, infillRect);
 
             DrawName(canvas);
             path.Close();

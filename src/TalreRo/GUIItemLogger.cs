@@ -183,9 +183,9 @@ namespace TalreRo
             return rt.Name + " : " + rt.ToString(value) + rt.Unit;
         }
 
-        public void AddCachedRTItem(IEnumerable<int> index)
+        public void AddCachedRTItem(IEnumerable<int> indexes)
         {
-            cachedIndexs = index;
+            cachedIndexs = indexes;
         }
 
         public void AddRTItem(int index)
@@ -214,16 +214,16 @@ namespace TalreRo
 
 
             Graph g = new Graph(rtItem);
-            var r = rnd.Next(0, 255);
-            var ü = rnd.Next(0, 255);
-            var ö = rnd.Next(0, 255);
-            while ((r + ü + ö) < 255)
+            var red = rnd.Next(0, 255);
+            var green = rnd.Next(0, 255);
+            var blue = rnd.Next(0, 255);
+            while ((red + green + blue) < 255)
             {
-                r = rnd.Next(0, 255);
-                ü = rnd.Next(0, 255);
-                ö = rnd.Next(0, 255);
+                red = rnd.Next(0, 255);
+                green = rnd.Next(0, 255);
+                blue = rnd.Next(0, 255);
             }
-            g.GraphColor = new Color(r, ü, ö, 255);
+            g.GraphColor = new Color(red, green, blue, 255);
             g.SetRectF(graphSurfaceInner);
 
             g.Size = DataPointSize;
@@ -480,7 +480,7 @@ namespace TalreRo
 
         public void SetGraphSurface(GUIGridController gridController)
         {
-            var gridSize = gridController.GetGridRects(new GridPos(0, 0), new GridSize(1, 1));
+            var cellRect = gridController.GetGridRects(new GridPos(0, 0), new GridSize(1, 1));
             graphSurface = gridController.GetGridRects(new GridPos(4, 0), new GridSize(this.gridSize.X - 4,
                                          this.gridSize.Y ));
             if (gridController.IsVertical)
@@ -491,7 +491,7 @@ namespace TalreRo
             graphSurface = new RectF(graphSurface.Left,
                          graphSurface.Top, graphSurface.Right - 10, graphSurface.Bottom);
             graphSurfaceInner = new RectF(graphSurface.Left + 10,
-                         graphSurface.Top + 5, graphSurface.Right - 10 , graphSurface.Bottom-(gridSize.Height()/2));
+                         graphSurface.Top + 5, graphSurface.Right - 10 , graphSurface.Bottom-(cellRect.Height()/2));
 
             Shader lg = new LinearGradient(0, graphSurfaceInner.Bottom, 0, 0, Color.Black, new Color(32, 32, 32), Shader.TileMode.Repeat);
             graphSurfaceInnerPaint.SetShader(lg);
@@ -552,14 +552,14 @@ namespace TalreRo
             foreach (var gr in realtimeDataList.Values)
             {
 
-                var chunks2 = gr.coordinates.ChunkBy(g.amountOfShowingCoords);
-                if(chunks2.Last().Count < g.amountOfShowingCoords)
+                var graphChunks = gr.coordinates.ChunkBy(g.amountOfShowingCoords);
+                if(graphChunks.Last().Count < g.amountOfShowingCoords)
                 {
-                    var lastlist = chunks2.SkipLast(1).TakeLast(1).FirstOrDefault();
-                    var add = lastlist.TakeLast(g.amountOfShowingCoords - chunks2.Last().Count);
-                    chunks2.Last().InsertRange(0, add);
+                    var previousChunk = graphChunks.SkipLast(1).TakeLast(1).FirstOrDefault();
+                    var add = previousChunk.TakeLast(g.amountOfShowingCoords - graphChunks.Last().Count);
+                    graphChunks.Last().InsertRange(0, add);
                 }
-                gr.ShowCoords = chunks2[page];
+                gr.ShowCoords = graphChunks[page];
 
 
             }
@@ -664,20 +664,20 @@ namespace TalreRo
             {
                 return;
             }
-            var tempCoord2 = realtimeDataList.Values.SelectMany(e => e.ShowCoords)
+            var closestCoord = realtimeDataList.Values.SelectMany(e => e.ShowCoords)
                 .Where(c => c.currentX == tempCoord.currentX)
                 .OrderBy(num => Math.Abs(num.currentY - click_y)).First();
-            Console.WriteLine($"Distance: {Math.Abs(tempCoord2.currentY - click_y)}");
+            Console.WriteLine($"Distance: {Math.Abs(closestCoord.currentY - click_y)}");
             foreach (Graph gr in realtimeDataList.Values)
             {
                 gr.Highlight = false;
             }
-            if (Math.Abs(tempCoord2.currentY - click_y) < 30)
+            if (Math.Abs(closestCoord.currentY - click_y) < 30)
             {
 
-                var val = realtimeDataList.Select(z => z.Value).FirstOrDefault(s => s.Contains(tempCoord2.guid));
+                var graph = realtimeDataList.Select(z => z.Value).FirstOrDefault(s => s.Contains(closestCoord.guid));
 
-                val.Highlight = !val.Highlight;
+                graph.Highlight = !graph.Highlight;
 
             }
             lastClickY = click_y;
@@ -810,26 +810,26 @@ namespace TalreRo
         }
         private void drawBorder(Canvas canvas, RectF rect, Color color = default(Color), bool fill = false, string text = null)
         {
-            Paint wrongChecksumTextPaint = new Paint();
+            Paint borderPaint = new Paint();
 
-            wrongChecksumTextPaint.AntiAlias = true;
-            wrongChecksumTextPaint.Color = Color.Red;
-            wrongChecksumTextPaint.StrokeWidth = 2;
+            borderPaint.AntiAlias = true;
+            borderPaint.Color = Color.Red;
+            borderPaint.StrokeWidth = 2;
             if (fill)
             {
-                wrongChecksumTextPaint.SetStyle(Paint.Style.Fill);
+                borderPaint.SetStyle(Paint.Style.Fill);
             }
             else
             {
-                wrongChecksumTextPaint.SetStyle(Paint.Style.Stroke);
+                borderPaint.SetStyle(Paint.Style.Stroke);
             }
             if (color != default(Android.Graphics.Color))
             {
-                wrongChecksumTextPaint.Color = color;
+                borderPaint.Color = color;
             }
             path.Rewind();
             path.AddRoundRect(rect, new float[] { 0, 0, 0, 0, 0, 0, 0, 0 }, Android.Graphics.Path.Direction.Ccw);
-            canvas.DrawPath(path, wrongChecksumTextPaint);
+            canvas.DrawPath(path, borderPaint);
             path.Close();
             if (!string.IsNullOrEmpty(text))
             {
@@ -890,8 +890,8 @@ namespace TalreRo
                 canvas.DrawRoundRect(dubbleForwardSurafce, radius, radius, FillPaint);
 
             }));
-            string LiveButtonText = ">>";
-            var textSize = MDashStatic.DetermineMaxTextSize(LiveButtonText, buttontextPaint, buttontextPaint.TextSize, dubbleForwardSurafce.Width() - 2);
+            string buttonText = ">>";
+            var textSize = MDashStatic.DetermineMaxTextSize(buttonText, buttontextPaint, buttontextPaint.TextSize, dubbleForwardSurafce.Width() - 2);
             buttontextPaint.TextSize = textSize;
             if (!IsPaused)
             {
@@ -909,7 +909,7 @@ namespace TalreRo
             }
             StaticLayer.Add(new DrawableObject((canvas) =>
             {
-                canvas.DrawText(LiveButtonText, dubbleForwardSurafce.CenterX(), dubbleForwardSurafce.CenterY(), buttontextPaint);
+                canvas.DrawText(buttonText, dubbleForwardSurafce.CenterX(), dubbleForwardSurafce.CenterY(), buttontextPaint);
 
             }));
 
@@ -927,8 +927,8 @@ namespace TalreRo
                 canvas.DrawRoundRect(forwardSurface, radius, radius, FillPaint);
 
             }));
-            string LiveButtonText = ">";
-            var textSize = MDashStatic.DetermineMaxTextSize(LiveButtonText, buttontextPaint, buttontextPaint.TextSize, forwardSurface.Width() - 2);
+            string buttonText = ">";
+            var textSize = MDashStatic.DetermineMaxTextSize(buttonText, buttontextPaint, buttontextPaint.TextSize, forwardSurface.Width() - 2);
             buttontextPaint.TextSize = textSize;
             if (!IsPaused)
             {
@@ -946,7 +946,7 @@ namespace TalreRo
             }
             StaticLayer.Add(new DrawableObject((canvas) =>
             {
-                canvas.DrawText(LiveButtonText, forwardSurface.CenterX(), forwardSurface.CenterY(), buttontextPaint);
+                canvas.DrawText(buttonText, forwardSurface.CenterX(), forwardSurface.CenterY(), buttontextPaint);
 
             }));
 
@@ -962,8 +962,8 @@ namespace TalreRo
                 canvas.DrawRoundRect(backwardSurface, radius, radius, FillPaint);
 
             }));
-            string LiveButtonText = "<";
-            float textSize = MDashStatic.DetermineMaxTextSize(LiveButtonText, buttontextPaint, buttontextPaint.TextSize, backwardSurface.Width() - 2);
+            string buttonText = "<";
+            float textSize = MDashStatic.DetermineMaxTextSize(buttonText, buttontextPaint, buttontextPaint.TextSize, backwardSurface.Width() - 2);
             buttontextPaint.TextSize = textSize;
             if (!IsPaused)
             {
@@ -980,7 +980,7 @@ namespace TalreRo
             }
             StaticLayer.Add(new DrawableObject((canvas) =>
             {
-                canvas.DrawText(LiveButtonText, backwardSurface.CenterX(), backwardSurface.CenterY(), buttontextPaint);
+                canvas.DrawText(buttonText, backwardSurface.CenterX(), backwardSurface.CenterY(), buttontextPaint);
 
             }));
           
@@ -997,8 +997,8 @@ namespace TalreRo
                 canvas.DrawRoundRect(dubbleBackwardSurface, radius, radius, FillPaint);
 
             }));
-            string LiveButtonText = "<<";
-            var textSize = MDashStatic.DetermineMaxTextSize(LiveButtonText, buttontextPaint, buttontextPaint.TextSize, dubbleBackwardSurface.Width() - 2);
+            string buttonText = "<<";
+            var textSize = MDashStatic.DetermineMaxTextSize(buttonText, buttontextPaint, buttontextPaint.TextSize, dubbleBackwardSurface.Width() - 2);
             buttontextPaint.TextSize = textSize;
             if (!IsPaused)
             {
@@ -1016,7 +1016,7 @@ namespace TalreRo
             }
             StaticLayer.Add(new DrawableObject((canvas) =>
             {
-                canvas.DrawText(LiveButtonText, dubbleBackwardSurface.CenterX(), dubbleBackwardSurface.CenterY(), buttontextPaint);
+                canvas.DrawText(buttonText, dubbleBackwardSurface.CenterX(), dubbleBackwardSurface.CenterY(), buttontextPaint);
 
             }));
 
@@ -1029,13 +1029,13 @@ namespace TalreRo
                 return;
             }
 
-            var list = realtimeDataList.Values.FirstOrDefault().ShowCoords;
-            if (list.Count < 1)
+            var coords = realtimeDataList.Values.FirstOrDefault().ShowCoords;
+            if (coords.Count < 1)
             {
                 return;
             }
-            var startTimeStamp = list.First().TimeStamp;
-            var endTimeStamp = list.Last().TimeStamp;
+            var startTimeStamp = coords.First().TimeStamp;
+            var endTimeStamp = coords.Last().TimeStamp;
             var first = startTimeStamp.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture) ?? ""; ;
             var last = endTimeStamp.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture) ?? ""; ;
             timestampTextPaint.TextSize = 32;
@@ -1144,20 +1144,20 @@ namespace TalreRo
             {
                 if (forwardPressed && realtimeDataList.Count > 0)
                 {
-                    int c = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
-                    if (c != realtimeDataList.Values.FirstOrDefault().ShowCoords.Count - 1)
+                    int markerIndex = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
+                    if (markerIndex != realtimeDataList.Values.FirstOrDefault().ShowCoords.Count - 1)
                     {
-                        ShowValuesAtX = realtimeDataList.Values.FirstOrDefault().ShowCoords[c + 1].currentX;
+                        ShowValuesAtX = realtimeDataList.Values.FirstOrDefault().ShowCoords[markerIndex + 1].currentX;
                         setTimeStampAtPressed();
                     }
                     forwardPressed = false;
                 }
                 if (backwardPressed && realtimeDataList.Count > 0)
                 {
-                    int c = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
-                    if (c > 0)
+                    int markerIndex = realtimeDataList.Values.FirstOrDefault().ShowCoords.FindIndex(x => x.currentX == ShowValuesAtX);
+                    if (markerIndex > 0)
                     {
-                        ShowValuesAtX = realtimeDataList.Values.FirstOrDefault().ShowCoords[c - 1].currentX;
+                        ShowValuesAtX = realtimeDataList.Values.FirstOrDefault().ShowCoords[markerIndex - 1].currentX;
                         setTimeStampAtPressed();
                     }
                     backwardPressed = false;
@@ -1298,26 +1298,26 @@ namespace TalreRo
         private void drawValueLines(Canvas canvas)
         {
 
-            var firstOrDefault = realtimeDataList.Select(z => z.Value).FirstOrDefault(s => s.Highlight);
-            if (firstOrDefault == null)
+            var highlighted = realtimeDataList.Select(z => z.Value).FirstOrDefault(s => s.Highlight);
+            if (highlighted == null)
             {
                 return;
             }
 
-            var list = new List<float>();
+            var linePoints = new List<float>();
             float marginTop = graphSurfaceInner.Height() / 6;
-            double rtWidth = (firstOrDefault.Max - firstOrDefault.Min) / 6;
+            double rtWidth = (highlighted.Max - highlighted.Min) / 6;
             for (int i = 0; i < 7; i++)
             {
-                var currentValue = (firstOrDefault.Max - (i * rtWidth));
+                var currentValue = (highlighted.Max - (i * rtWidth));
                 float currentPosition = i * marginTop;
 
 
-                list.Add(graphSurfaceInner.Left);
-                list.Add(graphSurfaceInner.Top + currentPosition);
-                list.Add(graphSurfaceInner.Right);
-                list.Add(graphSurfaceInner.Top + currentPosition);
-                var text = currentValue.ToString("#.00") + firstOrDefault.Unit;
+                linePoints.Add(graphSurfaceInner.Left);
+                linePoints.Add(graphSurfaceInner.Top + currentPosition);
+                linePoints.Add(graphSurfaceInner.Right);
+                linePoints.Add(graphSurfaceInner.Top + currentPosition);
+                var text = currentValue.ToString("#.00") + highlighted.Unit;
 
 
                 if (i == 0)
@@ -1331,7 +1331,7 @@ namespace TalreRo
 
                 canvas.DrawText(text, graphSurfaceInner.Right - 10, graphSurfaceInner.Top + currentPosition, drawValueLinesPaint);
             }
-            canvas.DrawLines(list.ToArray(), drawValueLinesPaint);
+            canvas.DrawLines(linePoints.ToArray(), drawValueLinesPaint);
         }
         public void ResetGraphs()
         {
@@ -1381,9 +1381,9 @@ namespace TalreRo
             return new List<int>() { 25,50,100,150,200} ;
         }
 
-        internal void SetDatapointSize(int x)
+        internal void SetDatapointSize(int size)
         {
-            DataPointSize = x;
+            DataPointSize = size;
             IsPaused = true;
             foreach (var g in previousDataList.Values)
             {
@@ -1434,11 +1434,11 @@ namespace TalreRo
 
             var bytes = GetByteArray();
 
-            var saveThing = await fp.SaveFile(filename);
-            if (saveThing != null)
+            var file = await fp.SaveFile(filename);
+            if (file != null)
             {
                 // A log that could not be written is kept, and the failure goes to the caller.
-                if (!await fp.SaveFile2(saveThing.Uri, bytes))
+                if (!await fp.SaveFile2(file.Uri, bytes))
                     throw new IOException("The log could not be written");
                 ResetGraphs();
             }

@@ -191,17 +191,17 @@ namespace TalreRo {
             if (ShiftLightDirection == ShiftLightDirection.OutToMiddle) {
                 float height = ItemRect.Height();
                 int loop = coordList.Count;
-                List<(float, double)> list = new List<(float, double)>();
+                List<(float, double)> leds = new List<(float, double)>();
                 double stepper = ((MaxValue - MinValue)/loop) *2;
                 double curMin = MinValue;
                 foreach (float coord in coordList) {
-                    list.Add((coord, curMin));
+                    leds.Add((coord, curMin));
                     curMin += stepper;
                 }
 
-                for (int i = 0; i < list.Count/2; i++) {
-                    var item = list[i];
-                    var itempar = list[list.Count-1-i];
+                for (int i = 0; i < leds.Count/2; i++) {
+                    var item = leds[i];
+                    var itempar = leds[leds.Count-1-i];
 
                     float cxp = CurrentGrid.Width() / 2;
 
@@ -239,7 +239,7 @@ namespace TalreRo {
                                 }
                             }
                             if (ShiftLightType == ShiftLightType.BlueIndicator) {
-                                var last = list.LastOrDefault(x => rpmValue >= x.Item2);
+                                var last = leds.LastOrDefault(x => rpmValue >= x.Item2);
                                 if (last.Item1 == item.Item1 && last.Item2 == item.Item2) {
                                     canvas.DrawCircle(cx, cy, cxp / 2, BlueIndicatorPaint);
                                     canvas.DrawCircle(cxh, cyh, cxp / 2, BlueIndicatorPaint);
@@ -270,15 +270,15 @@ namespace TalreRo {
                 if (ShiftLightDirection == ShiftLightDirection.RightToLeft)
                     coordList.Reverse();
                 int loop = coordList.Count;
-                List<(float, double)> list = new List<(float, double)>();
+                List<(float, double)> leds = new List<(float, double)>();
                 double stepper = ((MaxValue - MinValue)/loop);
                 double curMin = MinValue;
                 foreach( float coord in coordList) {
-                    list.Add((coord, curMin));
+                    leds.Add((coord, curMin));
                     curMin += stepper;
                 }
 
-                foreach(var item in list) {
+                foreach(var item in leds) {
                     float cxp = CurrentGrid.Width() / 2;
 
                     float cx;
@@ -307,7 +307,7 @@ namespace TalreRo {
                             }
 
                             if (ShiftLightType == ShiftLightType.BlueIndicator) {
-                                var last = list.LastOrDefault(x => rpmValue >= x.Item2);
+                                var last = leds.LastOrDefault(x => rpmValue >= x.Item2);
                                 if (last.Item1 == item.Item1 && last.Item2 == item.Item2) {
                                     canvas.DrawCircle(cx, cy, cxp / 2, BlueIndicatorPaint);
                                 } else {

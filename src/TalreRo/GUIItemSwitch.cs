@@ -202,10 +202,10 @@ namespace TalreRo
 
         private void DrawIcon(Canvas canvas)
         {
-            bool value = switchPos == 1;
+            bool isOn = switchPos == 1;
             float left = rect.Left + rect.Width() / 2f - resizedBitmap.Width / 2;
             float top = rect.Top + rect.Height() / 2f - resizedBitmap.Height / 2;
-            canvas.DrawBitmap(resizedBitmap, left, top, value ? ActivePaint : PassivePaint);
+            canvas.DrawBitmap(resizedBitmap, left, top, isOn ? ActivePaint : PassivePaint);
 
 
         }
@@ -215,7 +215,7 @@ namespace TalreRo
             {
                 InitIcon();
 
-                RadialGradient backgroundGradient = new RadialGradient(
+                RadialGradient outerGradient = new RadialGradient(
            rect.CenterX(),
            rect.CenterY(),
            rect.Width() / 2f - 5f,
@@ -233,7 +233,7 @@ namespace TalreRo
        );
 
 
-                RadialGradient backgroundGradient2 = new RadialGradient(
+                RadialGradient innerGradient = new RadialGradient(
                  rect.CenterX(),
                  rect.CenterY(),
                  rect.Width() / 3,
@@ -249,8 +249,8 @@ namespace TalreRo
                  },
                  Shader.TileMode.Clamp
                  );
-                outPaint.SetShader(backgroundGradient);
-                inPaint.SetShader(backgroundGradient2);
+                outPaint.SetShader(outerGradient);
+                inPaint.SetShader(innerGradient);
             }
             //outterCircle
             canvas.DrawCircle(rect.CenterX(), rect.CenterY(), rect.Width() / 2f, BorderPaint);
@@ -446,11 +446,11 @@ namespace TalreRo
                               Shader.TileMode.Clamp
                           );
 
-            Paint facedet = new Paint();
-            facedet.ClearShadowLayer();
-            facedet.SetShader(shadowGradient);
+            Paint shadowPaint = new Paint();
+            shadowPaint.ClearShadowLayer();
+            shadowPaint.SetShader(shadowGradient);
 
-            canvas.DrawCircle(rect.CenterX(), rect.CenterY(), radiusAdd, facedet);
+            canvas.DrawCircle(rect.CenterX(), rect.CenterY(), radiusAdd, shadowPaint);
 
         }
 
@@ -501,7 +501,7 @@ namespace TalreRo
             previusPos = gridPos;
 
             var names = switchHandler.switchNames;
-            int tempLastValue = switchHandler.GetSwitchStateCount(9) - 1;
+            int lastStateIndex = switchHandler.GetSwitchStateCount(9) - 1;
             nameStr = switchHandler.getSwitchName(ItemIndex, false);
             if (ItemIndex > 9)
             {
@@ -538,7 +538,7 @@ namespace TalreRo
                     {
                         switchPos = 0;
                     }
-                    switchPos /= tempLastValue;
+                    switchPos /= lastStateIndex;
                 }
                 else
                 {
@@ -547,7 +547,7 @@ namespace TalreRo
                     {
                         switchPos = 0;
                     }
-                    switchPos /= tempLastValue;
+                    switchPos /= lastStateIndex;
                 }
 
             }
@@ -572,8 +572,8 @@ namespace TalreRo
             }
             else if (ItemIndex == 9)
             {
-                int tempNameID = (int)(switchPos * (float)(tempLastValue)) + 11;
-                valueStr = names[tempNameID];
+                int nameIndex = (int)(switchPos * (float)(lastStateIndex)) + 11;
+                valueStr = names[nameIndex];
 
             }
             else
@@ -609,7 +609,7 @@ namespace TalreRo
                     }
                     else if (ItemIndex == 9)
                     {
-                        switchPos /= tempLastValue;
+                        switchPos /= lastStateIndex;
                     }
                     switchHandler.switchStateApplied[ItemIndex] = 1;
                 }

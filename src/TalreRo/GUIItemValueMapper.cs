@@ -106,7 +106,7 @@ namespace TalreRo
 
             // Both columns use width 0 with weight 10, which splits the free width equally between
             // them. The -1 height means match-parent.
-            var grid1 = new Android.Widget.LinearLayout(mainView.act)
+            var leftColumn = new Android.Widget.LinearLayout(mainView.act)
             {
                 LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -1, 10)
                 {
@@ -116,7 +116,7 @@ namespace TalreRo
             };
             // A 2-pixel gray vertical line with 10 pixels of margin on each side separates the
             // columns.
-            var divider1 = new Android.Views.View(mainView.act)
+            var divider = new Android.Views.View(mainView.act)
             {
                 LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(2, -1)
                 {
@@ -126,8 +126,8 @@ namespace TalreRo
 
 
             };
-            divider1.SetBackgroundColor(Color.Gray);
-            var grid2 = new Android.Widget.LinearLayout(mainView.act)
+            divider.SetBackgroundColor(Color.Gray);
+            var rightColumn = new Android.Widget.LinearLayout(mainView.act)
             {
                 LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -1, 10)
                 {
@@ -140,79 +140,79 @@ namespace TalreRo
             int index = 0;
             for (int i = 0; i < 5; i++)
             {
-                var layout1 = new Android.Widget.LinearLayout(mainView.act)
+                var row = new Android.Widget.LinearLayout(mainView.act)
                 {
                     LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(-1, -2),
 
                     Orientation = Android.Widget.Orientation.Horizontal
                 };
-                layout1.SetGravity(Android.Views.GravityFlags.CenterVertical | Android.Views.GravityFlags.FillHorizontal);
-                var text = new Android.Widget.TextView(mainView.act)
+                row.SetGravity(Android.Views.GravityFlags.CenterVertical | Android.Views.GravityFlags.FillHorizontal);
+                var valueLabel = new Android.Widget.TextView(mainView.act)
                 {
                     Text = "Value: ",
                     TextSize = 16,
                     Gravity = Android.Views.GravityFlags.Center,
                 };
-                layout1.AddView(text);
+                row.AddView(valueLabel);
 
                 var iValue = new Input(mainView, true, Values[index].Value, "", null);
                 // Weights 1 and 3 give the text field three times as much of the leftover row
                 // width as the value field.
                 iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 1);
-                layout1.AddView(iValue.Layout);
+                row.AddView(iValue.Layout);
 
-                var text2 = new Android.Widget.TextView(mainView.act)
+                var equalsLabel = new Android.Widget.TextView(mainView.act)
                 {
                     Text = " = ",
                     TextSize = 16,
                     Gravity = Android.Views.GravityFlags.Center,
                 };
-                layout1.AddView(text2);
+                row.AddView(equalsLabel);
 
                 var iText = new Input(mainView, false, Values[index].Text, "Output value", null);
                 iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 3);
-                layout1.AddView(iText.Layout);
+                row.AddView(iText.Layout);
                 // Editors is filled in the same order as index, which keeps Editors[i] paired with
                 // Values[i] for Save.
                 Editors.Add(new EditorMap(iValue, iText));
 
-                grid1.AddView(layout1);
+                leftColumn.AddView(row);
                 index++;
             }
             for (int i = 0; i < 5; i++)
             {
-                var layout1 = new Android.Widget.LinearLayout(mainView.act)
+                var row = new Android.Widget.LinearLayout(mainView.act)
                 {
                     LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(-1, -2),
                     Orientation = Android.Widget.Orientation.Horizontal
                 };
-                layout1.SetGravity(Android.Views.GravityFlags.CenterVertical | Android.Views.GravityFlags.FillHorizontal);
-                var text = new Android.Widget.TextView(mainView.act)
+                row.SetGravity(Android.Views.GravityFlags.CenterVertical | Android.Views.GravityFlags.FillHorizontal);
+                var valueLabel = new Android.Widget.TextView(mainView.act)
                 {
                     Text = "Value: ",
                     TextSize = 16,
                     Gravity = Android.Views.GravityFlags.Center,
                 };
-                layout1.AddView(text);
+                row.AddView(valueLabel);
 
                 var iValue = new Input(mainView, true, Values[index].Value, "", null);
                 iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 1);
-                layout1.AddView(iValue.Layout);
+                row.AddView(iValue.Layout);
 
-                var text2 = new Android.Widget.TextView(mainView.act)
+                var equalsLabel = new Android.Widget.TextView(mainView.act)
                 {
                     Text = " = ",
                     TextSize = 16,
                     Gravity = Android.Views.GravityFlags.Center,
                 };
-                layout1.AddView(text2);
+                row.AddView(equalsLabel);
 
                 var iText = new Input(mainView, false, Values[index].Text, "Output value", null);
                 iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 3);
-                layout1.AddView(iText.Layout);
+                row.AddView(iText.Layout);
                 Editors.Add(new EditorMap(iValue, iText));
 
-                grid2.AddView(layout1);
+                rightColumn.AddView(row);
                 index++;
             }
 
@@ -233,9 +233,9 @@ namespace TalreRo
                 },
                 Orientation = Android.Widget.Orientation.Horizontal
             };
-            background.AddView(grid1);
-            background.AddView(divider1);
-            background.AddView(grid2);
+            background.AddView(leftColumn);
+            background.AddView(divider);
+            background.AddView(rightColumn);
             layout.AddView(background);
         }
 

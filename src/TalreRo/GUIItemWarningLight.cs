@@ -426,9 +426,9 @@ namespace TalreRo
                 abcRelationSpinner.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(AbcRelationSpinner_ItemSelected);
 
 
-                TextView header6 = GetTitleText("Relation settings:");
-                header6.Gravity = GravityFlags.Left;
-                GUIGridController.AddToGrid(gridLeft, header6, 1, 1, 1, 2); // span 2 row
+                TextView relationHeader = GetTitleText("Relation settings:");
+                relationHeader.Gravity = GravityFlags.Left;
+                GUIGridController.AddToGrid(gridLeft, relationHeader, 1, 1, 1, 2); // span 2 row
 
                 GUIGridController.AddToGrid(gridLeft, GetText("ABC Relation:"), 2, 1);
                 GUIGridController.AddToGrid(gridLeft, abcRelationSpinner, 2, 2, 1, 1, 1f, 3f);
@@ -575,9 +575,9 @@ namespace TalreRo
 
 
 
-                TextView header7 = GetTitleText(GlobalVars.Texts.ApperanceTitle);
-                header7.Gravity = GravityFlags.Left;
-                GUIGridController.AddToGrid(gridRight, header7, 1, 1, 1, 2); // span 2 row
+                TextView appearanceHeader = GetTitleText(GlobalVars.Texts.ApperanceTitle);
+                appearanceHeader.Gravity = GravityFlags.Left;
+                GUIGridController.AddToGrid(gridRight, appearanceHeader, 1, 1, 1, 2); // span 2 row
 
                 GUIGridController.AddToGrid(gridRight, GetText(GlobalVars.Texts.ChooseLowStateColor), 2, 1);
                 GUIGridController.AddToGrid(gridRight, lowStateColorBtn.FrameLayout, 2, 2);
