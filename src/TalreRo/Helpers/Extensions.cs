@@ -17,19 +17,19 @@ namespace TalreRo.Helpers
 {
     public static class CommonHelpers
     {
-        public static Dictionary<string, object> GetPropertyDictionaryFromType(object atype)
+        public static Dictionary<string, object> GetPropertyDictionaryFromType(object source)
         {
-            if (atype == null)
+            if (source == null)
             {
                 return new Dictionary<string, object>();
             }
             // Only public properties are read. Each getter is called, so a getter that throws
             // stops the whole read.
-            PropertyInfo[] typeProperties = atype.GetType().GetProperties();
+            PropertyInfo[] typeProperties = source.GetType().GetProperties();
             Dictionary<string, object> propDictionary = new Dictionary<string, object>();
             foreach (PropertyInfo propertyInfo in typeProperties)
             {
-                object propertyValue = propertyInfo.GetValue(atype);
+                object propertyValue = propertyInfo.GetValue(source);
                 propDictionary.Add(propertyInfo.Name, propertyValue);
             }
             return propDictionary;

@@ -581,11 +581,11 @@ namespace TalreRo.VoiceCommands
 
             #endregion
 
-            var layout = Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private);
+            var guiLayoutPrefs = Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private);
 
-            var lastMac = layout.GetString("LastMAC", "");
+            var lastMac = guiLayoutPrefs.GetString("LastMAC", "");
 
-            var autoconnect = layout.GetBoolean("AutoConnect", false);
+            var autoconnect = guiLayoutPrefs.GetBoolean("AutoConnect", false);
 
             var settingsTitle = new TextView(Activity1.act);
             settingsTitle.Text = GlobalVars.Texts.TargetECU;
@@ -595,17 +595,17 @@ namespace TalreRo.VoiceCommands
 
             radioButtonList = new List<RadioButton>();
 
-            RadioButton t1 = new RadioButton(Activity1.act);
+            RadioButton demoModeButton = new RadioButton(Activity1.act);
 
-            t1.Text = "Demo mode";
+            demoModeButton.Text = "Demo mode";
 
-            group.AddView(t1);
+            group.AddView(demoModeButton);
 
-            radioButtonList.Add(t1);
+            radioButtonList.Add(demoModeButton);
 
-            t1.Checked = true;
+            demoModeButton.Checked = true;
 
-            t1.TextSize = textSize;
+            demoModeButton.TextSize = textSize;
 
             foreach (BluetoothDevice dev in pairedDevices)
             {
@@ -614,30 +614,30 @@ namespace TalreRo.VoiceCommands
                 {
                     var serviceStr = "";
 
-                    RadioButton tempR = new RadioButton(Activity1.act);
-                    tempR.TextSize = textSize;
+                    RadioButton deviceButton = new RadioButton(Activity1.act);
+                    deviceButton.TextSize = textSize;
 
                     if (Activity1.act.EcuFWVersion > 1)
                     {
                         if (Activity1.act.EcuFWVersion < GlobalVars.RequiredECUFirmware && dev.Address == lastMac)
                         {
                             serviceStr = " (to old fw (" + Activity1.act.EcuFWVersion.ToString().Replace(',', '.') + "), upgrade ECU!)";
-                            tempR.SetTextColor(Color.Red);
+                            deviceButton.SetTextColor(Color.Red);
                         }
                         else
                         {
-                            tempR.SetTextColor(Color.White);
+                            deviceButton.SetTextColor(Color.White);
                         }
                     }
 
-                    tempR.Text = dev.Name.Replace("_", " serial:") + serviceStr;
-                    tempR.Tag = dev.Address;
-                    group.AddView(tempR);
-                    radioButtonList.Add(tempR);
+                    deviceButton.Text = dev.Name.Replace("_", " serial:") + serviceStr;
+                    deviceButton.Tag = dev.Address;
+                    group.AddView(deviceButton);
+                    radioButtonList.Add(deviceButton);
 
                     if (dev.Address == lastMac)
                     {
-                        tempR.Checked = true;
+                        deviceButton.Checked = true;
                     }
                 }
             }
@@ -656,19 +656,19 @@ namespace TalreRo.VoiceCommands
 
         private void createOptionsControls()
         {
-            var layout = Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private);
+            var guiLayoutPrefs = Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private);
             var layoutSettingsTitle = (TextView)voiceCommandsTab.FindViewById(Resource.Id.mainSettingsLabel);
             layoutSettingsTitle.TextSize = titleTextsize;
 
-            var shiftlightEnable = layout.GetBoolean("enableShiftLight", false);
-            var onConnectSweep = layout.GetBoolean("OnConnectSweep", false);
-            var shiftlightValue = layout.GetInt("shiftLightBeforeRPMlimit", 0);
-            var warningLightEnable = layout.GetBoolean("warningLightEnable", false);
-            var tempUS = layout.GetBoolean("USUnits", false);
-            var tempUK = layout.GetBoolean("UKUnits", false);
-            int currrotationConfig = layout.GetInt("rotation_config", 0);
+            var shiftlightEnable = guiLayoutPrefs.GetBoolean("enableShiftLight", false);
+            var onConnectSweep = guiLayoutPrefs.GetBoolean("OnConnectSweep", false);
+            var shiftlightValue = guiLayoutPrefs.GetInt("shiftLightBeforeRPMlimit", 0);
+            var warningLightEnable = guiLayoutPrefs.GetBoolean("warningLightEnable", false);
+            var tempUS = guiLayoutPrefs.GetBoolean("USUnits", false);
+            var tempUK = guiLayoutPrefs.GetBoolean("UKUnits", false);
+            int currrotationConfig = guiLayoutPrefs.GetInt("rotation_config", 0);
 
-            var itemGeneralLanguage = layout.GetInt("language", 0);
+            var itemGeneralLanguage = guiLayoutPrefs.GetInt("language", 0);
 
             GlobalVars.shiftLightEnable = shiftlightEnable;
             GlobalVars.shiftLightBeforeRPMlimit = shiftlightValue;
@@ -879,25 +879,25 @@ namespace TalreRo.VoiceCommands
 
             ISharedPreferences prefs = Activity1.act.GetSharedPreferences("GUILayout", FileCreationMode.Private);
 
-            foreach (RadioButton t1 in radioButtonList)
+            foreach (RadioButton radioButton in radioButtonList)
             {
-                if (t1.Checked)
+                if (radioButton.Checked)
                 {
-                    if (t1.Tag == null)
+                    if (radioButton.Tag == null)
                     {
                         BTComHandlerTask.OfflineMode = true;
                     }
                     else
                     {
-                        BTComHandlerTask.deviceToConnect = BTComHandlerTask.btAdapter.GetRemoteDevice((String)t1.Tag);
+                        BTComHandlerTask.deviceToConnect = BTComHandlerTask.btAdapter.GetRemoteDevice((String)radioButton.Tag);
                         BTComHandlerTask.OfflineMode = false;
                     }
 
 
-                    ISharedPreferencesEditor edit2 = prefs.Edit();
-                    edit2.PutString("LastMAC", (String)t1.Tag);
-                    edit2.PutBoolean("AutoConnect", autoConnectCheck.Checked);
-                    edit2.Commit();
+                    ISharedPreferencesEditor prefsEdit = prefs.Edit();
+                    prefsEdit.PutString("LastMAC", (String)radioButton.Tag);
+                    prefsEdit.PutBoolean("AutoConnect", autoConnectCheck.Checked);
+                    prefsEdit.Commit();
                     return;
                 }
             }
@@ -1480,8 +1480,8 @@ namespace TalreRo.VoiceCommands
 
             if (messageEvent.Path.Equals("/MDashButtonTapped"))
             {
-                string path = System.Text.Encoding.ASCII.GetString(messageEvent.GetData());
-                Toast.MakeText(this.mainActivity, path, ToastLength.Long).Show();
+                string message = System.Text.Encoding.ASCII.GetString(messageEvent.GetData());
+                Toast.MakeText(this.mainActivity, message, ToastLength.Long).Show();
             }
 
         }
