@@ -65,8 +65,7 @@ namespace TalreRo
 
 		protected string GetNameString()
 		{
-			var ParName = rtDataHandler[ItemIndex].ShortName;
-			return ParName;
+			return rtDataHandler[ItemIndex].ShortName;
 		}
 		public Android.Graphics.RectF gridRect;
 		public virtual void OnMove()

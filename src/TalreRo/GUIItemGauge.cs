@@ -449,8 +449,7 @@ namespace TalreRo
 
                 animator.Update += (sender, args) =>
                 {
-                    var val = (float)args.Animation.AnimatedValue;
-                    currentValue = val;
+                    currentValue = (float)args.Animation.AnimatedValue;
                 };
                 animator.AnimationEnd += (s, o) =>
                 {
@@ -508,8 +507,7 @@ namespace TalreRo
             valueTextHeight = 0.06f * height * 1.33f;
 
             MDashStatic.DetermineMaxTextSize(valueStr, ValueTextPaint, valueTextHeight, valueRect.Width());
-            String t = valueStr;
-            canvas.DrawText(t, valueRect.CenterX(), valueRect.CenterY() + ValueTextPaint.TextSize * 0.4f, ValueTextPaint);
+            canvas.DrawText(valueStr, valueRect.CenterX(), valueRect.CenterY() + ValueTextPaint.TextSize * 0.4f, ValueTextPaint);
         }
 
         private void DrawValueRect(List<DrawableObject> StaticLayer)

@@ -653,8 +653,7 @@ namespace TalreRo
             {
                 return;
             }
-            var time = coordinate.TimeStamp;
-            currentTimeStamp = time.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture); ;
+            currentTimeStamp = coordinate.TimeStamp.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture);
         }
 
         private void highlightGraph(int click_x, int click_y)
@@ -1468,9 +1467,7 @@ namespace TalreRo
                         {
                             var item = values[j];
 
-                            var str = $"{item.Name} [{item.Index}]";
-
-                            csv.WriteField(str);
+                            csv.WriteField($"{item.Name} [{item.Index}]");
                         }
                         csv.NextRecord();
 

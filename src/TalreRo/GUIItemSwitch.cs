@@ -137,8 +137,7 @@ namespace TalreRo
                 shrinkAnimator.RepeatCount = 1;
                 shrinkAnimator.Update += (sender, args) =>
                 {
-                    var newScale = (float)args.Animation.AnimatedValue;
-                    UpdateRectF(newScale);
+                    UpdateRectF((float)args.Animation.AnimatedValue);
                 };
 
                 InitAnimators = true;

@@ -63,8 +63,7 @@ namespace TalreRo.Helpers
         }
         public static void SetButtonBackgroundAndTextColor(this Button button, int color)
         {
-            var _color = new Color(color);
-            button.SetButtonBackgroundAndTextColor(_color);
+            button.SetButtonBackgroundAndTextColor(new Color(color));
         }
 
         public static Java.Lang.Object GetTag(this View item)

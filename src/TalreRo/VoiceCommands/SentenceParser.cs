@@ -78,8 +78,7 @@ namespace TalreRo.VoiceCommands
         // Position of words as whole words inside text, or -1.
         private static int IndexOfWords(string text, string words)
         {
-            int at = (" " + text + " ").IndexOf(" " + words + " ", StringComparison.Ordinal);
-            return at;
+            return (" " + text + " ").IndexOf(" " + words + " ", StringComparison.Ordinal);
         }
     }
 }

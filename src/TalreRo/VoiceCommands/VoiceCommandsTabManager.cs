@@ -772,7 +772,7 @@ namespace TalreRo.VoiceCommands
         {
             if(this.voiceCommandsTab == null)
             {
-                this.voiceCommandsTab = (LinearLayout)this.mainActivity.MainLayout.FindViewById<LinearLayout>(Resource.Id.voiceCommandsTab);
+                this.voiceCommandsTab = this.mainActivity.MainLayout.FindViewById<LinearLayout>(Resource.Id.voiceCommandsTab);
             }
 
             return this.voiceCommandsTab != null;
@@ -1126,18 +1126,18 @@ namespace TalreRo.VoiceCommands
             {
                 foreach (Models.Command command in commands)
                 {
-                    command.Phrases = ((TextView)command.PhrasesEditor).Text.Split(new string[] { ";;" }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                    command.Response = ((TextView)command.ResponseEditor).Text;
-                    command.Name = ((TextView)command.NameEditor).Text;
+                    command.Phrases = command.PhrasesEditor.Text.Split(new string[] { ";;" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                    command.Response = command.ResponseEditor.Text;
+                    command.Name = command.NameEditor.Text;
                     command.ActionName = command.ActionSpinner.SelectedItem.ToString();
                 }
             }
 
-            this.customHotWord = ((TextView)hotWord).Text;
+            this.customHotWord = hotWord.Text;
             var prefsEdit = prefs.Edit();
             prefsEdit.PutBoolean("enable_voice_commands", enable.Checked);
             prefsEdit.PutBoolean("disable_voice_commands_if_watch_connected", disableIfWatchConnected.Checked);
-            prefsEdit.PutString("hotword", ((TextView)hotWord).Text);
+            prefsEdit.PutString("hotword", hotWord.Text);
             prefsEdit.PutInt("ghost_life_time", ((RTNameIndexPair)ghostLifeTime.SelectedItem).Index);
             prefsEdit.PutString("needleType", needleTypes[needleType.SelectedItemPosition].Type.ToString());
             prefsEdit.PutInt("ghost_color", ghostColor);
@@ -1389,12 +1389,12 @@ namespace TalreRo.VoiceCommands
 
                 if (this.voiceLearnCurrentEditor != null)
                 {
-                    if(((TextView)this.voiceLearnCurrentEditor).Text == "")
+                    if(this.voiceLearnCurrentEditor.Text == "")
                     {
-                        ((TextView)this.voiceLearnCurrentEditor).Text = speech.ToLower();
+                        this.voiceLearnCurrentEditor.Text = speech.ToLower();
                     } else
                     {
-                        ((TextView)this.voiceLearnCurrentEditor).Text += ";;" + speech.ToLower();
+                        this.voiceLearnCurrentEditor.Text += ";;" + speech.ToLower();
                     }
                 }
             }
