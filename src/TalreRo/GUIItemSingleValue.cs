@@ -8,8 +8,8 @@ namespace TalreRo
         public bool ShowMinMax = false;
         public bool UseAsGearIndicator = false;
         public float BorderRadius { get; private set; }
-        private double maxValue = -2147483648;
-        private double minValue = 2147483647;
+        private double maxValue = int.MinValue;
+        private double minValue = int.MaxValue;
         private Path path;
 
         private RectF rect;
@@ -72,8 +72,8 @@ namespace TalreRo
 
         public void ResetMinMax()
         {
-            maxValue = -2147483648;
-            minValue = 2147483647;
+            maxValue = int.MinValue;
+            minValue = int.MaxValue;
         }
 
         public override void ChangeAlpha(int alpha)

@@ -18,7 +18,7 @@ namespace TalreRo
 
         public int ReturnToOffAfterMS { get; set; }
         public bool extraButtons { get { return ItemIndex > 9; } }
-        private int offestIndex { get { return ItemIndex - 10; } }
+        private int offestIndex { get { return ItemIndex - SwitchHandler.SwitchCount; } }
         public bool EnableControl { get; set; }
 
 

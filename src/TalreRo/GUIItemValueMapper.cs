@@ -105,10 +105,10 @@ namespace TalreRo
             }
 
             // Both columns use width 0 with weight 10, which splits the free width equally between
-            // them. The -1 height means match-parent.
+            // them.
             var leftColumn = new Android.Widget.LinearLayout(mainView.act)
             {
-                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -1, 10)
+                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 10)
                 {
                 },
                 Orientation = Android.Widget.Orientation.Vertical,
@@ -118,7 +118,7 @@ namespace TalreRo
             // columns.
             var divider = new Android.Views.View(mainView.act)
             {
-                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(2, -1)
+                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(2, ViewGroup.LayoutParams.MatchParent)
                 {
                     LeftMargin = 10,
                     RightMargin = 10
@@ -129,7 +129,7 @@ namespace TalreRo
             divider.SetBackgroundColor(Color.Gray);
             var rightColumn = new Android.Widget.LinearLayout(mainView.act)
             {
-                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -1, 10)
+                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 10)
                 {
                 },
                 Orientation = Android.Widget.Orientation.Vertical,
@@ -142,7 +142,7 @@ namespace TalreRo
             {
                 var row = new Android.Widget.LinearLayout(mainView.act)
                 {
-                    LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(-1, -2),
+                    LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent),
 
                     Orientation = Android.Widget.Orientation.Horizontal
                 };
@@ -158,7 +158,7 @@ namespace TalreRo
                 var iValue = new Input(mainView, true, Values[index].Value, "", null);
                 // Weights 1 and 3 give the text field three times as much of the leftover row
                 // width as the value field.
-                iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 1);
+                iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1);
                 row.AddView(iValue.Layout);
 
                 var equalsLabel = new Android.Widget.TextView(mainView.act)
@@ -170,7 +170,7 @@ namespace TalreRo
                 row.AddView(equalsLabel);
 
                 var iText = new Input(mainView, false, Values[index].Text, "Output value", null);
-                iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 3);
+                iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 3);
                 row.AddView(iText.Layout);
                 // Editors is filled in the same order as index, which keeps Editors[i] paired with
                 // Values[i] for Save.
@@ -183,7 +183,7 @@ namespace TalreRo
             {
                 var row = new Android.Widget.LinearLayout(mainView.act)
                 {
-                    LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(-1, -2),
+                    LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent),
                     Orientation = Android.Widget.Orientation.Horizontal
                 };
                 row.SetGravity(Android.Views.GravityFlags.CenterVertical | Android.Views.GravityFlags.FillHorizontal);
@@ -196,7 +196,7 @@ namespace TalreRo
                 row.AddView(valueLabel);
 
                 var iValue = new Input(mainView, true, Values[index].Value, "", null);
-                iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 1);
+                iValue.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1);
                 row.AddView(iValue.Layout);
 
                 var equalsLabel = new Android.Widget.TextView(mainView.act)
@@ -208,7 +208,7 @@ namespace TalreRo
                 row.AddView(equalsLabel);
 
                 var iText = new Input(mainView, false, Values[index].Text, "Output value", null);
-                iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, -2, 3);
+                iText.Layout.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 3);
                 row.AddView(iText.Layout);
                 Editors.Add(new EditorMap(iValue, iText));
 
@@ -227,7 +227,7 @@ namespace TalreRo
 
             var background = new Android.Widget.LinearLayout(mainView.act)
             {
-                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams((int)width, -2)
+                LayoutParameters = new Android.Widget.LinearLayout.LayoutParams((int)width, ViewGroup.LayoutParams.WrapContent)
                 {
                     TopMargin = 20
                 },

@@ -1192,23 +1192,23 @@ namespace TalreRo.VoiceCommands
             }
 
 
-            if (RotationConfigSpin.SelectedItemPosition == 1)
+            if (RotationConfigSpin.SelectedItemPosition == (int)RotationConfig.LockLandscape)
             {
                 Activity1.act.RequestedOrientation = Android.Content.PM.ScreenOrientation.Landscape;
             }
-            else if (RotationConfigSpin.SelectedItemPosition == 2)
+            else if (RotationConfigSpin.SelectedItemPosition == (int)RotationConfig.LockPortrait)
             {
                 Activity1.act.RequestedOrientation = Android.Content.PM.ScreenOrientation.Portrait;
             }
-            else if (RotationConfigSpin.SelectedItemPosition == 0)
+            else if (RotationConfigSpin.SelectedItemPosition == (int)RotationConfig.KeepOrientation)
             {
                 Activity1.act.RequestedOrientation = Android.Content.PM.ScreenOrientation.Sensor;
             }
-            else if (RotationConfigSpin.SelectedItemPosition == 3)
+            else if (RotationConfigSpin.SelectedItemPosition == (int)RotationConfig.LockReverseLandscape)
             {
                 Activity1.act.RequestedOrientation = Android.Content.PM.ScreenOrientation.ReverseLandscape;
             }
-            else if (RotationConfigSpin.SelectedItemPosition == 4)
+            else if (RotationConfigSpin.SelectedItemPosition == (int)RotationConfig.AnySpecificOrientation)
             {
                 Activity1.act.RequestedOrientation = Android.Content.PM.ScreenOrientation.ReversePortrait;
             }
