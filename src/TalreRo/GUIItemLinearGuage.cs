@@ -275,19 +275,19 @@ namespace TalreRo
             path.Rewind();
             path.AddRoundRect(rect, BorderRadius, BorderRadius, Path.Direction.Ccw);
 
-            Path mpath = new Path();
+            Path squarePath = new Path();
 
-            Paint mpaint = new Paint();
-            mpaint.Color = GlobalVars.DashColorSettings.DashBackgroundColor;
+            Paint cornerPaint = new Paint();
+            cornerPaint.Color = GlobalVars.DashColorSettings.DashBackgroundColor;
 
-            RectF r = new RectF(rect.Left, rect.Top, rect.Right, rect.Bottom);
-            mpaint.StrokeWidth = BorderPaint.StrokeWidth + 1;
+            RectF squareRect = new RectF(rect.Left, rect.Top, rect.Right, rect.Bottom);
+            cornerPaint.StrokeWidth = BorderPaint.StrokeWidth + 1;
 
-            mpath.AddRoundRect(r, 0, 0, Path.Direction.Ccw);
+            squarePath.AddRoundRect(squareRect, 0, 0, Path.Direction.Ccw);
 
-            path.InvokeOp(path, mpath, Path.Op.ReverseDifference);
+            path.InvokeOp(path, squarePath, Path.Op.ReverseDifference);
 
-            canvas.DrawPath(path, mpaint);
+            canvas.DrawPath(path, cornerPaint);
         }
 
         private void DrawBackground(List<DrawableObject> StaticLayer)

@@ -163,7 +163,7 @@ namespace TalreRo.VoiceCommands
             needleTypes.Add(new NeedleTypeClass("Big", NeedleType.Big));
         }
 
-        private void SWDataExchange_WatchConntionStatusChanged(bool obj)
+        private void SWDataExchange_WatchConntionStatusChanged(bool connected)
         {
             
         }
