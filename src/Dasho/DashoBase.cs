@@ -130,7 +130,7 @@ namespace Dasho
         /// The catalog is filled before the type is set because setType searches it. Size changes
         /// on W and H re-check which control buttons still fit.
         /// </summary>
-        public DashoBase(Context context, int dashoType = 1) : base(context)
+        public DashoBase(Context context, int dashoType = DashoEmptyType.TYPE_INDEX) : base(context)
         {
             addTypes();
             SelectedDashoType = dashoType;
@@ -301,56 +301,56 @@ namespace Dasho
         private void addTypes()
         {
             if (DashoTypes.Count > 0) return;
-            DashoTypes.Add(new DashoTypePojo(0
+            DashoTypes.Add(new DashoTypePojo(DashoBoardType.TYPE_INDEX
                 ,Context.Resources.GetString(Resource.String.empty)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(1
+            DashoTypes.Add(new DashoTypePojo(DashoEmptyType.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.menu)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(2
+            DashoTypes.Add(new DashoTypePojo(DashoLabel.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.screen)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(3
+            DashoTypes.Add(new DashoTypePojo(DashoSwitch.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.go_to)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(4
+            DashoTypes.Add(new DashoTypePojo(DashoImage.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.image)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(5
+            DashoTypes.Add(new DashoTypePojo(SettingsButton.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.switches)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(6
+            DashoTypes.Add(new DashoTypePojo(LauncherButton.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.label)
                 , null
                 , false));
 
-            DashoTypes.Add(new DashoTypePojo(7
+            DashoTypes.Add(new DashoTypePojo(CircularGauge.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.calendar)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(8
+            DashoTypes.Add(new DashoTypePojo(LinearGauge.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.jet_scan)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(9
+            DashoTypes.Add(new DashoTypePojo(AnalogClock.TYPE_INDEX
               , Context.Resources.GetString(Resource.String.assets)
               , null
               , false));
-            DashoTypes.Add(new DashoTypePojo(10
+            DashoTypes.Add(new DashoTypePojo(DiagnosisButton.TYPE_INDEX
               , Context.Resources.GetString(Resource.String.gps)
               , null
               , false));
-            DashoTypes.Add(new DashoTypePojo(11
+            DashoTypes.Add(new DashoTypePojo(StateImage.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.alarm_clock)
                 , null
                 , false));
-            DashoTypes.Add(new DashoTypePojo(12
+            DashoTypes.Add(new DashoTypePojo(StateImageButton.TYPE_INDEX
                 , Context.Resources.GetString(Resource.String.engine_map)
                 , null
                 , false));
@@ -742,7 +742,7 @@ namespace Dasho
                 d.AddToParent((ViewGroup)this);
                 d.X.Set(0);
                 d.Y.Set(0);
-                d.SelectedDashoType = 0;
+                d.SelectedDashoType = DashoBoardType.TYPE_INDEX;
                 if (EditMode)
                     d.StartEdit();
 
@@ -782,7 +782,7 @@ namespace Dasho
         {
             var doc = new XmlDocument();
             XmlElement ele;
-            if (SelectedDashoType == -1)
+            if (SelectedDashoType == DashoScreenType.TYPE_INDEX)
                 ele = GetXmlElement(doc, CustomType.GUID, false);
             else
                 ele=GetXmlElement(doc, CustomType.GUID, true);

@@ -15,7 +15,7 @@ namespace Dasho
 {
     class DashoItem : DashoBase
     {
-        public DashoItem(Context context) : base(context, 1)
+        public DashoItem(Context context) : base(context, DashoEmptyType.TYPE_INDEX)
         {
         }
 

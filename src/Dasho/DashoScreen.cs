@@ -20,7 +20,7 @@ namespace Dasho
 
         bool canDelete = true;
 
-        public DashoScreen(Context context, bool canDelete = true) : base(context, -1)
+        public DashoScreen(Context context, bool canDelete = true) : base(context, DashoScreenType.TYPE_INDEX)
         {
             this.canDelete = canDelete;
             W.RemoveOnChangeListeners();

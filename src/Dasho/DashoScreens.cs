@@ -39,7 +39,7 @@ namespace Dasho
 
             if (DashoScreen.ScreenTypePojo == null)
             {
-                DashoScreen.ScreenTypePojo = new DashoItemTypes.DashoTypePojo(-1, "Screen", null);
+                DashoScreen.ScreenTypePojo = new DashoItemTypes.DashoTypePojo(DashoItemTypes.DashoScreenType.TYPE_INDEX, "Screen", null);
             }
             Context = context;
 
@@ -168,7 +168,7 @@ namespace Dasho
                         foreach (XmlElement item in itemTypes.ChildNodes)
                         {
                             DashoItemTypes.DashoTypePojo node = new DashoItemTypes.DashoTypePojo().LoadXml(item);
-                            if (node.Index != -1)
+                            if (node.Index != DashoItemTypes.DashoScreenType.TYPE_INDEX)
                                 DashoBase.DashoTypes.Add(node);
                             else
                                 DashoScreen.ScreenTypePojo = node;
@@ -252,7 +252,7 @@ namespace Dasho
         private void loadLandscapeScreen(XmlElement item)
         {
             DashoScreen dashoScreen = new DashoScreen(Context, LandscapeScreens.Count > 0);
-            dashoScreen.SelectedDashoType = -1;
+            dashoScreen.SelectedDashoType = DashoItemTypes.DashoScreenType.TYPE_INDEX;
             dashoScreen.DashoType.AddProps();
             dashoScreen.AddScreen += Dasho_AddScreen;
             dashoScreen.Save += Dasho_Save;
@@ -267,7 +267,7 @@ namespace Dasho
         private void loadPortraitScreen(XmlElement item)
         {
             DashoScreen dashoScreen = new DashoScreen(Context, PortraitScreens.Count > 0);
-            dashoScreen.SelectedDashoType = -1;
+            dashoScreen.SelectedDashoType = DashoItemTypes.DashoScreenType.TYPE_INDEX;
             dashoScreen.DashoType.AddProps();
             dashoScreen.AddScreen += Dasho_AddScreen;
             dashoScreen.Save += Dasho_Save;
@@ -482,7 +482,7 @@ namespace Dasho
         public void AddScreen(int position)
         {
             DashoScreen dashoScreen = new DashoScreen(Context, LandscapeScreens.Count > 0);
-            dashoScreen.SelectedDashoType = -1;
+            dashoScreen.SelectedDashoType = DashoItemTypes.DashoScreenType.TYPE_INDEX;
             dashoScreen.LoadDefaultScreenSettings();
             dashoScreen.AddScreen += Dasho_AddScreen;
             dashoScreen.Save += Dasho_Save;
@@ -493,7 +493,7 @@ namespace Dasho
                 LandscapeScreens.Insert(position + 1, dashoScreen);
 
             dashoScreen = new DashoScreen(Context, PortraitScreens.Count > 0);
-            dashoScreen.SelectedDashoType = -1;
+            dashoScreen.SelectedDashoType = DashoItemTypes.DashoScreenType.TYPE_INDEX;
             dashoScreen.LoadDefaultScreenSettings();
             dashoScreen.AddScreen += Dasho_AddScreen;
             dashoScreen.Save += Dasho_Save;

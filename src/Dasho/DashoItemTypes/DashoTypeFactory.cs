@@ -17,43 +17,43 @@ namespace Dasho.DashoItemTypes
                 case DashoScreenType.TYPE_INDEX:
                     ret = new DashoScreenType(context, dashoItem, oldType);
                     break;
-                case 0:
+                case DashoBoardType.TYPE_INDEX:
                     ret = new DashoBoardType(context, dashoItem, oldType);
                     break;
-                case 1:
+                case DashoEmptyType.TYPE_INDEX:
                     ret = new DashoEmptyType(context, dashoItem, oldType);
                     break;
-                case 2:
+                case DashoLabel.TYPE_INDEX:
                     ret = new DashoLabel(context, dashoItem, oldType);
                     break;
-                case 3:
+                case DashoSwitch.TYPE_INDEX:
                     ret = new DashoSwitch(context, dashoItem, oldType);
                     break;
-                case 4:
+                case DashoImage.TYPE_INDEX:
                     ret = new DashoImage(context, dashoItem, oldType);
                     break;
-                case 5:
+                case SettingsButton.TYPE_INDEX:
                     ret = new SettingsButton(context, dashoItem, oldType);
                     break;
-                case 6:
+                case LauncherButton.TYPE_INDEX:
                     ret = new LauncherButton(context, dashoItem, oldType);
                     break;
-                case 7:
+                case CircularGauge.TYPE_INDEX:
                     ret = new CircularGauge(context, dashoItem, oldType);
                     break;
-                case 8:
+                case LinearGauge.TYPE_INDEX:
                     ret = new LinearGauge(context, dashoItem, oldType);
                     break;
-                case 9:
+                case AnalogClock.TYPE_INDEX:
                     ret = new AnalogClock(context, dashoItem, oldType);
                     break;
-                case 10:
+                case DiagnosisButton.TYPE_INDEX:
                     ret = new DiagnosisButton(context, dashoItem, oldType);
                     break;
-                case 11:
+                case StateImage.TYPE_INDEX:
                     ret = new StateImage(context, dashoItem, oldType);
                     break;
-                case 12:
+                case StateImageButton.TYPE_INDEX:
                     ret = new StateImageButton(context, dashoItem, oldType);
                     break;
                 default:

@@ -66,7 +66,7 @@ namespace Dasho.DashoPropEditors
                 spinner.Prompt = Options.Label;
                 spinner.ItemSelected += Spinner_ItemSelected;
                 layout.AddView(spinner);
-                spinner.LayoutParameters = new LinearLayout.LayoutParams(-1, -1, 1f);
+                spinner.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 1f);
                 button = buttonBool.GetEditor(context, "SCEActionButton");
                 button.Text = context.Resources.GetString(Resource.String.choicesCaseEditorConf);
                 button.OnClick(Button_Click);
@@ -210,7 +210,7 @@ namespace Dasho.DashoPropEditors
                 vparamControl.Text = context.Resources.GetString(Resource.String.vp_selecVparam);
                 vparamControl.ItemSelected += GroupListControl_ItemSelected;
                 layout.AddView(vparamControl);
-                vparamControl.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+                vparamControl.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
                 spinner = spinnerBool.GetEditor(context, "VPConditionRelation");
                 spinner.Adapter = new ArrayAdapter<String>(context, Android.Resource.Layout.SimpleSpinnerItem, relationChoices.Cast<String>().ToList());
@@ -218,12 +218,12 @@ namespace Dasho.DashoPropEditors
                 spinner.Prompt = Options.Label;
                 spinner.ItemSelected += Spinner_ItemSelected;
                 layout.AddView(spinner);
-                spinner.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+                spinner.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
                 editString = editTextBool.GetEditor(context, "VPConditionValue");
                 editString.InputType = InputTypes.NumberFlagSigned | InputTypes.NumberFlagDecimal;
                 editString.TextChanged += EditText_TextChanged;
-                editString.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+                editString.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                 layout.AddView(editString);
 
 
@@ -825,7 +825,7 @@ namespace Dasho.DashoPropEditors
                     layout.AddView(getCustomValueCheckBox());
                 }
                 layout.AddView(editLength);
-                editLength.LayoutParameters = new LinearLayout.LayoutParams(-1, -1, 1f);
+                editLength.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 1f);
             }
 
             
@@ -957,7 +957,7 @@ namespace Dasho.DashoPropEditors
                     layout.AddView(getCustomValueCheckBox());
                 }
                 layout.AddView(editNumber);
-                editNumber.LayoutParameters = new LinearLayout.LayoutParams(-1, -1, 1f);
+                editNumber.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 1f);
 
             }
 
