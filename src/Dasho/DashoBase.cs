@@ -738,8 +738,8 @@ namespace Dasho
             // it is saved with the layout.
             addItemBtn.Click += (a, b) =>
             {
-                DashoBase d = new DashoItem(Context) as DashoBase;
-                d.AddToParent((ViewGroup)this);
+                DashoBase d = new DashoItem(Context);
+                d.AddToParent(this);
                 d.X.Set(0);
                 d.Y.Set(0);
                 d.SelectedDashoType = DashoBoardType.TYPE_INDEX;

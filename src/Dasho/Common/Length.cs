@@ -432,7 +432,7 @@ namespace Dasho.Common
         public static implicit operator uint(Length number) { return (uint)number.Get(PIXEL_UNIT); }
         public static implicit operator long(Length number) { return (long)number.Get(PIXEL_UNIT); }
         public static implicit operator ulong(Length number) { return (ulong)number.Get(PIXEL_UNIT); }
-        public static implicit operator float(Length number) { return (float)number.Get(PIXEL_UNIT); }
+        public static implicit operator float(Length number) { return number.Get(PIXEL_UNIT); }
         public static implicit operator double(Length number) { return number.Get(PIXEL_UNIT); }
         public static implicit operator decimal(Length number) { return (decimal)number.Get(PIXEL_UNIT); }
         public static implicit operator string(Length number) { return number.ToString(); }

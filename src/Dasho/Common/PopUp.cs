@@ -136,7 +136,7 @@ namespace Dasho.Common
             Point Size = getDisplayDimensions(context);
             int width = Size.X - Margin - Margin;
             int height = Size.Y - Margin - Margin;
-            popUp.Window.SetLayout((int)width, (int)height);
+            popUp.Window.SetLayout(width, height);
         }
 
         public static Point getDisplayDimensions(Context context)

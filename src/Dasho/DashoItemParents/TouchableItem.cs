@@ -44,7 +44,7 @@ namespace Dasho.DashoItemParents
             {
                 result = Resources.GetDimensionPixelSize(resourceId);
             }
-            StatusBarHeight = (int)result;
+            StatusBarHeight = result;
 
             int b = convertDpToPixel(InitSizeDP);
             LayoutParameters = new LayoutParams(b, b) { Gravity = GravityFlags.NoGravity };

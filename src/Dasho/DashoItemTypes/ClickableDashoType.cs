@@ -13,7 +13,7 @@ namespace Dasho.DashoItemTypes
 
     private void DashoItem_Click(object sender, EventArgs e)
     {
-      (DashoActivity.act as Activity).RunOnUiThread(() =>
+      DashoActivity.act.RunOnUiThread(() =>
       {
         handleClick();
       });

@@ -271,7 +271,7 @@ namespace Dasho.DashoItemTypes
             returnToOffTimer.Elapsed += (sender, e) =>
             {
               returnToOffTimer.Stop();
-              (Activity1.act as Android.App.Activity).RunOnUiThread(() => {
+              Activity1.act.RunOnUiThread(() => {
                 switchPos = 0;
                 applySwitchState((int)(switchPos));
               });

@@ -174,9 +174,9 @@ namespace Dasho.DashoItemTypes
                 addLabel();
             }
 
-            ((ViewGroup)DashoItem.FrontView).AddView(labels[0]);
-            ((ViewGroup)DashoItem.BackView).AddView(labels[1]);
-            ((ViewGroup)DashoItem.BackView).AddView(labels[2]);
+            DashoItem.FrontView.AddView(labels[0]);
+            DashoItem.BackView.AddView(labels[1]);
+            DashoItem.BackView.AddView(labels[2]);
 
             labels[1].SetSizePosition("15%", "15%", "42.5%", "60%");
             labels[0].SetSizePosition("20%", "20%", "40%", "65%");
@@ -192,9 +192,9 @@ namespace Dasho.DashoItemTypes
         {
             base.removeAddedViews();
 
-            ((ViewGroup)DashoItem.FrontView).RemoveView(labels[0]);
-            ((ViewGroup)DashoItem.BackView).RemoveView(labels[1]);
-            ((ViewGroup)DashoItem.BackView).RemoveView(labels[2]);
+            DashoItem.FrontView.RemoveView(labels[0]);
+            DashoItem.BackView.RemoveView(labels[1]);
+            DashoItem.BackView.RemoveView(labels[2]);
         }
         public override void DrawBack(Android.Graphics.Canvas canvas, DrawArea drawArea)
         {

@@ -89,7 +89,7 @@ namespace Dasho.DashoItemTypes
 
         private void StateOptions_StateActiveUpdated(bool obj)
         {
-            ((Activity)DashoActivity.act).RunOnUiThread(() =>
+            DashoActivity.act.RunOnUiThread(() =>
             {
                 var state = this.stateOptionsList.FirstOrDefault(q => q.StateActive);
                 if (state != null)

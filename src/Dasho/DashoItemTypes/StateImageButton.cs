@@ -64,7 +64,7 @@ namespace Dasho.DashoItemTypes
 
         private void DashoItem_Click(object sender, EventArgs e)
         {
-            ((Activity)DashoActivity.act).RunOnUiThread(() =>
+            DashoActivity.act.RunOnUiThread(() =>
             {
                 this.handleClick();
             });

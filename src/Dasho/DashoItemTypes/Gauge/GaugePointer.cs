@@ -89,7 +89,7 @@ namespace Dasho.DashoItemTypes.Gauge
 
 		private void UpdateGhostAlpahTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			((Android.App.Activity)DashoActivity.act).RunOnUiThread(() =>
+			DashoActivity.act.RunOnUiThread(() =>
 			{
 				if (dashoItem != null)
 				{

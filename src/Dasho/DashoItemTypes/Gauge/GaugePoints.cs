@@ -242,7 +242,7 @@ namespace Dasho.DashoItemTypes.Gauge
             if (GaugeType == GaugeType.Circular)
                 step = CircularRange / (count - 1);
             else if (GaugeType == GaugeType.Linear)
-                step = (float)(LinearRange.Get("p", true) / (count - 1));
+                step = LinearRange.Get("p", true) / (count - 1);
 
             float total = 0;
             for (int i = 0; i < count; i++)
