@@ -572,7 +572,7 @@ namespace Dasho
         /// </summary>
         protected override FrameLayout getMain()
         {
-            try { var x = mainLayout.Tag; }
+            try { _ = mainLayout.Tag; }
             catch (Exception) { mainLayout = null; }
             if (mainLayout is null)
             {

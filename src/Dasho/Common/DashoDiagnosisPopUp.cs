@@ -35,10 +35,9 @@ namespace Dasho.Common
                     if (DashoActivity.act.CelHandler.CelList[i] >= 221 && DashoActivity.act.CelHandler.CelList[i] <= 237)
                     {
                         var channel = celCodeToUserWarningSystemChannel(DashoActivity.act.CelHandler.CelList[i]);
-                        var index = channel;
-                        if (GlobalWarnings.WarningString[index] != string.Empty)
+                        if (GlobalWarnings.WarningString[channel] != string.Empty)
                         {
-                            text = String.Format("Warning system CH {0}, ", channel) + GlobalWarnings.WarningString[index] + GlobalWarnings.WarningLevel[index];
+                            text = String.Format("Warning system CH {0}, ", channel) + GlobalWarnings.WarningString[channel] + GlobalWarnings.WarningLevel[channel];
                         }
                     }
 

@@ -210,9 +210,7 @@ namespace Dasho.Common
                 // stored as Base64 text.
                 img.Compress(Bitmap.CompressFormat.Png, 0, ms);
 
-                string val = Convert.ToBase64String(ms.ToArray());
-
-                SaveImageStringToStorage(url, val);
+                SaveImageStringToStorage(url, Convert.ToBase64String(ms.ToArray()));
             }
         }
 

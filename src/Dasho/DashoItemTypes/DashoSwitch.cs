@@ -236,8 +236,7 @@ namespace Dasho.DashoItemTypes
 
       if (valueTextView != null)
       {
-        string stringVal = BTComHandlerTask.SwitchHandler.GetStringVal(this.function, newVal);
-        valueTextView.Text = stringVal;
+        valueTextView.Text = BTComHandlerTask.SwitchHandler.GetStringVal(this.function, newVal);
       }
     }
 

@@ -168,14 +168,13 @@ namespace Dasho.DashoItemTypes
 
         public DashoProp AddProp(string groupName, DashoProp prop)
         {
-            var p = prop;
             if (groupName != null && groupName != "")
             {
-                createPropsGroupIfNotExists(groupName).AddProp(p);
+                createPropsGroupIfNotExists(groupName).AddProp(prop);
             }
 
-            Props.Add(p);
-            return p;
+            Props.Add(prop);
+            return prop;
         }
 
         protected DashoPropsGroup createPropsGroupIfNotExists(string groupName)

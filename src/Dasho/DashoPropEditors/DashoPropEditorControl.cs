@@ -245,8 +245,7 @@ namespace Dasho.DashoPropEditors
 
         public override void SetEditorValue(object val)
         {
-            VPConditionDetails item = (VPConditionDetails)val;
-            vPConditionDetails.Clone(item);
+            vPConditionDetails.Clone((VPConditionDetails)val);
             
             
 
@@ -312,8 +311,7 @@ namespace Dasho.DashoPropEditors
 
         void Spinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            int index = e.Position;
-            vPConditionDetails.Relation = index;
+            vPConditionDetails.Relation = e.Position;
             OnValueChange?.Invoke(vPConditionDetails);
 
 

@@ -233,11 +233,9 @@ namespace Dasho.Common.GroupList
 
                 convertView.Click += (s, e) =>
                 {
-                    var _groupPosition = groupPosition;
-                    var _childPosition = childPosition;
                     if (ItemClicked != null)
                     {
-                        ItemClicked(_groupPosition, _childPosition);
+                        ItemClicked(groupPosition, childPosition);
                     }
                 };
             }
@@ -248,11 +246,9 @@ namespace Dasho.Common.GroupList
                 string title = lstSubItems[groupPosition].LstSecondLevel[childPosition].Name;
                 convertView.Click += (s, e) =>
                 {
-                    var _groupPosition = groupPosition;
-                    var _childPosition = childPosition;
                     if (ItemClicked != null)
                     {
-                        ItemClicked(_groupPosition, _childPosition);
+                        ItemClicked(groupPosition, childPosition);
                     }
                 };
                 tv.Text = title;
