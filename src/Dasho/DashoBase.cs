@@ -170,12 +170,12 @@ namespace Dasho
             XmlAttribute attr_container_type=doc.CreateAttribute("DashoType");
             attr_container_type.Value = this.SelectedDashoType + "";
             ele.Attributes.Append(attr_container_type);
-            XmlAttribute attr_container_type1 = doc.CreateAttribute("CustomType");
+            XmlAttribute attr_customType = doc.CreateAttribute("CustomType");
             if (customType == "")
-                attr_container_type1.Value = CustomType.GUID;
+                attr_customType.Value = CustomType.GUID;
             else
-                attr_container_type1.Value = customType;
-            ele.Attributes.Append(attr_container_type1);
+                attr_customType.Value = customType;
+            ele.Attributes.Append(attr_customType);
             if(DashoType.Props!=null)
                 foreach(var c in DashoType.Props)
                     ele.Attributes.Append(c.GetXmlAttr(doc));
@@ -436,7 +436,7 @@ namespace Dasho
         /// the sender are switched off. This covers the touched item and its siblings while in edit
         /// mode.
         /// </summary>
-        private void DashoBase_OnDown(object item, View.TouchEventArgs arg2)
+        private void DashoBase_OnDown(object item, View.TouchEventArgs e)
         {          
             if (((View)item).Parent is DashoBase)
             {
@@ -463,7 +463,7 @@ namespace Dasho
         /// When the touch ends, this element's buttons are restored from the allowances of the
         /// sender's DashoBase parent. ShowHideControlButtons then narrows them again by size.
         /// </summary>
-        private void DashoBase_OnUp(object item, View.TouchEventArgs arg2)
+        private void DashoBase_OnUp(object item, View.TouchEventArgs e)
         {
             if (((View)item).Parent is DashoBase)
             {

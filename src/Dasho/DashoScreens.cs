@@ -202,11 +202,11 @@ namespace Dasho
                             loadLandscapeScreen(item);
                             //add rest to a list then load
                             var firstNodeSkiped = true;
-                            foreach (XmlElement item2 in screens.ChildNodes)
+                            foreach (XmlElement screenNode in screens.ChildNodes)
                                 if (firstNodeSkiped)
                                     firstNodeSkiped = false;
                                 else
-                                    landscapeScreensNodes.Add(item2);
+                                    landscapeScreensNodes.Add(screenNode);
                         }
                     }
                     if (portraitNode.Count > 0)
@@ -219,11 +219,11 @@ namespace Dasho
                             loadPortraitScreen(item);
                             //add rest to a list then load
                             var firstNodeSkiped = true;
-                            foreach (XmlElement item2 in screens.ChildNodes)
+                            foreach (XmlElement screenNode in screens.ChildNodes)
                                 if (firstNodeSkiped)
                                     firstNodeSkiped = false;
                                 else
-                                    protraitScreensNodes.Add(item2);
+                                    protraitScreensNodes.Add(screenNode);
                         }
                     }
 
@@ -379,7 +379,7 @@ namespace Dasho
             editor.Apply();
         }
 
-        public void Dasho_Save(DashoScreen obj)
+        public void Dasho_Save(DashoScreen screen)
         {
             ISharedPreferencesEditor editor = DashoActivity.act.GetSharedPreferences("MDashScreens", FileCreationMode.Private).Edit();
 

@@ -54,7 +54,7 @@ namespace Dasho.Common
             ok.RequestFocus();
             layout.AddView(ok);
         }
-        ScrollView createConnectMenuPopup()
+        ScrollView createDiagnosisPopup()
         {
             layout = new LinearLayout(context);
             layout.Orientation = Android.Widget.Orientation.Vertical;
@@ -114,7 +114,7 @@ namespace Dasho.Common
         public void SetView(LinearLayout view, string title)
         {
             title = "Error Codes";
-            base.SetView(createConnectMenuPopup(), title);
+            base.SetView(createDiagnosisPopup(), title);
         }
 
         private TextView addItemTextToLayout(ref LinearLayout layout, string text)

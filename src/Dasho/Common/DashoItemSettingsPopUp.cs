@@ -35,7 +35,7 @@ namespace Dasho.Common
         protected static EditorsBool<DashoLinearLayout> linearLayoutBool = new EditorsBool<DashoLinearLayout>();
         protected static EditorsBool<DashoButton> buttonBool = new EditorsBool<DashoButton>();
 
-        FilePickerImplementation fp = new FilePickerImplementation();
+        FilePickerImplementation filePicker = new FilePickerImplementation();
 
         int margin;
 
@@ -277,16 +277,16 @@ namespace Dasho.Common
 
         private DashoLinearLayout createButtonsLine(DashoLinearLayout container)
         {
-            var col = linearLayoutBool.GetEditor(context, "SaveCancelButtonsContainer");
+            var row = linearLayoutBool.GetEditor(context, "SaveCancelButtonsContainer");
 
-            col.Orientation = Android.Widget.Orientation.Horizontal;
+            row.Orientation = Android.Widget.Orientation.Horizontal;
             // A right-to-left horizontal row puts its first child at the right edge, so Save,
             // added first, appears to the right of Cancel.
-            col.LayoutDirection = LayoutDirection.Rtl;
+            row.LayoutDirection = LayoutDirection.Rtl;
 
-            container.AddView(col);
+            container.AddView(row);
 
-            return col;
+            return row;
         }
 
         private DashoButton createExportButton(DashoLinearLayout container)
@@ -380,12 +380,12 @@ namespace Dasho.Common
         {
             FilePickerActivity.FilePickerTitle = "Open";
             // A null result skips the whole import.
-            FileData rr = await fp.PickFile();
+            FileData fileData = await filePicker.PickFile();
 
-            if (rr != null)
+            if (fileData != null)
             {
                 // The file is decoded as UTF-8, and an empty file is ignored.
-                var file = System.Text.Encoding.UTF8.GetString(rr.DataArray);
+                var file = System.Text.Encoding.UTF8.GetString(fileData.DataArray);
 
                 if (file != "")
                 {
@@ -457,9 +457,9 @@ namespace Dasho.Common
                 FilePickerActivity.FilePickerTitle = "Save as";
                 // The typed name plus the .mdecu extension is offered as the file name; a null
                 // result skips writing.
-                FileData rr = await fp.SaveFile(userdata.Text +".mdecu");
+                FileData fileData = await filePicker.SaveFile(userdata.Text +".mdecu");
 
-                if(rr != null)
+                if(fileData != null)
                 {
                     String xmlText = "";
                     // The XML comes from the main screen's GetXml with a theme named after the
@@ -468,7 +468,7 @@ namespace Dasho.Common
 
                     byte[] bytes = Encoding.UTF8.GetBytes(xmlText);
 
-                    await fp.SaveFile2(rr.Uri, bytes);
+                    await filePicker.SaveFile2(fileData.Uri, bytes);
                     return;
                 }
 

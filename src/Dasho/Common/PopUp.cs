@@ -141,9 +141,9 @@ namespace Dasho.Common
 
         public static Point getDisplayDimensions(Context context)
         {
-            var windowManager = context.Resources.DisplayMetrics;
-            var widthInPixels = windowManager.WidthPixels;
-            var heightInPixels = windowManager.HeightPixels;
+            var displayMetrics = context.Resources.DisplayMetrics;
+            var widthInPixels = displayMetrics.WidthPixels;
+            var heightInPixels = displayMetrics.HeightPixels;
             return new Point(widthInPixels, heightInPixels);
         }
 

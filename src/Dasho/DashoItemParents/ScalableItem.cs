@@ -87,14 +87,14 @@ namespace Dasho.DashoItemParents
         private void Button_OnMove(View.TouchEventArgs e)
         {
             var evt = e.Event;
-            var a1 = Math.Atan2(evt.RawY - BTLastY, evt.RawX - BTLastX);
-            var a2 = Math.Atan2(BTLastY - CenterY, BTLastX - CenterX);
-            double angle = Math.Abs(a1 - a2) * 180 / Math.PI;
+            var moveDirection = Math.Atan2(evt.RawY - BTLastY, evt.RawX - BTLastX);
+            var radiusDirection = Math.Atan2(BTLastY - CenterY, BTLastX - CenterX);
+            double angle = Math.Abs(moveDirection - radiusDirection) * 180 / Math.PI;
 
-            double l1 = getLength(CenterX, CenterY, BTLastX, BTLastY);
-            double l2 = getLength(CenterX, CenterY, evt.RawX, evt.RawY);
+            double lastDistance = getLength(CenterX, CenterY, BTLastX, BTLastY);
+            double newDistance = getLength(CenterX, CenterY, evt.RawX, evt.RawY);
 
-            if (l2 > l1)
+            if (newDistance > lastDistance)
                 if (angle < 25 || Math.Abs(angle - 180) < 25)
                 {
                     double dx = Math.Abs(evt.RawX - BTLastX);
@@ -107,7 +107,7 @@ namespace Dasho.DashoItemParents
                     OnScaling(true);
                 }
 
-            if (l2 < l1)
+            if (newDistance < lastDistance)
                 if (angle < 25 || Math.Abs(angle - 180) < 25)
                 {
                     double dx = Math.Abs(evt.RawX - BTLastX);

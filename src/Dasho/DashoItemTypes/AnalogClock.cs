@@ -27,7 +27,7 @@ namespace Dasho.DashoItemTypes
       Listener.Index = 10003;
     }
 
-    private void onSecondsChange(double obj)
+    private void onSecondsChange(double newVal)
     {
       DashoItem.RedrawFront();
     }

@@ -90,10 +90,10 @@ namespace Dasho.DashoItemTypes
         {
             base.onVehicleParameterEditorChange(index);
 
-            var val = Activity1.act.rtDataHandler[(int)index];
-            commonProps.MaxVal?.Editor.SetEditorValue(val.MaxValue);
-            commonProps.MinVal?.Editor.SetEditorValue(val.MinValue);
-            commonProps.Scale?.Editor.SetEditorValue(val.Scale);
+            var rtDataItem = Activity1.act.rtDataHandler[(int)index];
+            commonProps.MaxVal?.Editor.SetEditorValue(rtDataItem.MaxValue);
+            commonProps.MinVal?.Editor.SetEditorValue(rtDataItem.MinValue);
+            commonProps.Scale?.Editor.SetEditorValue(rtDataItem.Scale);
         }
 
         protected override void initBeforeAddingProps(DashoBase dashoItem)

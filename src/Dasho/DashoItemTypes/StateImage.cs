@@ -87,7 +87,7 @@ namespace Dasho.DashoItemTypes
 
         }
 
-        private void StateOptions_StateActiveUpdated(bool obj)
+        private void StateOptions_StateActiveUpdated(bool stateActive)
         {
             DashoActivity.act.RunOnUiThread(() =>
             {

@@ -154,9 +154,9 @@ namespace Dasho.DashoPropEditors
             return this.setCustomValueCheckBox;
         }
 
-        virtual protected void SetCustomValueCheckBox_CheckedChange(object arg1, CheckedChangeEventArgs arg2)
+        virtual protected void SetCustomValueCheckBox_CheckedChange(object sender, CheckedChangeEventArgs e)
         {
-            this.Options.CustomValueEnabled = arg2.IsChecked;
+            this.Options.CustomValueEnabled = e.IsChecked;
         }
 
 

@@ -80,7 +80,7 @@ namespace Dasho.DashoPropEditors
             
         }
 
-        private void Button_Click(object arg1, EventArgs arg2)
+        private void Button_Click(object sender, EventArgs e)
         {
             OnActionButtonClick?.Invoke(index);
         }
@@ -369,9 +369,9 @@ namespace Dasho.DashoPropEditors
                 return new Handled();
             }
 
-            VPConditionDetails a = new VPConditionDetails();
-            a.SetValue(val);
-            return a;
+            VPConditionDetails condition = new VPConditionDetails();
+            condition.SetValue(val);
+            return condition;
         }
     }
 
@@ -403,11 +403,11 @@ namespace Dasho.DashoPropEditors
                 }
             }
             
-            var a = Activator.CreateInstance(typeof(T), context) as T;
-            a.Clear();
-            a.InUse = true;
-            editors.Add(a);
-            return a;
+            var newEditor = Activator.CreateInstance(typeof(T), context) as T;
+            newEditor.Clear();
+            newEditor.InUse = true;
+            editors.Add(newEditor);
+            return newEditor;
         }
 
         public void ReleaseEditor(T editor)
@@ -444,10 +444,10 @@ namespace Dasho.DashoPropEditors
                 }
             }
 
-            var a = Activator.CreateInstance(typeof(T), context) as T;
-            a.Tag = true;
-            editorsBool.Add(a);
-            return a;
+            var newEditor = Activator.CreateInstance(typeof(T), context) as T;
+            newEditor.Tag = true;
+            editorsBool.Add(newEditor);
+            return newEditor;
         }
 
         public void ReleaseEditor(T editor)
@@ -908,17 +908,17 @@ namespace Dasho.DashoPropEditors
                 return new Handled();
             }
 
-            Dasho.Common.Length a = new Dasho.Common.Length(context, "0p", null);
-            a.Set(val);
-            return a;
+            Dasho.Common.Length length = new Dasho.Common.Length(context, "0p", null);
+            length.Set(val);
+            return length;
         }
 
-        protected override void SetCustomValueCheckBox_CheckedChange(object arg1, Android.Widget.CompoundButton.CheckedChangeEventArgs arg2)
+        protected override void SetCustomValueCheckBox_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
         {
-            base.SetCustomValueCheckBox_CheckedChange(arg1, arg2);
+            base.SetCustomValueCheckBox_CheckedChange(sender, e);
             if (editLength != null)
             {
-                editLength.Enabled = arg2.IsChecked;
+                editLength.Enabled = e.IsChecked;
             }
 
         }
@@ -1060,12 +1060,12 @@ namespace Dasho.DashoPropEditors
 
         }
 
-        protected override void SetCustomValueCheckBox_CheckedChange(object arg1, Android.Widget.CompoundButton.CheckedChangeEventArgs arg2)
+        protected override void SetCustomValueCheckBox_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
         {
-            base.SetCustomValueCheckBox_CheckedChange(arg1, arg2);
+            base.SetCustomValueCheckBox_CheckedChange(sender, e);
             if (editNumber != null)
             {
-                editNumber.Enabled = arg2.IsChecked;
+                editNumber.Enabled = e.IsChecked;
             }
 
 

@@ -38,12 +38,12 @@ namespace Dasho.Common.GroupList
             }
         }
 
-        private void Adapter_ItemClicked(int arg1, int arg2)
+        private void Adapter_ItemClicked(int groupPosition, int childPosition)
         {
             // The adapter's positions index the list it shows (searched, advanced groups left
             // out); SelectItem keeps the clicked item as positions in the unfiltered list.
             List<ItemsGroup> shown = ShowAdvanced ? Items : Items.Where(q => !q.Advanced).ToList();
-            SelectItem(shown[arg1].LstSecondLevel[arg2].Index);
+            SelectItem(shown[groupPosition].LstSecondLevel[childPosition].Index);
             this.Text = SelectedItem().Name;
             if (ItemSelected != null)
             {
@@ -81,9 +81,9 @@ namespace Dasho.Common.GroupList
                     if (!String.IsNullOrEmpty(editText.Text))
                     {
                         _items = _itemsWithoutFilter.Where(q => q.HeaderText.ToLower().Contains(editText.Text.ToLower()) || q.LstSecondLevel.Any(e => e.Name.ToLower().Contains(editText.Text.ToLower()))).Select(q => new ItemsGroup(q)).ToList();
-                        foreach (ItemsGroup a2 in _items)
+                        foreach (ItemsGroup group in _items)
                         {
-                            a2.LstSecondLevel = a2.LstSecondLevel.Where(q => q.Name.ToLower().Contains(editText.Text.ToLower())).ToList();
+                            group.LstSecondLevel = group.LstSecondLevel.Where(q => q.Name.ToLower().Contains(editText.Text.ToLower())).ToList();
                         }
                     }
                     else
@@ -306,9 +306,9 @@ namespace Dasho.Common.GroupList
             this.ID = itemsGroup.ID;
             this.Advanced = itemsGroup.Advanced;
             this.LstSecondLevel = new List<ItemsGroupItem>();
-            foreach (ItemsGroupItem a2 in itemsGroup.LstSecondLevel)
+            foreach (ItemsGroupItem item in itemsGroup.LstSecondLevel)
             {
-                this.LstSecondLevel.Add(new ItemsGroupItem(a2.Name, a2.Index));
+                this.LstSecondLevel.Add(new ItemsGroupItem(item.Name, item.Index));
             }
         }
     }

@@ -212,20 +212,20 @@ namespace Dasho.DashoItemTypes.Gauge
             path.LineTo(PointsRad.Get("p", true) + PointsLength.Get("p", true), -(int)PointsFarWidth / 2);
             path.LineTo(PointsRad.Get("p", true) + PointsLength.Get("p", true), (int)PointsFarWidth / 2);
 
-            Path path2 = new Path();
-            path2.Reset();
-            path2.MoveTo((float)SubPointsRad, (float)((int)SubPointsCloseWidth / 2));
-            path2.LineTo((float)SubPointsRad, -(int)SubPointsCloseWidth / 2);
-            path2.LineTo(SubPointsRad.Get("p", true) + SubPointsLength.Get("p", true), -(int)SubPointsFarWidth / 2);
-            path2.LineTo(SubPointsRad.Get("p", true) + SubPointsLength.Get("p", true), (int)SubPointsFarWidth / 2);
+            Path subPointsPath = new Path();
+            subPointsPath.Reset();
+            subPointsPath.MoveTo((float)SubPointsRad, (float)((int)SubPointsCloseWidth / 2));
+            subPointsPath.LineTo((float)SubPointsRad, -(int)SubPointsCloseWidth / 2);
+            subPointsPath.LineTo(SubPointsRad.Get("p", true) + SubPointsLength.Get("p", true), -(int)SubPointsFarWidth / 2);
+            subPointsPath.LineTo(SubPointsRad.Get("p", true) + SubPointsLength.Get("p", true), (int)SubPointsFarWidth / 2);
 
             Paint paint = new Paint();
             paint.Color = PointsColor;
             paint.AntiAlias = true;
 
-            Paint paint2= new Paint();
-            paint2.Color = SubPointsColor;
-            paint2.AntiAlias = true;
+            Paint subPointsPaint= new Paint();
+            subPointsPaint.Color = SubPointsColor;
+            subPointsPaint.AntiAlias = true;
 
             canvas.Rotate(startangle);
 
@@ -250,22 +250,22 @@ namespace Dasho.DashoItemTypes.Gauge
                 if (StartPointColor3 != -1 && i >= StartPointColor3 - 1)
                 {
                     paint.Color = PointsColor3;
-                    paint2.Color = SubPointsColor3;
+                    subPointsPaint.Color = SubPointsColor3;
                 }
                 else if (StartPointColor2 != -1 && i >= StartPointColor2 - 1)
                 {
                     paint.Color = PointsColor2;
-                    paint2.Color = SubPointsColor2;
+                    subPointsPaint.Color = SubPointsColor2;
                 }
                 else
                 {
                     paint.Color = PointsColor;
-                    paint2.Color = SubPointsColor;
+                    subPointsPaint.Color = SubPointsColor;
                 }
 
                 if (i % (SubPointsCount + 1) != 0)
                 {
-                    canvas.DrawPath(path2, paint2);
+                    canvas.DrawPath(subPointsPath, subPointsPaint);
                 }
                 else
                 {

@@ -82,7 +82,7 @@ namespace Dasho.DashoItemTypes.Gauge
 
 
 
-        private void VPConditionDetails_ConditionResultUpdated(bool obj)
+        private void VPConditionDetails_ConditionResultUpdated(bool conditionResult)
         {
             bool newState = StateActive;
 
