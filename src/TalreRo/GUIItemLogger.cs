@@ -1437,7 +1437,7 @@ namespace TalreRo
             if (file != null)
             {
                 // A log that could not be written is kept, and the failure goes to the caller.
-                if (!await fp.SaveFile2(file.Uri, bytes))
+                if (!await fp.WriteFile(file.Uri, bytes))
                     throw new IOException("The log could not be written");
                 ResetGraphs();
             }

@@ -468,7 +468,7 @@ namespace Dasho.Common
 
                     byte[] bytes = Encoding.UTF8.GetBytes(xmlText);
 
-                    await filePicker.SaveFile2(fileData.Uri, bytes);
+                    await filePicker.WriteFile(fileData.Uri, bytes);
                     return;
                 }
 

@@ -1,6 +1,6 @@
 /*
  * Opens and saves files through the device's document picker (FilePickerActivity). PickFile reads
- * the chosen file; SaveFile only obtains the Uri of a new document, and SaveFile2 writes the bytes
+ * the chosen file; SaveFile only obtains the Uri of a new document, and WriteFile writes the bytes
  * to it. A cancelled request gives null.
  */
 using System;
@@ -45,7 +45,7 @@ namespace Dasho.FilePicker
             return fileData(uri);
         }
 
-        public async Task<bool> SaveFile2(Android.Net.Uri uri, byte[] data)
+        public async Task<bool> WriteFile(Android.Net.Uri uri, byte[] data)
         {
             try
             {

@@ -1007,7 +1007,7 @@ namespace TalreRo.VoiceCommands
 
                     var voiceCommandsAndGUISettingsJson = JsonConvert.SerializeObject(backupLayoutWrapperDTO, Formatting.Indented);
                     var voiceCommandsAndGUISettingsBytes = Encoding.UTF8.GetBytes(voiceCommandsAndGUISettingsJson);
-                    var fileSavedSuccess = await fp.SaveFile2(file.Uri, voiceCommandsAndGUISettingsBytes);
+                    var fileSavedSuccess = await fp.WriteFile(file.Uri, voiceCommandsAndGUISettingsBytes);
                 }
             }
             catch (System.Exception ex)
