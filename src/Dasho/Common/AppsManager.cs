@@ -58,10 +58,10 @@ namespace Dasho.Common
                     {
                         ActivityInfo activity = info.ActivityInfo;
                         ComponentName name = new ComponentName(activity.ApplicationInfo.PackageName, activity.Name);
-                        Intent intent2 = new Intent(Intent.ActionMain);
-                        intent2.SetFlags(ActivityFlags.NewTask | ActivityFlags.ResetTaskIfNeeded);
-                        intent2.SetComponent(name);
-                        DashoActivity.act.StartActivity(intent2);
+                        Intent mainIntent = new Intent(Intent.ActionMain);
+                        mainIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ResetTaskIfNeeded);
+                        mainIntent.SetComponent(name);
+                        DashoActivity.act.StartActivity(mainIntent);
                         return;
                     }
                     catch (Exception)

@@ -70,9 +70,9 @@ namespace Dasho.DashoItemParents
         private void Button_OnMove(View.TouchEventArgs e)
         {
             var evt = e.Event;
-            float a = (float)(Math.Atan2(evt.RawY - CenterY, evt.RawX - CenterX) * 180 / Math.PI);
+            float touchAngle = (float)(Math.Atan2(evt.RawY - CenterY, evt.RawX - CenterX) * 180 / Math.PI);
 
-            Angle = initAngle + a - initTouchAngle;
+            Angle = initAngle + touchAngle - initTouchAngle;
             OnRotating();
             PostInvalidate();
             RequestLayout();

@@ -46,8 +46,8 @@ namespace Dasho.DashoItemParents
             }
             StatusBarHeight = result;
 
-            int b = convertDpToPixel(InitSizeDP);
-            LayoutParameters = new LayoutParams(b, b) { Gravity = GravityFlags.NoGravity };
+            int size = convertDpToPixel(InitSizeDP);
+            LayoutParameters = new LayoutParams(size, size) { Gravity = GravityFlags.NoGravity };
 
             attachTouchEvent();
         }
