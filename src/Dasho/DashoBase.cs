@@ -222,7 +222,7 @@ namespace Dasho
                             // Resolution falls back in order: matching GUID, then the first entry
                             // with the same index, then catalog entry 0. For example, an unknown
                             // GUID with DashoType 6 picks the first entry with Index 6, the
-                            // built-in label.
+                            // built-in app launcher.
                             dashoItem.CustomType = DashoTypes
                                 .FirstOrDefault(a => a.GUID == attr_customType.Value);
 
