@@ -53,7 +53,7 @@ public class FenleLinForegroundService : Service
             .Build();
 
         //Android 14 handling
-        if ((int)Build.VERSION.SdkInt > 33)
+        if (Build.VERSION.SdkInt > BuildVersionCodes.Tiramisu)
         {
             StartForeground(ServiceRunningNotificationId, notification, ForegroundService.TypeDataSync);
         }
